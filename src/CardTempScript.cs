@@ -280,12 +280,12 @@ public class CardTempScript : MonoBehaviour, IDamageable {
 		    if (this.card.Type == e_MemeType.PINATA)
 		    {
 		        this.cardView.FeedBackBehaviourGAF.
-		            CreateEffect((int)CardView.e_featherFX.GIFT_WAVE);
+		            CreateEffect((int)FeedBackBehaviourGAF.e_ElemGAF.PINATA);
 		    }
 		    else
 		    {
 		        this.cardView.FeedBackBehaviourGAF
-		            .CreateEffect((int)CardView.e_featherFX.FIRE_LVL_1);
+		            .CreateEffect((int)FeedBackBehaviourGAF.e_ElemGAF.DEATH);
 		    }
         }
 		
@@ -497,7 +497,7 @@ public class CardTempScript : MonoBehaviour, IDamageable {
 		{
 			return;
 		}
-		if (RoundManager.Instance.currentPhase == e_roundPhase.END || RoundManager.Instance.GameIsFinished)
+		if (RoundManager.Instance.currentPhase == RoundManager.e_GamePhase.FIRST_BLOOD || RoundManager.Instance.GameIsFinished)
 		{
 			return;
 		}
@@ -523,7 +523,7 @@ public class CardTempScript : MonoBehaviour, IDamageable {
 
 		// In the end phase, before a first-blood choice is made, a click on a local hand card
 		// records that card's hand index and does nothing else.
-		if (RoundManager.Instance.currentPhase == e_roundPhase.END && RoundManager.Instance.players[0].firstBloodChoice == -1)
+		if (RoundManager.Instance.currentPhase == RoundManager.e_GamePhase.FIRST_BLOOD && RoundManager.Instance.players[0].firstBloodChoice == -1)
 		{
 			for (int i = 0; i < RoundManager.Instance.players[0].hand.cards.Count; i++)
 			{
@@ -558,7 +558,7 @@ public class CardTempScript : MonoBehaviour, IDamageable {
 
 	public void OnMouseExit()
 	{
-		if (RoundManager.Instance.currentPhase == e_roundPhase.END)
+		if (RoundManager.Instance.currentPhase == RoundManager.e_GamePhase.FIRST_BLOOD)
 		{
 			return;
 		}

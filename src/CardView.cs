@@ -338,7 +338,7 @@ public class CardView : MonoBehaviour
             // Hit effect only for owner 0 attacking a meme, not a player.
             if (_fighter.card.ownerID == 0 && _targedMeme.card != null)
             {
-                FeedBackBehaviourGAF.CreateEffect((int)FeedBackBehaviourGAF.GAF_STATE.ATK_HURT);
+                FeedBackBehaviourGAF.CreateEffect((int)FeedBackBehaviourGAF.e_ElemGAF.ATTACK);
             }
         });
 
@@ -367,12 +367,12 @@ public class CardView : MonoBehaviour
     {
         if (cardTemp.card.Type == e_MemeType.WHOOP)
         {
-            FeedBackBehaviourGAF.CreateEffect((int)FeedBackBehaviourGAF.GAF_STATE.INSTANT);
+            FeedBackBehaviourGAF.CreateEffect((int)FeedBackBehaviourGAF.e_ElemGAF.WHOOP);
         }
 
         if (cardTemp.card.Type == e_MemeType.TRIGGER)
         {
-            FeedBackBehaviourGAF.CreateEffect((int)FeedBackBehaviourGAF.GAF_STATE.TRIGGER);
+            FeedBackBehaviourGAF.CreateEffect((int)FeedBackBehaviourGAF.e_ElemGAF.TRIGGER);
         }
         // The callback runs at once; the GAF effect is not awaited.
         _callBack();
@@ -501,6 +501,6 @@ public class CardView : MonoBehaviour
 
     public void TestChelou()
     {
-        FeedBackBehaviourGAF.CreateEffect(IsGold ? (int)FeedBackBehaviourGAF.GAF_STATE.BOOST_DESTROY : (int)FeedBackBehaviourGAF.GAF_STATE.SPARKLES);
+        FeedBackBehaviourGAF.CreateEffect(IsGold ? (int)FeedBackBehaviourGAF.e_ElemGAF.PUTPOOP : (int)FeedBackBehaviourGAF.e_ElemGAF.PUT);
     }
 }

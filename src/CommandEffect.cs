@@ -119,7 +119,7 @@ public class CommandEffect : MonoBehaviour
         A_Data.Spawn_Target_SlotPosition = _slotOption;
         A_Data.TargetOwnership = _targetOwnership;
 
-        EffectSpawn.ExecuteCommand(A_Data, _slotID: _slotID);
+        EffectSpawn.ExecuteCommand(A_Data, null, _boardID: _slotID);
     }
 
     [CommandHandler]

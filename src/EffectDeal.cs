@@ -53,7 +53,7 @@ public class EffectDeal : A_Effect {
 
             if (_dataEffectDeal.Deal_Target == e_TargetSelector.CHARACTERS_RANDOM_SPLIT || _dataEffectDeal.Deal_Target == e_TargetSelector.MEME_ALL_RANDOM_SPLIT)
             {
-                List<IDamageable> listTargets = TargetManager.Instance.GetTargets<IDamageable>(_dataEffectDeal.Deal_Target, _dataEffectDeal.TargetOwnership, _dataEffectDeal, _source, _indexTarget: _dataEffectDeal.Deal_Target_Specific);
+                List<IDamageable> listTargets = TargetManager.Instance.GetTargets<IDamageable>(_dataEffectDeal.Deal_Target, _dataEffectDeal.TargetOwnership, _dataEffectDeal, _source, _specificID: _dataEffectDeal.Deal_Target_Specific);
                 // Return, not continue, ends all remaining passes when no target exists.
                 if (listTargets.Count == 0)
                     return;
@@ -80,7 +80,7 @@ public class EffectDeal : A_Effect {
             }
             else
             {
-                List<IDamageable> listTargets = TargetManager.Instance.GetTargets<IDamageable>(_dataEffectDeal.Deal_Target, _dataEffectDeal.TargetOwnership, _dataEffectDeal, _source, _indexTarget: _dataEffectDeal.Deal_Target_Specific);
+                List<IDamageable> listTargets = TargetManager.Instance.GetTargets<IDamageable>(_dataEffectDeal.Deal_Target, _dataEffectDeal.TargetOwnership, _dataEffectDeal, _source, _specificID: _dataEffectDeal.Deal_Target_Specific);
                 
                 foreach (IDamageable _target in listTargets)
                 {

@@ -40,7 +40,7 @@ public class EffectDestroy : A_Effect
             // board, e.g. quantity 2 with GetNbMultiply 1 runs two selections.
             for (int j = 0, result = _dataEffectDestroy.Destroy_Quantity; j < result; ++j)
             {
-                List<CardTempScript> listTargets = TargetManager.Instance.GetTargets<CardTempScript>(_dataEffectDestroy.Destroy_Target, _dataEffectDestroy.TargetOwnership, _dataEffectDestroy, _source, _indexTarget: _dataEffectDestroy.Destroy_Target_Specific);
+                List<CardTempScript> listTargets = TargetManager.Instance.GetTargets<CardTempScript>(_dataEffectDestroy.Destroy_Target, _dataEffectDestroy.TargetOwnership, _dataEffectDestroy, _source, _specificID: _dataEffectDestroy.Destroy_Target_Specific);
 
 
 

@@ -40,7 +40,7 @@ public class EffectDraw : A_Effect
     /// </summary>
     /// <param name="_dataEffectDraw">Data for draw effect</param>
     /// <param name="_source">Source of effect</param>
-    public static void ExecuteCommand(Data_Effect_Draw _dataEffectDraw, CardTempScript _source)
+    public static void ExecuteCommand(Data_Effect_Draw _dataEffectDraw, CardTempScript _source = null)
     {
         // The whole draw repeats once per multiplier; a multiplier of zero or less draws nothing.
         for (int x = TargetManager.Instance.GetNbMultiply(_dataEffectDraw, _source); x > 0; x--)

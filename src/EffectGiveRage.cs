@@ -33,7 +33,7 @@ public class EffectGiveRage : A_Effect
     /// </summary>
     /// <param name="_dataEffectGiveRage">Data for give rage effect</param>
     /// <param name="_source">Source of effect</param>
-    public static void ExecuteCommand(Data_Effect_GiveRage _dataEffectGiveRage, CardTempScript _source)
+    public static void ExecuteCommand(Data_Effect_GiveRage _dataEffectGiveRage, CardTempScript _source = null)
     {
         // Each repetition works out the amount again, so attack or HP based amounts follow the
         // source's current stats.

@@ -34,7 +34,7 @@ public class EffectHeal : A_Effect
     /// </summary>
     /// <param name="_dataEffectHeal">Data for heal effect</param>
     /// <param name="_source">Source of effect</param>
-    public static void ExecuteCommand(Data_Effect_Heal _dataEffectHeal, CardTempScript _source)
+    public static void ExecuteCommand(Data_Effect_Heal _dataEffectHeal, CardTempScript _source = null)
     {
         for (int x = TargetManager.Instance.GetNbMultiply(_dataEffectHeal, _source); x > 0; x--)
         {

@@ -34,7 +34,7 @@ public class EffectPut : A_Effect
     /// </summary>
     /// <param name="_dataEffectPut">Data for put effect</param>
     /// <param name="_source">Source of effect</param>
-    public static void ExecuteCommand(Data_Effect_Put _dataEffectPut, CardTempScript _source)
+    public static void ExecuteCommand(Data_Effect_Put _dataEffectPut, CardTempScript _source = null)
     {
         // Put_Quantity picks and moves a card once per step, inside each repetition of the
         // multiplier.

@@ -57,7 +57,7 @@ public class EffectSpawn : A_Effect
             if (_dataEffectSpawn.Spawn_Target == e_TargetSelector.MEME_SPECIFIC)
             {
                 CardIdToSpawn = _dataEffectSpawn.Spawn_Target_Specific;
-            } else if(_dataEffectSpawn.Filter_TargetRarity != eRarity.NONE)
+            } else if(_dataEffectSpawn.Filter_TargetRarity != e_MemeRarity.NONE)
             {
                 //Filter the cards needed
                 List<Data_Meme> tmpList = DataManager.Instance.Memes.Values.ToList().FindAll(a => a.Rarity == _dataEffectSpawn.Filter_TargetRarity);

@@ -36,7 +36,7 @@ public class EffectSwap : A_Effect
         ExecuteCommand(dataEffect, card);
     }
     
-    public static void ExecuteCommand(Data_Effect_Swap _dataEffectSwap, CardTempScript _source)
+    public static void ExecuteCommand(Data_Effect_Swap _dataEffectSwap, CardTempScript _source = null)
     {
         // Each repeat swaps again, so an even count undoes BOARDS and HANDS. For example, a
         // multiplier of 2 leaves both boards as they started.

@@ -37,7 +37,7 @@ public class EffectTransform : A_Effect
         ExecuteCommand(dataEffect, card);
     }
     
-    public static void ExecuteCommand(Data_Effect_Transform _dataEffectTransform, CardTempScript _source)
+    public static void ExecuteCommand(Data_Effect_Transform _dataEffectTransform, CardTempScript _source = null)
     {
         // Targets are fetched again on every repeat, so random picks can differ between repeats.
         for (int i = TargetManager.Instance.GetNbMultiply(_dataEffectTransform, _source); i > 0; i--)

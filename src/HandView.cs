@@ -71,7 +71,7 @@ public class HandView : MonoBehaviour
 
     public void OnMouseDown()
     {
-        if (RoundManager.Instance.currentPhase == RoundManager.e_GamePhase.MULLIGAN || RoundManager.Instance.GameIsFinished)
+        if (RoundManager.Instance.currentPhase == RoundManager.e_GamePhase.FIRST_BLOOD || RoundManager.Instance.GameIsFinished)
             return;
 
         isZoomed = true;
@@ -87,7 +87,7 @@ public class HandView : MonoBehaviour
 
     public void ResetPosition()
     {
-        if (RoundManager.Instance.currentPhase == RoundManager.e_GamePhase.MULLIGAN)
+        if (RoundManager.Instance.currentPhase == RoundManager.e_GamePhase.FIRST_BLOOD)
             return;
 
         m_collider.enabled = true;

@@ -495,6 +495,28 @@ public class PlayerDataManager : MonoBehaviour
     #region Spin #region Deck #region Rank #region Tracking
 
     /// <summary>
+    /// Saves the deck in its slot on the server. PlayerData keeps it only once the server accepted it.
+    /// </summary>
+    public IEnumerator RegisterDeck(Deck _deck, int _deckIndex, string _loadingMessage)
+    {
+        LoadingPanelManager.Instance.StartLoading(_loadingMessage);
+
+        Task deckTask = profileService.SaveDeck(_deckIndex, _deck);
+        yield return deckTask.AsCouroutine();
+        if (deckTask.IsFaulted)
+        {
+            LoadingPanelManager.Instance.SetMessage("UI/LOADING_BAD", true);
+            Debug.LogError(deckTask.Exception);
+            yield return new WaitForSeconds(2f);
+            LoadingPanelManager.Instance.StopLoading();
+            yield break;
+        }
+
+        PlayerData.Decks[_deckIndex] = _deck;
+        LoadingPanelManager.Instance.StopLoading();
+    }
+
+    /// <summary>
     /// After this, AddBooster and the server part of BuyStartPack return early. The other api
     /// methods call profileService directly.
     /// </summary>

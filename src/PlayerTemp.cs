@@ -200,7 +200,7 @@ public class PlayerTemp : MonoBehaviour, IDamageable
                 hand.Draw(card);
 
                 // Tutorial hints are only for the local player and never during the mulligan.
-                if( id == 0 && RoundManager.Instance.currentPhase != RoundManager.PHASE.MULLIGAN )
+                if( id == 0 && RoundManager.Instance.currentPhase != RoundManager.e_GamePhase.FIRST_BLOOD )
                 {
                     if( hand.cards.Count >= 5 
                         && PlayerDataManager.Instance.IsTutoDone == false 

@@ -12,7 +12,7 @@ public class TestDrag : MonoBehaviour
     public void OnMouseDown()
     {
         // No hand reset while the round is in transition.
-        if(RoundManager.Instance.currentPhase == RoundManager.e_Phase.Transition)
+        if(RoundManager.Instance.currentPhase == RoundManager.e_GamePhase.END_TURN)
         {
             return;
         }

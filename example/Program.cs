@@ -1,0 +1,26 @@
+// The start: boots the game as the engine would, loads "MainMenu" and reads the player's lines.
+using System;
+using UnityEngine.SceneManagement;
+
+public static class Program
+{
+    public static void Main(string[] args)
+    {
+        string save = null;
+        bool prod = false;
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--save" && i + 1 < args.Length) save = args[++i];
+            else if (args[i] == "--prod") prod = true;
+        }
+        Game.Boot(save, prod);
+        SceneManager.LoadScene("MainMenu");
+        string line;
+        while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+        {
+            string output = Commands.Run(line);
+            if (output.Length > 0) Console.Write(output.EndsWith("\n") ? output : output + "\n");
+        }
+        UnityEngine.EngineLoop.Quit();
+    }
+}
