@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class Commands
@@ -36,8 +37,37 @@ public static class Commands
                 {
                     var go = Find(arg);
                     if (go == null) return "no object " + arg;
+                    Input.mousePosition = go.transform.position;
                     go.SendMessage("OnMouseDown");
+                    foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(Pointer());
                     go.SendMessage("OnMouseUp");
+                    foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(Pointer());
+                    foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(Pointer());
+                    EngineLoop.Frame();
+                    return "";
+                }
+            case "enter":
+            case "exit":
+                {
+                    var go = Find(arg);
+                    if (go == null) return "no object " + arg;
+                    Input.mousePosition = go.transform.position;
+                    bool enter = parts[0] == "enter";
+                    go.SendMessage(enter ? "OnMouseEnter" : "OnMouseExit");
+                    foreach (var h in go.GetComponents<IPointerEnterHandler>()) if (enter) h.OnPointerEnter(Pointer());
+                    foreach (var h in go.GetComponents<IPointerExitHandler>()) if (!enter) h.OnPointerExit(Pointer());
+                    EngineLoop.Frame();
+                    return "";
+                }
+            case "drag":
+                return Drag(arg);
+            case "type":
+                {
+                    var p = arg.Split(' ', 2);
+                    var go = Find(p[0]);
+                    var field = go == null ? null : go.GetComponent<TMP_Text>();
+                    if (field == null) return "no text field " + p[0];
+                    field.text = p.Length > 1 ? p[1] : "";
                     EngineLoop.Frame();
                     return "";
                 }
@@ -48,6 +78,36 @@ public static class Commands
                     return done ? "" : "unknown command: " + line;
                 }
         }
+    }
+
+    static PointerEventData Pointer() => new PointerEventData { position = Input.mousePosition };
+
+    /// <summary>Press on the object, move the pointer to screen point X Y over one second, release.</summary>
+    static string Drag(string arg)
+    {
+        var p = arg.Split(' ');
+        var go = p.Length == 3 ? Find(p[0]) : null;
+        if (go == null) return "usage: drag PATH X Y (an active object)";
+        Vector3 from = go.transform.position;
+        var to = new Vector3(float.Parse(p[1], CultureInfo.InvariantCulture), float.Parse(p[2], CultureInfo.InvariantCulture), from.z);
+        Input.mousePosition = from;
+        go.SendMessage("OnMouseDown");
+        foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(Pointer());
+        foreach (var h in go.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(Pointer());
+        int frames = (int)(1f / EngineLoop.FrameStep);
+        for (int i = 1; i <= frames; i++)
+        {
+            Input.mousePosition = from + (to - from) * (i / (float)frames);
+            foreach (var h in go.GetComponents<IDragHandler>()) h.OnDrag(Pointer());
+            go.SendMessage("OnMouseDrag");
+            EngineLoop.Frame();
+        }
+        go.SendMessage("OnMouseUp");
+        foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(Pointer());
+        foreach (var h in go.GetComponents<IEndDragHandler>()) h.OnEndDrag(Pointer());
+        foreach (var h in go.GetComponents<IDropHandler>()) h.OnDrop(Pointer());
+        EngineLoop.Frame();
+        return "";
     }
 
     /// <summary>The active object at a path such as "Canvas/ButtonPlay".</summary>

@@ -13,10 +13,12 @@ public static class Game
     public static void Boot(string saveFolder = null, bool prod = false)
     {
         EngineLoop.Reset();
+        ClientProvider.CloseClient();
         Application.persistentDataPath = saveFolder ?? Path.Combine(Path.GetTempPath(), "cardgame-save");
         Root.Settings.DataLoader.InProd = prod;
         if (Server == null) Server = GameServer.Start(ClientProvider.ServerEndpoint, DataFolder);
         SceneManager.RegisterScene("MainMenu", MainMenuScene.Build);
+        SceneManager.RegisterScene("BattleScene", BattleScene.Build);
     }
 
     public static string DataFolder => Path.Combine(AppContext.BaseDirectory, "Data");

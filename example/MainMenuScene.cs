@@ -45,6 +45,10 @@ public static class MainMenuScene
             Ui.Button("ButtonVsAI", canvas.transform, () => contact.SetVsAI(true), () => contact.LoadScene("BattleScene")),
         };
 
+        DeckMenuPanel.Build(canvas.transform);
+        BoosterPanel.Build(canvas.transform);
+        SettingsPanel.Build(canvas.transform);
+
         managers.SetActive(true);
         loading.SetActive(true);
         canvas.SetActive(true);

@@ -117,7 +117,6 @@ namespace DG.Tweening
         }
 
         public static Sequence Sequence() => new Sequence();
-        public static int KillAll(bool complete = false) { foreach (var t in tweens.ToArray()) t.Kill(complete); return tweens.Count; }
     }
 
     static class Curves
@@ -155,10 +154,8 @@ namespace DG.Tweening
     {
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
-        public static T SetLoops<T>(this T t, int loops) where T : Tween { t.loops = loops; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.loops = loops; t.loopType = loopType; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-        public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target as UnityEngine.Object; return t; }
         public static Sequence Append(this Sequence s, Tween t)
         {
             if (t == null) return s;
@@ -167,14 +164,12 @@ namespace DG.Tweening
             s.duration += (float)(t.loops < 0 ? t.delay + t.duration : t.Total);
             return s;
         }
-        public static Sequence AppendInterval(this Sequence s, float interval) { s.duration += interval; return s; }
     }
 
     public static class TweenExtensions
     {
         public static bool IsActive(this Tween t) => t != null && !t.killed;
         public static bool IsPlaying(this Tween t) => t != null && !t.killed && !t.paused && !t.completed;
-        public static bool IsComplete(this Tween t) => t != null && t.completed;
         public static void Kill(this Tween t, bool complete = false)
         {
             if (t == null || t.killed) return;
@@ -192,10 +187,6 @@ namespace DG.Tweening
             if (t.begun && !t.TargetGone) t.Apply(0, 0);
             t.pos = 0; t.completed = false; t.paused = true;
         }
-        public static void Play(this Tween t) { if (t != null) t.paused = false; }
-        public static void Pause(this Tween t) { if (t != null) t.paused = true; }
-        public static void Restart(this Tween t) { if (t == null || t.killed) return; t.Rewind(); t.paused = false; }
-        public static void Complete(this Tween t) => t.Kill(true);
     }
 
     public static class ShortcutExtensions
@@ -287,6 +278,5 @@ namespace DG.Tweening
         public bool isPlaying { get; private set; }
         public void DOPlay() => isPlaying = true;
         public void DOPause() => isPlaying = false;
-        public void DORestart() => isPlaying = true;
     }
 }

@@ -7,7 +7,6 @@ namespace TMPro
     public class TMP_Text : MaskableGraphic
     {
         public string text { get; set; } = "";
-        public float fontSize { get; set; } = 36;
     }
 
     public class TextMeshProUGUI : TMP_Text { }
@@ -16,6 +15,5 @@ namespace TMPro
     public class TextMeshPro : TMP_Text
     {
         public int sortingLayerID { get; set; }
-        public int sortingOrder { get; set; }
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
             get => enabledField;
             set { if (enabledField == value) return; enabledField = value; Refresh(); }
         }
-        public bool isActiveAndEnabled => enableSent;
 
         // Awake the first time the object is live, then OnEnable/OnDisable when live-and-enabled changes.
         internal override void Refresh()
@@ -39,8 +38,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public static void print(object message) => Debug.Log(message);
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) return null;
@@ -54,7 +51,6 @@ namespace UnityEngine
             EngineLoop.Step(c);
             return c;
         }
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(EngineLoop.Call(this, methodName) as IEnumerator);
 
         public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.done = true; }
         public void StopCoroutine(IEnumerator routine)
@@ -82,8 +78,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -92,24 +86,9 @@ namespace UnityEngine
         public void Reset() { }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; } = true;
-        public float progress => isDone ? 1 : 0;
     }
 
     // A running coroutine: a stack of iterators (a yielded IEnumerator runs nested on top) and what it waits for.

@@ -232,22 +232,19 @@ namespace UnityEngine
 
     public class Time
     {
-        internal static double timeD, unscaledD;
+        internal static double timeD;
         public static float time => (float)timeD;
-        public static float unscaledTime => (float)unscaledD;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime => EngineLoop.FrameStep;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup => (float)unscaledD;
 
         internal static void Advance()
         {
             frameCount++;
             deltaTime = EngineLoop.FrameStep * timeScale;
             timeD += deltaTime;
-            unscaledD += EngineLoop.FrameStep;
         }
-        internal static void ResetClock() { timeD = unscaledD = 0; deltaTime = 0; timeScale = 1; frameCount = 0; }
+        internal static void ResetClock() { timeD = 0; deltaTime = 0; timeScale = 1; frameCount = 0; }
     }
 }

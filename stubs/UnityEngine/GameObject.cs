@@ -43,7 +43,6 @@ namespace UnityEngine
         public Transform transform => tr;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string t) => tag == t;
         public bool activeSelf => activeSelfField;
         public bool activeInHierarchy => activeSelfField && (tr.parent == null || tr.parent.gameObject.activeInHierarchy);
         public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
@@ -122,7 +121,6 @@ namespace UnityEngine
         }
         public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(components.OfType<T>()); }
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
@@ -162,12 +160,6 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb && mb.Alive) EngineLoop.Call(mb, methodName, value, true);
         }
 
-        public static GameObject Find(string name)
-        {
-            foreach (var go in EngineLoop.objects.ToArray())
-                if (go.IsLive && go.name == name) return go;
-            return null;
-        }
     }
 
     public class Component : Object
@@ -179,7 +171,6 @@ namespace UnityEngine
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
         public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string t) => go.tag == t;
 
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
@@ -208,17 +199,13 @@ namespace UnityEngine
         internal void CopyLocal(Transform s)
         {
             lpos = s.lpos; lrot = s.lrot; lscale = s.lscale;
-            if (s is RectTransform sr && this is RectTransform dr) { dr.sizeDelta = sr.sizeDelta; dr.anchoredPosition3D = sr.anchoredPosition3D; }
+            if (s is RectTransform sr && this is RectTransform dr) dr.sizeDelta = sr.sizeDelta;
         }
 
         public Transform parent { get => parentField; set => SetParent(value, true); }
         public Transform root { get { var t = this; while (t.parentField != null) t = t.parentField; return t; } }
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public int GetSiblingIndex() => parentField == null ? 0 : parentField.children.IndexOf(this);
-        public void SetAsLastSibling() { if (parentField != null) { parentField.children.Remove(this); parentField.children.Add(this); } }
-        public void SetAsFirstSibling() { if (parentField != null) { parentField.children.Remove(this); parentField.children.Insert(0, this); } }
-        public void SetSiblingIndex(int i) { if (parentField != null) { parentField.children.Remove(this); parentField.children.Insert(Math.Clamp(i, 0, parentField.children.Count), this); } }
         public IEnumerator<Transform> GetEnumerator() => children.ToList().GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 
@@ -233,8 +220,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentField) if (t == p) return true; return false; }
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -280,24 +265,17 @@ namespace UnityEngine
             var q = lrot * Vector3.Scale(p, lscale) + lpos;
             return parentField == null ? q : parentField.TransformPoint(q);
         }
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             var q = parentField == null ? p : parentField.InverseTransformPoint(p);
             q = Quaternion.Inverse(lrot) * (q - lpos);
             return new Vector3(Div(q.x, lscale.x), Div(q.y, lscale.y), Div(q.z, lscale.z));
         }
-        public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
     }
 
     public sealed class RectTransform : Transform
     {
         internal RectTransform() { }
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
-        // The stand-in has no anchors: the anchored position is the local position.
-        public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
     }
 }

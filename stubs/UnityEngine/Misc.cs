@@ -20,8 +20,6 @@ namespace UnityEngine
         public static void LogWarning(object message) => errorWriter.WriteLine("Warning: " + message);
         public static void LogError(object message) => errorWriter.WriteLine("Error: " + message);
         public static void LogException(Exception exception) => errorWriter.WriteLine("Exception: " + exception);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
     }
 
     public enum SystemLanguage { English, French, German, Spanish, Italian, Dutch, Portuguese, Unknown }
@@ -36,10 +34,6 @@ namespace UnityEngine
             get { Directory.CreateDirectory(dataPath); return dataPath; }
             set { dataPath = value; }
         }
-        public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static void Quit() => EngineLoop.Quit();
-        public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
     }
 
     public sealed class Resources
@@ -59,8 +53,6 @@ namespace UnityEngine
         }
         public static T Load<T>(string path) where T : Object => Load(path) as T;
         public static Object Load(string path) => assets.TryGetValue(path, out var a) && a ? a : null;
-        public static T[] LoadAll<T>(string path) where T : Object =>
-            assets.Where(kv => kv.Key.StartsWith(path) && kv.Value is T && kv.Value).Select(kv => (T)kv.Value).ToArray();
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
     }
 
@@ -94,14 +86,10 @@ namespace UnityEngine
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => Values.TryGetValue(key, out var v) && int.TryParse(v, out var i) ? i : defaultValue;
         public static void SetInt(string key, int value) { Values[key] = value.ToString(); Save(); }
-        public static float GetFloat(string key, float defaultValue = 0) => Values.TryGetValue(key, out var v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var f) ? f : defaultValue;
-        public static void SetFloat(string key, float value) { Values[key] = value.ToString(System.Globalization.CultureInfo.InvariantCulture); Save(); }
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save() =>
             File.WriteAllLines(FilePath, Values.Select(kv => kv.Key + "\t" + kv.Value.Replace("\\", "\\\\").Replace("\n", "\\n")));
     }
@@ -109,16 +97,12 @@ namespace UnityEngine
     public class Input
     {
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-        static readonly HashSet<int> buttons = new HashSet<int>();
         // Settable in the stand-in only (the example moves the pointer).
         public static Vector3 mousePosition { get; set; }
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
         // Stand-in only: sets an axis value (0 by default).
         public static void SetAxis(string axisName, float value) => axes[axisName] = value;
-        public static bool GetMouseButton(int button) => buttons.Contains(button);
-        // Stand-in only: holds or releases a mouse button.
-        public static void SetMouseButton(int button, bool down) { if (down) buttons.Add(button); else buttons.Remove(button); }
-        internal static void ResetState() { axes.Clear(); buttons.Clear(); mousePosition = Vector3.zero; }
+        internal static void ResetState() { axes.Clear(); mousePosition = Vector3.zero; }
     }
 
     public struct LayerMask
@@ -126,7 +110,6 @@ namespace UnityEngine
         // The project's layers: Unity's built-in ones plus "Background".
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Background" };
         public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName) is var i && i >= 0 && layerName != "" ? i : -1;
-        public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] : "";
     }
 
     public struct AnimatorStateInfo
@@ -146,11 +129,7 @@ namespace UnityEngine
             new AnimatorStateInfo { state = Time.timeD < until - 1e-6 ? state : "Idle" };
     }
 
-    public sealed class Animation : Behaviour
-    {
-        public bool Play() => false;
-        public bool isPlaying => false;
-    }
+    public sealed class Animation : Behaviour { }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
@@ -161,15 +140,12 @@ namespace UnityEngine
     }
     public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
     public sealed class ExecuteInEditMode : Attribute { }
-    public sealed class DisallowMultipleComponent : Attribute { }
     public sealed class SerializeField : Attribute { }
     public sealed class HideInInspector : Attribute { }
     public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
     public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     public class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
-    public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
 }
 
 namespace UnityEngine.SceneManagement
@@ -199,7 +175,6 @@ namespace UnityEngine.SceneManagement
             active = sceneName;
             EngineLoop.Build(build);
         }
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(builders.Keys.ElementAt(sceneBuildIndex));
         public static Scene GetActiveScene() => new Scene { name = active };
     }
 }

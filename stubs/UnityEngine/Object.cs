@@ -32,7 +32,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => EngineLoop.ScheduleDestroy(obj, 0f);
         public static void Destroy(Object obj, float t) => EngineLoop.ScheduleDestroy(obj, t);
-        public static void DestroyImmediate(Object obj) => EngineLoop.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -227,8 +226,6 @@ namespace UnityEngine
     {
         public Color color { get; set; } = Color.white;
         public Texture mainTexture { get; set; }
-        public Material() { }
-        public Material(Material source) { color = source.color; mainTexture = source.mainTexture; name = source.name; }
     }
 
     public sealed class AudioClip : Object

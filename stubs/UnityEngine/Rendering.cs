@@ -28,9 +28,6 @@ namespace UnityEngine
         }
         public int sortingOrder { get; set; }
         public Material material { get => mat ??= new Material(); set => mat = value; }
-        public Material sharedMaterial { get => material; set => mat = value; }
-        internal static string LayerName(int id) => id >= 0 && id < sortingLayers.Count ? sortingLayers[id] : "Default";
-        internal static int LayerId(string name) { int i = sortingLayers.IndexOf(name); if (i < 0) { sortingLayers.Add(name); i = sortingLayers.Count - 1; } return i; }
     }
 
     public sealed class SpriteRenderer : Renderer
@@ -53,12 +50,10 @@ namespace UnityEngine
                 cameras.RemoveAll(c => !c);
                 Camera first = null;
                 foreach (var c in cameras)
-                    if (c.enabled && c.gameObject.IsLive) { if (c.CompareTag("MainCamera")) return c; first ??= c; }
+                    if (c.enabled && c.gameObject.IsLive) { if (c.tag == "MainCamera") return c; first ??= c; }
                 return first;
             }
         }
-        public float orthographicSize { get; set; } = 5;
-        public bool orthographic { get; set; } = true;
         public Vector3 ScreenToWorldPoint(Vector3 position) => position;
         public Vector3 WorldToScreenPoint(Vector3 position) => position;
     }
@@ -66,8 +61,6 @@ namespace UnityEngine
     public sealed class Canvas : Behaviour
     {
         public Camera worldCamera { get; set; }
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -79,20 +72,9 @@ namespace UnityEngine
     }
 
     public class Collider : Component { public bool enabled { get; set; } = true; }
-    public class BoxCollider : Collider
-    {
-        public Vector3 size { get; set; } = Vector3.one;
-        public Vector3 center { get; set; }
-    }
+    public class BoxCollider : Collider { }
     public class Collider2D : Behaviour { }
-    public class BoxCollider2D : Collider2D { public Vector2 size { get; set; } = Vector2.one; }
-    public class CircleCollider2D : Collider2D { public float radius { get; set; } = 0.5f; }
-    public sealed class Rigidbody2D : Component
-    {
-        public Vector2 velocity { get; set; }
-        public float angularVelocity { get; set; }
-        public bool isKinematic { get; set; }
-    }
+    public sealed class Rigidbody2D : Component { }
 
     // Handed to OnCollisionEnter2D (the example sends it with GameObject.SendMessage).
     public class Collision2D
@@ -121,15 +103,12 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public bool mute { get; set; }
         public float volume { get; set; } = 1;
-        public bool loop { get; set; }
-        public bool playOnAwake { get; set; }
         // Stand-in only: the last clip started with Play or PlayOneShot (null allowed).
         public AudioClip lastPlayed { get; private set; }
         // Playing for the clip's length after Play (scaled clock).
-        public bool isPlaying => clip != null && (loop ? playingUntil >= 0 : Time.timeD < playingUntil - 1e-6);
+        public bool isPlaying => clip != null && Time.timeD < playingUntil - 1e-6;
         public void Play() { lastPlayed = clip; playingUntil = clip == null ? -1 : Time.timeD + clip.length; }
         public void Stop() => playingUntil = -1;
         public void PlayOneShot(AudioClip clip) => lastPlayed = clip;
-        public void PlayOneShot(AudioClip clip, float volumeScale) => lastPlayed = clip;
     }
 }

@@ -15,7 +15,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) => calls.Add(call);
         public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
-        public int listenerCount => calls.Count; // stand-in only
         public void Invoke() { foreach (var c in calls.ToArray()) c(); }
     }
 
@@ -63,7 +62,6 @@ namespace UnityEngine.UI
         public bool interactable { get; set; } = true;
         // The Image on the same object unless one was set.
         public Image image { get => img != null ? img : GetComponent<Image>(); set => img = value; }
-        public Graphic targetGraphic { get => image; set => img = value as Image; }
         public bool IsInteractable() => interactable;
     }
 
@@ -76,9 +74,6 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
-        bool on;
-        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        public bool isOn { get => on; set { if (on == value) return; on = value; onValueChanged.Invoke(value); } }
+        public bool isOn { get; set; }
     }
 }

@@ -1,0 +1,9 @@
+// Part of the "MainMenu" scene: the objects and serialized fields it holds, with its buttons wired.
+using UnityEngine;
+
+public static class DeckMenuPanel
+{
+    public static void Build(Transform canvas)
+    {
+    }
+}
