@@ -1,5 +1,6 @@
-// The player's side: runs the frames and delivers input lines (wait, screen, press, click, console).
+// The player's side: runs the frames and delivers input lines (wait, screen, press, click, down/up, enter/exit, drag, collide, type, console).
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -59,8 +60,39 @@ public static class Commands
                     EngineLoop.Frame();
                     return "";
                 }
+            case "down":
+                {
+                    var go = Find(arg);
+                    if (go == null) return "no object " + arg;
+                    held = go;
+                    Input.mousePosition = go.transform.position;
+                    go.SendMessage("OnMouseDown");
+                    foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(Pointer());
+                    EngineLoop.Frame();
+                    return "";
+                }
+            case "up":
+                {
+                    // As in Unity, the release goes to the object the press went to.
+                    var go = held;
+                    held = null;
+                    if (go == null) return "nothing pressed";
+                    go.SendMessage("OnMouseUp");
+                    foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(Pointer());
+                    EngineLoop.Frame();
+                    return "";
+                }
             case "drag":
                 return Drag(arg);
+            case "collide":
+                {
+                    // What the engine's 2D physics would send when the object's collider touches another.
+                    var go = Find(arg);
+                    if (go == null) return "no object " + arg;
+                    go.SendMessage("OnCollisionEnter2D", new Collision2D());
+                    EngineLoop.Frame();
+                    return "";
+                }
             case "type":
                 {
                     var p = arg.Split(' ', 2);
@@ -73,12 +105,17 @@ public static class Commands
                 }
             default:
                 {
-                    bool done = Opencoding.CommandHandlerSystem.CommandHandlers.Execute(line);
+                    bool done;
+                    string error = "";
+                    try { done = Opencoding.CommandHandlerSystem.CommandHandlers.Execute(line); }
+                    catch (Exception e) { done = true; error = e.GetType().Name + ": " + e.Message; } // the console shows it
                     EngineLoop.Frame();
-                    return done ? "" : "unknown command: " + line;
+                    return done ? error : "unknown command: " + line;
                 }
         }
     }
+
+    static GameObject held;
 
     static PointerEventData Pointer() => new PointerEventData { position = Input.mousePosition };
 
@@ -93,6 +130,8 @@ public static class Commands
         Input.mousePosition = from;
         go.SendMessage("OnMouseDown");
         foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(Pointer());
+        // The press is held a frame before the pointer moves past the drag threshold (a long press).
+        EngineLoop.Frame();
         foreach (var h in go.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(Pointer());
         int frames = (int)(1f / EngineLoop.FrameStep);
         for (int i = 1; i <= frames; i++)
@@ -110,17 +149,24 @@ public static class Commands
         return "";
     }
 
-    /// <summary>The active object at a path such as "Canvas/ButtonPlay".</summary>
+    /// <summary>The active object at a path such as "Canvas/ButtonPlay" ("Name#N": the N-th other active one of that name, as `screen` shows it).</summary>
     public static GameObject Find(string path)
     {
-        var names = path.Split('/', 2);
-        foreach (var root in Roots())
-            if (root.name == names[0])
-            {
-                var t = names.Length > 1 ? root.transform.Find(names[1]) : root.transform;
-                if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-            }
-        return null;
+        Transform found = null;
+        foreach (var part in path.Split('/'))
+        {
+            var siblings = found == null ? Roots().Select(g => g.transform) : found.Cast<Transform>();
+            found = siblings.FirstOrDefault(s => s.gameObject.activeSelf && Label(s, siblings) == part);
+            if (found == null) return null;
+        }
+        return found.gameObject;
+    }
+
+    // The name, with "#N" for the N-th active sibling of the same name after the first.
+    static string Label(Transform t, IEnumerable<Transform> siblings)
+    {
+        int n = siblings.TakeWhile(s => s != t).Count(s => s.gameObject.activeSelf && s.name == t.name);
+        return n == 0 ? t.name : t.name + "#" + n;
     }
 
     static GameObject[] Roots() =>
@@ -130,7 +176,8 @@ public static class Commands
     public static string Screen()
     {
         var sb = new StringBuilder();
-        foreach (var root in Roots()) Print(sb, root.transform, root.name);
+        var roots = Roots().Select(g => g.transform).ToArray();
+        foreach (var root in roots) Print(sb, root, Label(root, roots));
         return sb.ToString();
     }
 
@@ -148,7 +195,19 @@ public static class Commands
         if (group != null && group.alpha < 1) sb.Append(" alpha=").Append(group.alpha.ToString("0.00", CultureInfo.InvariantCulture));
         var sel = t.GetComponent<Selectable>();
         if (sel != null) sb.Append(sel.interactable ? " [button]" : " [button, not interactable]");
+        // Where they differ from rest: the turn, the size, a clip's frame, a sound's mute and last clip.
+        float z = (t.localEulerAngles.z + 540) % 360 - 180;
+        if (Math.Abs(z) > 0.5f) sb.Append(" rot=").Append(z.ToString("0", CultureInfo.InvariantCulture));
+        var s = t.localScale;
+        if ((s - Vector3.one).magnitude > 0.005f)
+            sb.Append(" scale=").Append(s.x.ToString("0.00", CultureInfo.InvariantCulture))
+              .Append(Math.Abs(s.y - s.x) > 0.005f ? "," + s.y.ToString("0.00", CultureInfo.InvariantCulture) : "");
+        var clip = t.GetComponent<GAF.Core.GAFBakedMovieClip>();
+        if (clip != null) sb.Append(" frame=").Append(clip.currentFrameNumber).Append('/').Append(clip.getFramesCount()).Append(clip.isPlaying() ? " playing" : "");
+        var audio = t.GetComponent<AudioSource>();
+        if (audio != null && audio.mute) sb.Append(" muted");
+        if (audio != null && audio.lastPlayed != null) sb.Append(" played=").Append(audio.lastPlayed.name);
         sb.Append('\n');
-        foreach (Transform child in t) Print(sb, child, path + "/" + child.name);
+        foreach (Transform child in t) Print(sb, child, path + "/" + Label(child, t.Cast<Transform>()));
     }
 }

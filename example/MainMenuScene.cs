@@ -35,9 +35,12 @@ public static class MainMenuScene
         panel.TLoading = Ui.Go("TLoading", loading.transform, false).transform;
         panel.TextTipsLoc = Ui.Text("Tips", loading.transform).gameObject.AddComponent<Localize>();
 
+        Ui.Add<Camera>("Main Camera", null).gameObject.tag = "MainCamera";
+
         var canvas = Ui.Go("Canvas", null, false);
         var contact = Ui.Add<ContactServer>("ContactServer", canvas.transform);
         contact.FriendsManager = Ui.Add<FriendsManager>("Friends", canvas.transform);
+        FriendsPanel.Build(contact.FriendsManager);
         contact.textFIP = Ui.Text("TextFIP", canvas.transform);
         contact.MainInterfaceButtons = new[]
         {

@@ -7,13 +7,17 @@ public static class Program
     public static void Main(string[] args)
     {
         string save = null;
-        bool prod = false;
+        bool prod = false, noOpponent = false;
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--save" && i + 1 < args.Length) save = args[++i];
             else if (args[i] == "--prod") prod = true;
+            else if (args[i] == "--no-opponent") noOpponent = true;
         }
         Game.Boot(save, prod);
+        Game.Server.MatchmakingFindsOpponent = !noOpponent;
+        // The server's profiles outlive the program (a restart with the same save folder is the same player).
+        Game.Server.KeepProfilesIn(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cardgame-server-profiles.json"));
         SceneManager.LoadScene("MainMenu");
         string line;
         while ((line = Console.ReadLine()) != null && line.Trim() != "quit")

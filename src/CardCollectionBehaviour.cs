@@ -162,18 +162,32 @@ public class CardCollectionBehaviour : MonoBehaviour
                 break;
         }
 
+        GoPoints[currentPage].localScale = Vector3.one / 2;
+        // currentPage is kept between 0 and the last page before it is shown. For example, 27 cards
+        // give a last page of 2, and 28 cards a last page of 3 holding one card.
+        if (currentPage + _numPage <= 0)
+        {
+            currentPage = 0;
+        }
+        else if (currentPage + _numPage >= (collection.Count - 1) / 9)
+        {
+            currentPage = (collection.Count - 1) / 9;
+        }
+        else
+        {
+            currentPage += _numPage;
+        }
+
         //page is set
-        int numCard = cards.Length * (_numPage + currentPage);
+        int numCard = cards.Length * currentPage;
         // numCard is the index of the first card shown. With 9 slots, page 2 starts at 18.
         ButtonPrev.interactable = numCard > 0;
         ButtonNext.interactable = numCard + cards.Length < collection.Count;
 
         for (int i = 0; i < GoPoints.Length; i++)
         {
-            GoPoints[currentPage].localScale = Vector3.one / 2;
-            // A page dot is shown only for each full page of 9. 20 cards give 2 dots, and 8 cards
-            // give none.
-            if (i >= collection.Count / 9)
+            // One page dot per page: 20 cards give 3 dots, and 8 cards give one.
+            if (i > (collection.Count - 1) / 9)
             {
                 GoPoints[i].gameObject.SetActive(false);
             }
@@ -181,21 +195,6 @@ public class CardCollectionBehaviour : MonoBehaviour
             {
                 GoPoints[i].gameObject.SetActive(true);
             }
-        }
-
-        // currentPage is kept between 0 and the last full page. For example, 27 cards give a last
-        // page of 2.
-        if (currentPage + _numPage <= 0)
-        {
-            currentPage = 0;
-        }
-        else if (currentPage + _numPage >= (collection.Count / 9) - 1)
-        {
-            currentPage = (collection.Count / 9) - 1;
-        }
-        else
-        {
-            currentPage += _numPage;
         }
         GoPoints[currentPage].localScale = Vector3.one;
 
@@ -245,13 +244,14 @@ public class CardCollectionBehaviour : MonoBehaviour
     }
 
     /// <summary>
-    /// Lays out the deck view. With a valid DeckID the deck's cards are appended once per copy, so
-    /// collection must already be non-null at this point.
+    /// Lays out the deck view. With a valid DeckID the list is made again from the deck's cards, once
+    /// per copy.
     /// </summary>
     public void ChangePageDeck(int _numPage)
     {
         if (DeckID != -1)
         {
+            collection = new List<Data_Meme>();
             if (PlayerDataManager.Instance.PlayerData.Decks != null && DeckID < PlayerDataManager.Instance.PlayerData.Decks.Count)
             {
                 foreach (KeyValuePair<int, Dto.CardQuantity> kvp in PlayerDataManager.Instance.PlayerData.Decks[DeckID].Cards)

@@ -281,39 +281,41 @@ public class DeckMenuDataManager : MonoBehaviour
                 break;
         }
 
-        // numCard is the list index of the first card on the page, worked out before currentPage
-        // is clamped below. With nine slots, currentPage 2 and _numPage 1 give 9 * 3 = 27.
-        int numCard = cardsCollection.Length * (_numPage + currentPage);
+        // Keeps the page in range before it is shown. The last page index is (count - 1) / 9, so 20
+        // listed cards give pages 0 to 2, the last one holding two cards.
+        if (currentPage + _numPage <= 0)
+        {
+            currentPage = 0;
+        }
+        else if (currentPage + _numPage >= (listMeme.Count - 1) / 9)
+        {
+            currentPage = (listMeme.Count - 1) / 9;
+        }
+        else
+        {
+            currentPage += _numPage;
+        }
+
+        // numCard is the list index of the first card on the page. With nine slots, page 3 starts
+        // at 9 * 3 = 27.
+        int numCard = cardsCollection.Length * currentPage;
 
         ButtonPrev.interactable = (numCard > 0);
 
         ButtonNext.interactable = (numCard + cardsCollection.Length < listMeme.Count);
 
+        // One dot per page, the current one at full scale.
         for (int i = 0; i < GoPoints.Length; i++)
         {
-            if (i >= listMeme.Count / 9)
+            if (i > (listMeme.Count - 1) / 9)
             {
                 GoPoints[i].gameObject.SetActive(false);
             }
             else
             {
                 GoPoints[i].gameObject.SetActive(true);
-                GoPoints[currentPage].localScale = Vector3.one / 2;
+                GoPoints[i].localScale = Vector3.one / 2;
             }
-        }
-        // Keeps the page in range. For example, 20 listed cards give 20 / 9 - 1 = 1 as the last
-        // page index.
-        if (currentPage + _numPage <= 0)
-        {
-            currentPage = 0;
-        }
-        else if (currentPage + _numPage >= listMeme.Count / 9 - 1)
-        {
-            currentPage = listMeme.Count / 9 - 1;
-        }
-        else
-        {
-            currentPage += _numPage;
         }
         GoPoints[currentPage].localScale = Vector3.one;
 

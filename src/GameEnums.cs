@@ -17,17 +17,18 @@ public enum e_EffectType
     SWAP = 10
 }
 
-/// <summary>What an effect aims at (JSON target, card_selector, transform_into).</summary>
+/// <summary>What an effect aims at (JSON target, card_selector, transform_into). MEME_SPECIFIC must
+/// stay 0: Do_EffectSpawn sets only the specific id and leaves Spawn_Target at its default.</summary>
 public enum e_TargetSelector
 {
-    PLAYER = 0,
+    MEME_SPECIFIC = 0,
     CHARACTERS = 1,
     CHARACTERS_RANDOM_SPLIT = 2,
     HAND = 3,
     MEME_PLACED = 4,
     MEME_SELF = 5,
     MEME_OPPOSITE = 6,
-    MEME_SPECIFIC = 7,
+    PLAYER = 7,
     MEME_SPECIFIC_ALL = 8,
     MEME_RANDOM = 9,
     MEME_ALL = 10,

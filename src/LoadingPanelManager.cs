@@ -27,6 +27,7 @@ public class LoadingPanelManager : MonoBehaviour
     //============================
     private int currentIdTips;
     private Tween tweenLoading;
+    private Tween tweenFade;
 
     //============================
     //        PROPERTY
@@ -94,12 +95,14 @@ public class LoadingPanelManager : MonoBehaviour
         if(_immediate)
             CanvasGroup.alpha = 1;
         else
-            CanvasGroup.DOFade(1, .5f);
+            tweenFade = CanvasGroup.DOFade(1, .5f);
     }
 
     public void StopLoading(bool _immediate)
     {
         BackgroundTransparent.raycastTarget = false;
+        // A fade-in still running would bring the panel back after it is hidden.
+        tweenFade.Kill(false);
 
         if(_immediate)
         {

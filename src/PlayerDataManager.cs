@@ -495,16 +495,20 @@ public class PlayerDataManager : MonoBehaviour
     #region Spin #region Deck #region Rank #region Tracking
 
     /// <summary>
-    /// Saves the deck in its slot on the server. PlayerData keeps it only once the server accepted it.
+    /// Saves the deck in its slot on the server. The callers redraw from PlayerData.Decks right after
+    /// starting this, so the deck is put there at once, and the previous one back if the server fails.
     /// </summary>
     public IEnumerator RegisterDeck(Deck _deck, int _deckIndex, string _loadingMessage)
     {
         LoadingPanelManager.Instance.StartLoading(_loadingMessage);
 
+        Deck previous = PlayerData.Decks[_deckIndex];
+        PlayerData.Decks[_deckIndex] = _deck;
         Task deckTask = profileService.SaveDeck(_deckIndex, _deck);
         yield return deckTask.AsCouroutine();
         if (deckTask.IsFaulted)
         {
+            PlayerData.Decks[_deckIndex] = previous;
             LoadingPanelManager.Instance.SetMessage("UI/LOADING_BAD", true);
             Debug.LogError(deckTask.Exception);
             yield return new WaitForSeconds(2f);
@@ -512,7 +516,6 @@ public class PlayerDataManager : MonoBehaviour
             yield break;
         }
 
-        PlayerData.Decks[_deckIndex] = _deck;
         LoadingPanelManager.Instance.StopLoading();
     }
 

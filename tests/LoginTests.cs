@@ -35,6 +35,7 @@ public class LoginTests
         Assert.Equal(pdm.FIP.ToString(), ShownText("Canvas/TextFIP"));
         Assert.False(LoadingPanelManager.Instance.TLoading.gameObject.activeSelf);
         Assert.False(LoadingPanelManager.Instance.CanvasGroup.blocksRaycasts);
+        Assert.Equal(0, LoadingPanelManager.Instance.CanvasGroup.alpha);
         Assert.Equal("en", Game.Server.GetProfile(pdm.PlayerData.Id).Country);
     }
 

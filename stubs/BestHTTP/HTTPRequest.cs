@@ -1,9 +1,16 @@
 // Stand-in for the BestHTTP client: a request sent through System.Net.Http.HttpClient whose
 // callback runs on the game's main thread (it is queued and run from the engine's frame loop,
-// UnityEngine.EngineLoop.Ticked, as the library runs callbacks from its own Update).
+// UnityEngine.EngineLoop.Ticked, as the library runs callbacks from its own Update). The end state
+// is the library's: Finished (any HTTP answer), ConnectionTimedOut (no connection within
+// HTTPManager.ConnectTimeout), TimedOut (no answer within HTTPManager.RequestTimeout), Error (e.g.
+// the connection refused). While requests are out, a frame lasts at least its simulated length in
+// real time, so the network's time and the simulated clock go together as in the engine.
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace BestHTTP
@@ -25,6 +32,13 @@ namespace BestHTTP
         TimedOut
     }
 
+    /// <summary>Stand-in settings (the library's defaults): the connect and request time limits.</summary>
+    public static class HTTPManager
+    {
+        public static TimeSpan ConnectTimeout = TimeSpan.FromSeconds(20);
+        public static TimeSpan RequestTimeout = TimeSpan.FromSeconds(60);
+    }
+
     public delegate void OnRequestFinishedDelegate(HTTPRequest originalRequest, HTTPResponse response);
 
     public class HTTPResponse
@@ -36,8 +50,15 @@ namespace BestHTTP
 
     public class HTTPRequest
     {
-        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
+        static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { ConnectCallback = Connect }) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
         static readonly ConcurrentQueue<HTTPRequest> finished = new ConcurrentQueue<HTTPRequest>();
+        static readonly AutoResetEvent arrived = new AutoResetEvent(false);
+        static int outstanding; // requests sent and not yet finished
+
+        static readonly HttpRequestOptionsKey<HTTPRequest> Key = new HttpRequestOptionsKey<HTTPRequest>("BestHTTP.request");
+
+        CancellationTokenSource limit;
+        volatile bool connectTimedOut;
 
         readonly OnRequestFinishedDelegate callback;
 
@@ -59,6 +80,7 @@ namespace BestHTTP
         public HTTPRequest Send()
         {
             State = HTTPRequestStates.Processing;
+            Interlocked.Increment(ref outstanding);
             // Subscribed again on every send, as a reset of the engine loop may have cleared it.
             UnityEngine.EngineLoop.Ticked -= RunFinished;
             UnityEngine.EngineLoop.Ticked += RunFinished;
@@ -66,38 +88,67 @@ namespace BestHTTP
             return this;
         }
 
+        // Opens the connection within HTTPManager.ConnectTimeout; past it the request that asked for the
+        // connection ends ConnectionTimedOut.
+        static async ValueTask<Stream> Connect(SocketsHttpConnectionContext context, CancellationToken token)
+        {
+            var socket = new Socket(SocketType.Stream, ProtocolType.Tcp) { NoDelay = true };
+            using (var limit = CancellationTokenSource.CreateLinkedTokenSource(token))
+            {
+                limit.CancelAfter(HTTPManager.ConnectTimeout);
+                try { await socket.ConnectAsync(context.DnsEndPoint, limit.Token); }
+                catch (OperationCanceledException) when (!token.IsCancellationRequested)
+                {
+                    socket.Dispose();
+                    if (context.InitialRequestMessage.Options.TryGetValue(Key, out HTTPRequest request))
+                    {
+                        request.connectTimedOut = true;
+                        request.limit.Cancel();
+                    }
+                    throw;
+                }
+                catch { socket.Dispose(); throw; }
+            }
+            return new NetworkStream(socket, true);
+        }
+
         async Task Fetch()
         {
-            try
+            using (limit = new CancellationTokenSource(HTTPManager.RequestTimeout))
             {
-                var message = new HttpRequestMessage(MethodType == HTTPMethods.Post ? HttpMethod.Post : HttpMethod.Get, Uri);
-                if (RawData != null)
-                    message.Content = new ByteArrayContent(RawData);
-                using (var answer = await client.SendAsync(message))
+                try
                 {
-                    Response = new HTTPResponse
+                    var message = new HttpRequestMessage(MethodType == HTTPMethods.Post ? HttpMethod.Post : HttpMethod.Get, Uri);
+                    message.Options.Set(Key, this);
+                    if (RawData != null)
+                        message.Content = new ByteArrayContent(RawData);
+                    using (var answer = await client.SendAsync(message, limit.Token))
                     {
-                        StatusCode = (int)answer.StatusCode,
-                        DataAsText = await answer.Content.ReadAsStringAsync()
-                    };
+                        Response = new HTTPResponse
+                        {
+                            StatusCode = (int)answer.StatusCode,
+                            DataAsText = await answer.Content.ReadAsStringAsync(limit.Token)
+                        };
+                    }
+                    State = HTTPRequestStates.Finished;
                 }
-                State = HTTPRequestStates.Finished;
-            }
-            catch (TaskCanceledException e)
-            {
-                Exception = e;
-                State = HTTPRequestStates.TimedOut;
-            }
-            catch (Exception e)
-            {
-                Exception = e;
-                State = HTTPRequestStates.Error;
+                catch (Exception e)
+                {
+                    Exception = e;
+                    State = connectTimedOut ? HTTPRequestStates.ConnectionTimedOut
+                        : limit.IsCancellationRequested ? HTTPRequestStates.TimedOut : HTTPRequestStates.Error;
+                }
             }
             finished.Enqueue(this);
+            Interlocked.Decrement(ref outstanding);
+            arrived.Set();
         }
 
         static void RunFinished()
         {
+            // Nothing to hand over yet but requests out: this frame lasts its real length or until one ends.
+            if (finished.IsEmpty && Volatile.Read(ref outstanding) > 0)
+                arrived.WaitOne(TimeSpan.FromSeconds(UnityEngine.EngineLoop.FrameStep));
             while (finished.TryDequeue(out var request))
             {
                 try

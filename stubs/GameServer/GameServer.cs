@@ -15,7 +15,7 @@ using Stormancer;
 using Stormancer.Plugins;
 using Stormancer.Plugins.Friends.Dto;
 
-public class GameServer : IServerStandIn
+public partial class GameServer : IServerStandIn
 {
     /// <summary>The card data files by the identifier the game's hash check uses.</summary>
     public static readonly Dictionary<string, string> DataFiles = new Dictionary<string, string>
@@ -31,12 +31,6 @@ public class GameServer : IServerStandIn
     {
         public int Id;
         public int Rarity;
-    }
-
-    private class Game
-    {
-        public string Id;
-        public List<string> Players = new List<string>();
     }
 
     public const int StarterSpam = 200;
@@ -65,13 +59,17 @@ public class GameServer : IServerStandIn
         new Friend { UserId = "bot-grumpy", Name = "Grumpy", Country = "de", Fip = 900, Status = FriendStatus.Disconnected },
     };
 
-    /// <summary>Setting: where the data files are said to be served (ValidateHash's Url).</summary>
-    public string HttpBaseUrl = "http://127.0.0.1:8081/";
+    /// <summary>Where the data files are served (ServeFilesOverHttp) and said to be (ValidateHash's Url): the game's data URL setting.</summary>
+    public string HttpBaseUrl => Root.Settings.DataLoader.BaseUrl;
 
     /// <summary>The server's clock (tests may move it).</summary>
     public Func<DateTime> Clock = () => DateTime.UtcNow;
 
-    public string DataFolder { get; private set; }
+    /// <summary>Test-only switch: a call to a route named here fails, as a refused call would (e.g. "profile.addspam").</summary>
+    public readonly HashSet<string> Refused = new HashSet<string>();
+
+    /// <summary>Where the card data files are read, at each hash check and download (tests may point it at a copy).</summary>
+    public string DataFolder { get; set; }
 
     private GameServer(string endpoint, string dataFolder)
     {
@@ -107,19 +105,20 @@ public class GameServer : IServerStandIn
 
     /// <summary>
     /// Serves the data files over HTTP at HttpBaseUrl (GET {HttpBaseUrl}{file name}) until Stop; the
-    /// game downloads them from the Url of a failed hash check.
+    /// game downloads them from the Url of a failed hash check. Does nothing when already serving.
     /// </summary>
     public void ServeFilesOverHttp()
     {
-        listener = new HttpListener();
-        listener.Prefixes.Add(HttpBaseUrl);
-        listener.Start();
+        if (listener != null) return;
+        var http = listener = new HttpListener();
+        http.Prefixes.Add(HttpBaseUrl);
+        http.Start();
         Task.Run(async () =>
         {
-            while (listener.IsListening)
+            while (http.IsListening)
             {
                 HttpListenerContext context;
-                try { context = await listener.GetContextAsync(); }
+                try { context = await http.GetContextAsync(); }
                 catch (Exception) { return; }
                 string name = Path.GetFileName(context.Request.Url.AbsolutePath);
                 string file = Path.Combine(DataFolder, name);
@@ -151,10 +150,26 @@ public class GameServer : IServerStandIn
     {
         lock (sync)
         {
+            DropClient(clientId);
             clients.Remove(clientId);
             users.Remove(clientId);
         }
     }
+
+    /// <summary>Setting: keeps the profiles in this file from now on (read now if it exists), so they outlive the program.</summary>
+    public void KeepProfilesIn(string file)
+    {
+        lock (sync)
+        {
+            profilesFile = file;
+            if (File.Exists(file))
+            {
+                foreach (var pair in JsonSerializer.Deserialize<Dictionary<string, PlayerProfile>>(File.ReadAllText(file))) profiles[pair.Key] = pair.Value;
+            }
+        }
+    }
+
+    private string profilesFile;
 
     public Task<object> Rpc(long clientId, string sceneId, string route, object[] args)
     {
@@ -162,7 +177,9 @@ public class GameServer : IServerStandIn
         {
             lock (sync)
             {
+                if (Refused.Contains(route)) throw new InvalidOperationException("Refused: " + route);
                 object result = Handle(clientId, sceneId, route, args);
+                if (profilesFile != null) File.WriteAllText(profilesFile, JsonSerializer.Serialize(profiles));
                 return result as Task<object> ?? Task.FromResult(Wire.Copy(result));
             }
         }
@@ -224,12 +241,8 @@ public class GameServer : IServerStandIn
                 if (!games.TryGetValue((string)args[0], out Game game)) throw new InvalidOperationException("No such game");
                 if (!game.Players.Contains(user)) game.Players.Add(user);
                 return game.Id;
-            case "matchmaking.find":
-                // Issue 6 (pairing with a computer opponent) is not done yet: fail instead of waiting forever.
-                throw new InvalidOperationException("No opponent found");
-            case "matchmaking.cancel":
-                return null;
         }
+        if (HandleOnline(clientId, user, sceneId, route, args, out object answer)) return answer;
         throw new NotSupportedException("The server stand-in does not answer " + route);
     }
 
@@ -256,7 +269,11 @@ public class GameServer : IServerStandIn
         return profile;
     }
 
-    /// <summary>A new player: 2 copies of each starter card in the collection and in deck 0, Spam, a booster, a spin.</summary>
+    /// <summary>
+    /// A new player: every card in the collection (none owned: the collection browser and crafting read an entry
+    /// for each card), 2 copies of each starter card there and in deck 0, four deck slots (the game shows and
+    /// saves four, and takes the server's list as it is after each refresh), Spam, a booster, a spin.
+    /// </summary>
     private PlayerProfile NewProfile(string user)
     {
         var profile = new PlayerProfile
@@ -273,13 +290,14 @@ public class GameServer : IServerStandIn
             Fip = StarterFip,
         };
         var starter = new Deck { Name = "Starter Deck", Avatar = 1, CardBack = 1 };
+        foreach (Card card in cards) profile.Collection[card.Id] = new CardQuantity();
         foreach (int id in starterCards)
         {
             starter.Cards[id] = new CardQuantity { Count = 2 };
             profile.Collection[id] = new CardQuantity { Count = 2 };
         }
         profile.Decks.Add(starter);
-        profile.Decks.Add(new Deck { Name = "---" });
+        while (profile.Decks.Count < 4) profile.Decks.Add(new Deck { Name = "---" });
         profile.Boosters[0] = 1;
         return profile;
     }
@@ -382,17 +400,14 @@ public class GameServer : IServerStandIn
         return result;
     }
 
-    /// <summary>An invitation to a known player (or computer friend) makes a game for both; its id is the answer.</summary>
+    /// <summary>An invitation to a known player or computer friend (who plays it as the computer opponent) makes a game for both; its id is the answer.</summary>
     private string Invite(string user, string friendId)
     {
         if (!profiles.ContainsKey(friendId) && !computerFriends.Any(f => f.UserId == friendId))
         {
             throw new InvalidOperationException("Unknown player " + friendId);
         }
-        var game = new Game { Id = "game-" + (++lastGameId) };
-        game.Players.Add(user);
-        game.Players.Add(friendId);
-        games[game.Id] = game;
+        Game game = computerFriends.Any(f => f.UserId == friendId) ? NewGame(user, 0, ComputerOpponent(friendId)) : NewGame(user, 0, null, friendId);
         foreach (var entry in users.Where(u => u.Value == friendId && clients.ContainsKey(u.Key)))
         {
             clients[entry.Key].Send("invitation.received", new[] { user, game.Id });

@@ -47,7 +47,8 @@ namespace Opencoding.CommandHandlerSystem
 
         /// <summary>
         /// Stand-in only: runs "Name arg..." (arguments separated by spaces; ints, floats, bools,
-        /// strings and enum names; missing trailing arguments take their default). Returns false
+        /// strings and enum names; missing trailing arguments take their default; a returned IEnumerator
+        /// runs as a coroutine). Returns false
         /// when no live object has registered a command of that name.
         /// </summary>
         public static bool Execute(string line)
@@ -72,7 +73,10 @@ namespace Opencoding.CommandHandlerSystem
                 else
                     throw new ArgumentException("Command " + handler.Method.Name + " needs " + parameters.Length + " argument(s)");
             }
-            handler.Method.Invoke(handler.Method.IsStatic ? null : handler.Target, BindingFlags.DoNotWrapExceptions, null, args, null);
+            object result = handler.Method.Invoke(handler.Method.IsStatic ? null : handler.Target, BindingFlags.DoNotWrapExceptions, null, args, null);
+            // A command that returns an IEnumerator runs as a coroutine of its object.
+            if (result is System.Collections.IEnumerator routine && handler.Target is UnityEngine.MonoBehaviour behaviour)
+                behaviour.StartCoroutine(routine);
             return true;
         }
 

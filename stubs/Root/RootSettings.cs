@@ -22,11 +22,11 @@ namespace Root.Settings
         /// <summary>Stand-in setting: production mode (data checked with the server and downloaded).</summary>
         public static bool InProd = false;
 
-        /// <summary>Stand-in setting: the address the data files are served from.</summary>
+        /// <summary>Stand-in setting: the address the data files are served from (the server stand-in serves there too).</summary>
         public static string BaseUrl = "http://127.0.0.1:8765/";
 
-        /// <summary>Stand-in setting: file name per URL type (0 cards, 1 extensions, 2 rarities, 3 types, 4 config).</summary>
-        public static string[] JsonFileNames = { "cards.json", "extensions.json", "rarities.json", "types.json", "config.json" };
+        /// <summary>Stand-in setting: file name per URL type (0 cards, 1 extensions, 2 rarities, 3 types, 4 config), as the server names them.</summary>
+        public static string[] JsonFileNames = { "Cards.json", "CardExtensions.json", "CardRarities.json", "CardTypes.json", "RulesSet.json" };
 
         public bool IsInProd()
         {
