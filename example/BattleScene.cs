@@ -61,7 +61,7 @@ public static class BattleScene
         round.FirstBloodPopup.gameObject.SetActive(false);
         round.TextForFirstBlood = Ui.Text("TextFirstBlood", canvas, "Choose the card that fights first");
         round.TextForFirstBlood.gameObject.SetActive(false);
-        round.BtRedraw = Ui.Button("ButtonRedraw", canvas, round.Mulligan);
+        round.BtRedraw = Ui.Button("ButtonRedraw", round.ImgBackgroundFirstBlood.transform, round.Mulligan); // offered while the first blood is chosen
         round.BtRedraw.gameObject.SetActive(false);
         round.YourTurnPopup = Popup("YourTurnPopup", canvas, "Your turn!");
         round.ClipCoinRotation = Clip("CoinRotation");

@@ -14,6 +14,7 @@ public static class Program
             else if (args[i] == "--prod") prod = true;
             else if (args[i] == "--no-opponent") noOpponent = true;
         }
+        UnityEngine.Debug.logWriter = Console.Error; // the game's log, as the engine's log file: stdout is the screen
         Game.Boot(save, prod);
         Game.Server.MatchmakingFindsOpponent = !noOpponent;
         // The server's profiles outlive the program (a restart with the same save folder is the same player).

@@ -209,8 +209,9 @@ public class CardTempScript : MonoBehaviour, IDamageable {
 	public void TransformInto(Data_Meme _card)
 	{
 		// Destroy and RemoveAt run on the same first element, so each pass shrinks the list by
-		// one. The list is not rebuilt after Init, so the new effects stay outside it.
-		while (effects.Count > 0)
+		// one. The list is not rebuilt after Init, so the new effects stay outside it. A card not
+		// played yet (a first-blood card) has no list.
+		while (effects != null && effects.Count > 0)
 		{
 			A_Effect tempEffect = effects[0];
 			Destroy(tempEffect);

@@ -128,13 +128,13 @@ public class MatchTests : IDisposable
         MenuMatch();
         Assert.Equal("TrollBot", Bot.textName.text);
         Assert.Equal(20, Me.deck.cards.Count + 3); // the player's deck 0, three cards dealt
-        if (Shown("Canvas/ButtonRedraw"))
+        if (Shown("Canvas/FirstBloodBackground/ButtonRedraw"))
         {
             // The second player may redraw: the three cards go and three new ones come.
             var first = Me.hand.cards.ToArray();
-            Run("press Canvas/ButtonRedraw");
+            Run("press Canvas/FirstBloodBackground/ButtonRedraw");
             Scenes.RunUntil(() => Me.hand.cards.Count == 3 && !first.Contains(Me.hand.cards[0]), 5);
-            Assert.False(Shown("Canvas/ButtonRedraw"));
+            Assert.False(Shown("Canvas/FirstBloodBackground/ButtonRedraw"));
         }
         var chosen = Me.hand.cards[2];
         Run("click Player0/Hand/HandCard(Clone)#2");

@@ -56,7 +56,7 @@ namespace UnityEngine
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
     }
 
-    // Saved as "key<TAB>i|s<TAB>value" lines in persistentDataPath/PlayerPrefs.txt; read again when the folder changes.
+    // Saved as "key<TAB>value" lines in persistentDataPath/PlayerPrefs.txt; read again when the folder changes.
     public sealed class PlayerPrefs
     {
         static Dictionary<string, string> values;
