@@ -8,7 +8,12 @@ using Xunit;
 
 public static class Scenes
 {
-    public static string FreshSave() => Path.Combine(Path.GetTempPath(), "cardgame-test-" + Guid.NewGuid().ToString("N"));
+    /// <summary>A new player's save folder; the engine's random numbers start over, so a test plays the same way each run.</summary>
+    public static string FreshSave()
+    {
+        UnityEngine.Random.InitState(1);
+        return Path.Combine(Path.GetTempPath(), "cardgame-test-" + Guid.NewGuid().ToString("N"));
+    }
 
     /// <summary>Boots with a fresh player and loads a scene.</summary>
     public static void Load(string scene, bool prod = false)
