@@ -25,6 +25,10 @@ public static class Commands
                 return "";
             case "screen":
                 return Screen();
+            case "disconnect":
+                ClientProvider.CutConnection();
+                EngineLoop.Frame();
+                return "";
             case "press":
                 {
                     var b = Find(arg)?.GetComponent<Button>();

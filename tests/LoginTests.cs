@@ -54,6 +54,22 @@ public class LoginTests
     }
 
     [Fact]
+    public void AProfileWithTwoDecksIsPaddedToFourAtLogin()
+    {
+        Start(tutoDone: true);
+        var pdm = PlayerDataManager.Instance;
+        Scenes.RunUntil(() => pdm.isInit, 10);
+        var onServer = Game.Server.GetProfile(pdm.PlayerData.Id);
+        onServer.Decks.RemoveRange(2, onServer.Decks.Count - 2);
+        onServer.Decks[1].Name = null;
+        pdm.isInit = false;
+        Commands.Run("disconnect");
+        Scenes.RunUntil(() => pdm.isInit, 10);
+
+        Assert.Equal(new[] { "Starter Deck", null, "---", "---" }, pdm.PlayerData.Decks.Select(d => d.Name));
+    }
+
+    [Fact]
     public void ANewPlayerGoesToTheTutorialMatch()
     {
         Start(tutoDone: false);
@@ -66,7 +82,7 @@ public class LoginTests
     {
         Start(tutoDone: true);
         Scenes.RunUntil(() => PlayerDataManager.Instance.isInit, 10);
-        ClientProvider.CutConnection();
+        Commands.Run("disconnect");
         Scenes.RunUntil(() => PlayerDataManager.Instance.profileService == null, 1);
         Assert.Equal("UI/LOADING_DISCONNECTION", LoadingPanelManager.Instance.LocMessage.Term);
         Assert.Null(Online.Instance.GameSessionHandler);
