@@ -154,9 +154,8 @@ public static class BattleScene
         p.deck.AvatarPlacement = Ui.Go("Avatar", root).transform;
         for (int i = 0; i < 5; i++)
             p.deck.cardsSprite.Add(Ui.Add<SpriteRenderer>("DeckCard" + i, p.deck.transform));
-        var trigger = p.deck.gameObject.AddComponent<EventTrigger>();
-        On(trigger, EventTriggerType.PointerEnter, () => p.deck.ShowDeckCount(true));
-        On(trigger, EventTriggerType.PointerExit, () => p.deck.ShowDeckCount(false));
+        Ui.On(p.deck.gameObject, EventTriggerType.PointerEnter, _ => p.deck.ShowDeckCount(true));
+        Ui.On(p.deck.gameObject, EventTriggerType.PointerExit, _ => p.deck.ShowDeckCount(false));
 
         p.hand = Ui.Add<PlayerHandManager>("Hand", root);
         p.hand.handView = p.hand.gameObject.AddComponent<HandView>();
@@ -209,13 +208,6 @@ public static class BattleScene
         Ui.Text("Title", screen.transform, title);
         Ui.Button("ButtonMenu", screen.transform, () => round.ChangeScene("MainMenu"));
         return screen;
-    }
-
-    static void On(EventTrigger trigger, EventTriggerType type, System.Action action)
-    {
-        var entry = new EventTrigger.Entry { eventID = type };
-        entry.callback.AddListener(_ => action());
-        trigger.triggers.Add(entry);
     }
 
     static AudioClip Clip(string name, float length = 1) => AudioClip.Create(name, length);

@@ -1,9 +1,7 @@
 // Part of the "MainMenu" scene: the objects and serialized fields it holds, with its buttons wired.
 // The Spam display, the boosters button with its marker, the booster panel (a ticket slot per booster
 // kind, the opening area, the avatar pop-up and the end button) and the prefabs the booster scripts load.
-using System;
 using GAF.Core;
-using I2.Loc;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -35,7 +33,7 @@ public static class BoosterPanel
         open.TforShacking = Ui.Go("Anchor", open.transform).transform;
         open.GoCardBack = Ui.Image("CardBack", open.transform).gameObject;
         open.GoCardBack.SetActive(false);
-        On(open.gameObject, EventTriggerType.Drag, open.OpenAnim);
+        Ui.On(open.gameObject, EventTriggerType.Drag, _ => open.OpenAnim());
         open.AudioClipsBooster = Clips("BoosterStep", 5);
         open.ClipGetCards = Clips("GetCard", 4);
         open.ClipUnwrap = AudioClip.Create("Unwrap", 0.5f);
@@ -61,8 +59,8 @@ public static class BoosterPanel
             booster.ImgDrag.color = Color.clear;
             booster.GoTicket = Ui.Image("ImgTicket", booster.transform).gameObject;
             booster.TextBoosterQty = Ui.Text("Qty", booster.transform);
-            On(booster.gameObject, EventTriggerType.Drag, booster.OnDrag);
-            On(booster.gameObject, EventTriggerType.Drop, booster.OnDrop);
+            Ui.On(booster.gameObject, EventTriggerType.Drag, _ => booster.OnDrag());
+            Ui.On(booster.gameObject, EventTriggerType.Drop, _ => booster.OnDrop());
         }
     }
 
@@ -95,23 +93,11 @@ public static class BoosterPanel
     static CardUI Card(Transform parent, string name)
     {
         var go = parent == null ? GameObject.CreatePrefab(name) : Ui.Go(name, parent);
-        var card = go.AddComponent<CardUI>();
+        var card = Ui.CardParts(go);
         card.isBoosterCard = true;
-        card.CanvasGroup = go.AddComponent<CanvasGroup>();
-        card.ImgPictureBack = Ui.Image("PictureBack", go.transform);
-        card.ImgPictureFront = Ui.Image("PictureFront", go.transform);
         card.ImgBorder = Ui.Image("Border", go.transform);
         card.ImgRibbon = Ui.Image("Ribbon", go.transform);
-        card.ImgRarity = Ui.Image("Rarity", go.transform);
         card.ImgBot = Ui.Image("Bot", go.transform);
-        card.SpsBorder = Ui.Blanks("Border", 4);
-        card.SpsRibbon = Ui.Blanks("Ribbon", 4);
-        card.SpsRarity = Ui.Blanks("Rarity", 4);
-        card.SpsBot = Ui.Blanks("Bot", 2);
-        var poop = Ui.Go("Gold", go.transform, false);
-        card.PoopObjs = new[] { poop };
-        card.TextName = Ui.Text("Name", go.transform);
-        card.LocName = card.TextName.gameObject.AddComponent<Localize>();
         card.TextDmg = Ui.Text("Atk", go.transform);
         card.TextLife = Ui.Text("Hp", go.transform);
         return card;
@@ -124,12 +110,4 @@ public static class BoosterPanel
         return clips;
     }
 
-    /// <summary>An EventTrigger entry calling the action, as the scene's EventTrigger component holds it.</summary>
-    static void On(GameObject go, EventTriggerType type, Action action)
-    {
-        var trigger = go.GetComponent<EventTrigger>() ?? go.AddComponent<EventTrigger>();
-        var entry = new EventTrigger.Entry { eventID = type };
-        entry.callback.AddListener(_ => action());
-        trigger.triggers.Add(entry);
-    }
 }

@@ -136,7 +136,7 @@ public static class DeckMenuPanel
         // 3: the deck builder's collection grid.
         var grid = Ui.Add<CanvasGroup>("Grid", parts[3].transform);
         data.GoCollection = grid;
-        On(grid.gameObject, EventTriggerType.BeginDrag, data.DragCollection);
+        Ui.On(grid.gameObject, EventTriggerType.BeginDrag, data.DragCollection);
         data.cardsCollection = new CardUI[9];
         for (int i = 0; i < data.cardsCollection.Length; i++)
         {
@@ -277,7 +277,7 @@ public static class DeckMenuPanel
             b.cards[i].isSecondCard = secondCopies;
             b.cards[i].transform.localPosition = new Vector3(-300 + 300 * (i % 3) + (secondCopies ? 20 : 0), 300 - 250 * (i / 3), 0);
         }
-        On(grid.gameObject, EventTriggerType.BeginDrag, b.DragCollection);
+        Ui.On(grid.gameObject, EventTriggerType.BeginDrag, b.DragCollection);
         return b;
     }
 
@@ -316,20 +316,9 @@ public static class DeckMenuPanel
     static CardUI Card(string name, Transform parent, bool stats, bool count)
     {
         var button = Ui.Button(name, parent);
-        var card = button.gameObject.AddComponent<CardUI>();
+        var card = Ui.CardParts(button.gameObject);
         card.Button = button;
-        card.CanvasGroup = button.gameObject.AddComponent<CanvasGroup>();
         card.ImgBorder = button.GetComponent<Image>();
-        card.ImgPictureBack = Ui.Image("PictureBack", button.transform);
-        card.ImgPictureFront = Ui.Image("PictureFront", button.transform);
-        card.ImgRarity = Ui.Image("Rarity", button.transform);
-        card.SpsBorder = Ui.Blanks("Border", 4);
-        card.SpsRibbon = Ui.Blanks("Ribbon", 4);
-        card.SpsRarity = Ui.Blanks("Rarity", 4);
-        card.SpsBot = Ui.Blanks("Bot", 2);
-        card.TextName = Ui.Text("Name", button.transform);
-        card.LocName = card.TextName.gameObject.AddComponent<Localize>();
-        card.PoopObjs = new[] { Ui.Go("Gold", button.transform, false) };
         if (stats)
         {
             card.ImgRibbon = Ui.Image("Ribbon", button.transform);
@@ -346,14 +335,6 @@ public static class DeckMenuPanel
         return card;
     }
 
-    /// <summary>An EventTrigger entry calling the method with the event data, as the scene's EventTrigger holds it.</summary>
-    static void On(GameObject go, EventTriggerType type, Action<BaseEventData> action)
-    {
-        var trigger = go.GetComponent<EventTrigger>() ?? go.AddComponent<EventTrigger>();
-        var entry = new EventTrigger.Entry { eventID = type };
-        entry.callback.AddListener(data => action(data));
-        trigger.triggers.Add(entry);
-    }
 }
 
 /// <summary>

@@ -2,7 +2,9 @@
 using System;
 using TMPro;
 using UnityEngine;
+using I2.Loc;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class Ui
@@ -38,6 +40,33 @@ public static class Ui
         var b = go.AddComponent<Button>();
         foreach (var a in onClick) b.onClick.AddListener(a);
         return b;
+    }
+
+    /// <summary>An EventTrigger entry calling the action, as the scene's EventTrigger component holds it.</summary>
+    public static void On(GameObject go, EventTriggerType type, UnityAction<BaseEventData> action)
+    {
+        var trigger = go.GetComponent<EventTrigger>() ?? go.AddComponent<EventTrigger>();
+        var entry = new EventTrigger.Entry { eventID = type };
+        entry.callback.AddListener(action);
+        trigger.triggers.Add(entry);
+    }
+
+    /// <summary>A card view's parts that every CardUI fills in: pictures, rarity, name, gold mark, blank sprite sets.</summary>
+    public static CardUI CardParts(GameObject go)
+    {
+        var card = go.AddComponent<CardUI>();
+        card.CanvasGroup = go.AddComponent<CanvasGroup>();
+        card.ImgPictureBack = Image("PictureBack", go.transform);
+        card.ImgPictureFront = Image("PictureFront", go.transform);
+        card.ImgRarity = Image("Rarity", go.transform);
+        card.SpsBorder = Blanks("Border", 4);
+        card.SpsRibbon = Blanks("Ribbon", 4);
+        card.SpsRarity = Blanks("Rarity", 4);
+        card.SpsBot = Blanks("Bot", 2);
+        card.TextName = Text("Name", go.transform);
+        card.LocName = card.TextName.gameObject.AddComponent<Localize>();
+        card.PoopObjs = new[] { Go("Gold", go.transform, false) };
+        return card;
     }
 
     /// <summary>A blank placeholder sprite.</summary>
