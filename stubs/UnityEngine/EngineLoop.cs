@@ -49,6 +49,7 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.Advance();
+            Input.NextFrame();
             var snapshot = components.ToArray();
             foreach (var c in snapshot)
                 if (c is MonoBehaviour b && !b.destroyed && b.enableSent && !b.started)

@@ -96,13 +96,13 @@ namespace UnityEngine
 
     public class Input
     {
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        static Vector3 lastPosition, moved;
         // Settable in the stand-in only (the example moves the pointer).
         public static Vector3 mousePosition { get; set; }
-        public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
-        // Stand-in only: sets an axis value (0 by default).
-        public static void SetAxis(string axisName, float value) => axes[axisName] = value;
-        internal static void ResetState() { axes.Clear(); mousePosition = Vector3.zero; }
+        // "Mouse X" and "Mouse Y": the pointer's movement during the last frame; other axes answer 0.
+        public static float GetAxis(string axisName) => axisName == "Mouse X" ? moved.x : axisName == "Mouse Y" ? moved.y : 0f;
+        internal static void NextFrame() { moved = mousePosition - lastPosition; lastPosition = mousePosition; }
+        internal static void ResetState() { mousePosition = lastPosition = moved = Vector3.zero; }
     }
 
     public struct LayerMask
