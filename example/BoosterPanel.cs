@@ -19,7 +19,7 @@ public static class BoosterPanel
         spam.TxtSpam = spam.GetComponent<TextMeshProUGUI>();
 
         var panel = Ui.Go("BoosterPanel", canvas, false);
-        var menuButton = Ui.Button("ButtonBoosters", canvas, () => panel.SetActive(true), spam.Init);
+        var menuButton = Ui.Button("ButtonBoosters", canvas, () => panel.SetActive(true));
         menuButton.onClick.AddListener(() => menuButton.gameObject.SetActive(false));
         var access = menuButton.gameObject.AddComponent<MainMenuAccessBehaviour>();
         access.GoNewWheel = Ui.Go("New", menuButton.transform, false);

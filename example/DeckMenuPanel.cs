@@ -224,7 +224,7 @@ public static class DeckMenuPanel
         Ui.Button("ButtonCancel", confirm.transform, () => confirm.SetActive(false));
 
         // The home's button to the deck menu.
-        Ui.Button("ButtonDecks", home.transform, () => home.SetActive(false), () => menu.SetActive(true), ShowNames, () => SpamManager.Instance.Init());
+        Ui.Button("ButtonDecks", home.transform, () => home.SetActive(false), () => menu.SetActive(true), ShowNames);
     }
 
     /// <summary>The home deck picker and, below it, the chosen deck's cards (three at a time).</summary>

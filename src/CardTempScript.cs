@@ -522,7 +522,7 @@ public class CardTempScript : MonoBehaviour, IDamageable {
 			return;
 		}
 
-		// In the end phase, before a first-blood choice is made, a click on a local hand card
+		// In the first-blood phase, before a choice is made, a click on a local hand card
 		// records that card's hand index and does nothing else.
 		if (RoundManager.Instance.currentPhase == RoundManager.e_GamePhase.FIRST_BLOOD && RoundManager.Instance.players[0].firstBloodChoice == -1)
 		{

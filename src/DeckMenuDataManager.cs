@@ -281,6 +281,7 @@ public class DeckMenuDataManager : MonoBehaviour
                 break;
         }
 
+        GoPoints[currentPage].localScale = Vector3.one / 2;
         // Keeps the page in range before it is shown. The last page index is (count - 1) / 9, so 20
         // listed cards give pages 0 to 2, the last one holding two cards.
         if (currentPage + _numPage <= 0)
@@ -314,7 +315,6 @@ public class DeckMenuDataManager : MonoBehaviour
             else
             {
                 GoPoints[i].gameObject.SetActive(true);
-                GoPoints[i].localScale = Vector3.one / 2;
             }
         }
         GoPoints[currentPage].localScale = Vector3.one;

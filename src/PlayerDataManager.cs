@@ -496,27 +496,22 @@ public class PlayerDataManager : MonoBehaviour
 
     /// <summary>
     /// Saves the deck in its slot on the server. The callers redraw from PlayerData.Decks right after
-    /// starting this, so the deck is put there at once, and the previous one back if the server fails.
+    /// starting this, so the deck is put there at once.
     /// </summary>
     public IEnumerator RegisterDeck(Deck _deck, int _deckIndex, string _loadingMessage)
     {
-        LoadingPanelManager.Instance.StartLoading(_loadingMessage);
-
-        Deck previous = PlayerData.Decks[_deckIndex];
         PlayerData.Decks[_deckIndex] = _deck;
-        Task deckTask = profileService.SaveDeck(_deckIndex, _deck);
-        yield return deckTask.AsCouroutine();
-        if (deckTask.IsFaulted)
+        using (LoadingPanelManager.Instance.ShowLoading(_loadingMessage))
         {
-            PlayerData.Decks[_deckIndex] = previous;
-            LoadingPanelManager.Instance.SetMessage("UI/LOADING_BAD", true);
-            Debug.LogError(deckTask.Exception);
-            yield return new WaitForSeconds(2f);
-            LoadingPanelManager.Instance.StopLoading();
-            yield break;
+            Task deckTask = profileService.SaveDeck(_deckIndex, _deck);
+            yield return deckTask.AsCouroutine();
+            if (deckTask.IsFaulted)
+            {
+                LoadingPanelManager.Instance.SetMessage("UI/LOADING_BAD", true);
+                Debug.LogError(deckTask.Exception);
+                yield return new WaitForSeconds(2f);
+            }
         }
-
-        LoadingPanelManager.Instance.StopLoading();
     }
 
     /// <summary>

@@ -15,10 +15,18 @@ public class SpamManager : MonoBehaviour
         Instance = this;
     }
 
-    void OnEnable()
+    private bool isInit;
+
+    /// <summary>
+    /// The menu starts before the login has loaded PlayerData, so the first value is shown once it has.
+    /// </summary>
+    void Update()
     {
-        if (PlayerDataManager.Instance != null && PlayerDataManager.Instance.PlayerData != null)
+        if (!isInit && PlayerDataManager.Instance != null && PlayerDataManager.Instance.PlayerData != null)
+        {
+            isInit = true;
             Init();
+        }
     }
 
     /// <summary>

@@ -22,8 +22,6 @@ public class TutorialManager : MonoBehaviour
     public GameObject GoTuto;
     /// <summary>The message text inside GoTuto.</summary>
     public TextMeshProUGUI TxtMessage;
-    /// <summary>The shop keeper's mood for the message shown.</summary>
-    public e_ShopKeeperState State;
     public GameObject GoBooster;
     /// <summary>The name entry; RoundManager waits until it is hidden again.</summary>
     public GameObject GoInputPseudo;
@@ -40,7 +38,6 @@ public class TutorialManager : MonoBehaviour
     /// </summary>
     public void ShowShopKeeperMessage(string _term, e_ShopKeeperState _state, bool _pause)
     {
-        State = _state;
         TxtMessage.text = LocalizationManager.GetTermTranslation(_term) ?? _term;
         GoTuto.SetActive(true);
         if (_pause)

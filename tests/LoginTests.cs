@@ -33,6 +33,7 @@ public class LoginTests
         Assert.NotNull(pdm.gameInvitationService);
         Assert.NotEmpty(DataManager.Instance.Memes);
         Assert.Equal(pdm.FIP.ToString(), ShownText("Canvas/TextFIP"));
+        Assert.Equal(pdm.PlayerData.Spam.ToString(), ShownText("Canvas/Spam"));
         Assert.False(LoadingPanelManager.Instance.TLoading.gameObject.activeSelf);
         Assert.False(LoadingPanelManager.Instance.CanvasGroup.blocksRaycasts);
         Assert.Equal(0, LoadingPanelManager.Instance.CanvasGroup.alpha);

@@ -1,7 +1,7 @@
 // Stand-in for the game's server (not rebuilt: a plain in-process stand-in). It registers itself under an
 // endpoint (Stormancer.ServerStandIns) that the Stormancer client stand-in reaches through
 // ClientProvider.ServerEndpoint. It keeps a profile per player (the player's id is the device id kept in
-// the save folder), in memory for the life of the process, and answers the game's calls.
+// the save folder), in memory, and in a file once KeepProfilesIn names one, and answers the game's calls.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,7 +39,6 @@ public partial class GameServer : IServerStandIn
     public const int CardsPerBooster = 4;
 
     private readonly object sync = new object();
-    private readonly string endpoint;
     private readonly Dictionary<long, ClientLink> clients = new Dictionary<long, ClientLink>();
     private readonly Dictionary<long, string> users = new Dictionary<long, string>();
     private readonly Dictionary<string, PlayerProfile> profiles = new Dictionary<string, PlayerProfile>();
@@ -71,9 +70,8 @@ public partial class GameServer : IServerStandIn
     /// <summary>Where the card data files are read, at each hash check and download (tests may point it at a copy).</summary>
     public string DataFolder { get; set; }
 
-    private GameServer(string endpoint, string dataFolder)
+    private GameServer(string dataFolder)
     {
-        this.endpoint = endpoint;
         DataFolder = dataFolder;
         LoadCardData();
     }
@@ -81,30 +79,13 @@ public partial class GameServer : IServerStandIn
     /// <summary>Starts a server reading the card data in dataFolder (default: Data/ beside the program).</summary>
     public static GameServer Start(string endpoint = "127.0.0.1:8080", string dataFolder = null)
     {
-        var server = new GameServer(endpoint, dataFolder ?? Path.Combine(AppContext.BaseDirectory, "Data"));
+        var server = new GameServer(dataFolder ?? Path.Combine(AppContext.BaseDirectory, "Data"));
         ServerStandIns.Register(endpoint, server);
         return server;
     }
 
-    /// <summary>Unregisters the endpoint and drops every connected client.</summary>
-    public void Stop()
-    {
-        ServerStandIns.Unregister(endpoint);
-        if (listener != null)
-        {
-            listener.Close();
-            listener = null;
-        }
-        List<ClientLink> links;
-        lock (sync) links = clients.Values.ToList();
-        foreach (ClientLink link in links)
-        {
-            link.Drop("Server stopped");
-        }
-    }
-
     /// <summary>
-    /// Serves the data files over HTTP at HttpBaseUrl (GET {HttpBaseUrl}{file name}) until Stop; the
+    /// Serves the data files over HTTP at HttpBaseUrl (GET {HttpBaseUrl}{file name}); the
     /// game downloads them from the Url of a failed hash check. Does nothing when already serving.
     /// </summary>
     public void ServeFilesOverHttp()
@@ -237,10 +218,6 @@ public partial class GameServer : IServerStandIn
             case "friends.list": return computerFriends;
             case "leaderboard.query": return QueryLeaderboard((LeaderboardQuery)args[0]);
             case "invitation.invite": return Invite(user, (string)args[0]);
-            case "invitation.accept":
-                if (!games.TryGetValue((string)args[0], out Game game)) throw new InvalidOperationException("No such game");
-                if (!game.Players.Contains(user)) game.Players.Add(user);
-                return game.Id;
         }
         if (HandleOnline(clientId, user, sceneId, route, args, out object answer)) return answer;
         throw new NotSupportedException("The server stand-in does not answer " + route);
@@ -408,10 +385,6 @@ public partial class GameServer : IServerStandIn
             throw new InvalidOperationException("Unknown player " + friendId);
         }
         Game game = computerFriends.Any(f => f.UserId == friendId) ? NewGame(user, 0, ComputerOpponent(friendId)) : NewGame(user, 0, null, friendId);
-        foreach (var entry in users.Where(u => u.Value == friendId && clients.ContainsKey(u.Key)))
-        {
-            clients[entry.Key].Send("invitation.received", new[] { user, game.Id });
-        }
         return game.Id;
     }
 

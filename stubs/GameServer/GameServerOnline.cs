@@ -3,6 +3,8 @@
 // sides' commands ordered and sent back as updates, each answered with the game's hash, the hashes
 // compared between the sides), the session's chat relay, game results and invitations' games.
 // The computer opponent sends only what lets a match go on: its first-blood choice and its turn ends.
+// It does not run the game: it answers each update with the player's own hash, so only the ComputerDesyncs
+// switch makes the hashes differ.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -12,7 +12,7 @@ namespace Stormancer
     /// <summary>Stand-in only: what a server stand-in implements to be reached by ClientProvider.</summary>
     public interface IServerStandIn
     {
-        /// <summary>A client connected; the server keeps the link to send it messages or drop it.</summary>
+        /// <summary>A client connected; the server keeps the link to send it messages.</summary>
         void OnConnected(ClientLink client);
         /// <summary>The client closed its connection (or it was cut).</summary>
         void OnDisconnected(long clientId);
@@ -37,12 +37,6 @@ namespace Stormancer
         {
             return connection.Receive(route, Wire.Copy(arg));
         }
-
-        /// <summary>Cuts the connection from the server's side: the client raises ClientProvider.OnDisconnected.</summary>
-        public void Drop(string reason)
-        {
-            ClientProvider.Lost(connection, reason);
-        }
     }
 
     /// <summary>Stand-in only: the server stand-ins of this process, by endpoint ("127.0.0.1:8080").</summary>
@@ -53,11 +47,6 @@ namespace Stormancer
         public static void Register(string endpoint, IServerStandIn server)
         {
             lock (servers) servers[endpoint] = server;
-        }
-
-        public static void Unregister(string endpoint)
-        {
-            lock (servers) servers.Remove(endpoint);
         }
 
         public static IServerStandIn Find(string endpoint)
