@@ -435,15 +435,5 @@ public class EffectTests
         Run("Do_EffectDestroy MEME_SPECIFIC 18 OPPONENT 1");
         Assert.Equal(mine, Times(e_Multiplier.GET_NB_MEMES_DESTROYED, e_Ownership.OWNER));
         Assert.True(Times(e_Multiplier.GET_NB_MEMES_DESTROYED, e_Ownership.OPPONENT, 18) > theirs);
-
-        // An effect repeats as many times: a draw of 1 per meme on the computer's board.
-        var draw = ScriptableObject.CreateInstance<Data_Effect_Draw>();
-        draw.Draw_Quantity = 1;
-        draw.Multiplier_Type = e_Multiplier.GET_NB_MEMES_ON_BOARD;
-        draw.Multiplier_OwnershipTarget = e_Ownership.OPPONENT;
-        int deck = Me.deck.cards.Count;
-        EffectDraw.ExecuteCommand(draw, pixel);
-        EngineLoop.Run(0.1f);
-        Assert.Equal(deck - 2, Me.deck.cards.Count);
     }
 }

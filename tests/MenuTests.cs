@@ -188,7 +188,9 @@ public class MenuTests : IDisposable
 
         Run("down Player0/Hand/HandCard(Clone)");
         var card = CardSelector.Instance.selectedHandCard.transform;
+        EngineLoop.Run(0.3f);
         Run("enter Player0/DragZone");
+        Assert.NotEqual(0f, card.rotation.y); // tilted the way the pointer moved
         EngineLoop.Run(0.3f);
         var zone = At("Player0/DragZone").position;
         Assert.True((new Vector3(zone.x, zone.y, CardSelector.Instance.m_cameraDistDrag) - card.position).magnitude < 0.05f, "the card follows the pointer");

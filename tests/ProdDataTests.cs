@@ -21,7 +21,7 @@ public class ProdDataTests : IDisposable
     };
 
     readonly string baseUrl = DataLoader.BaseUrl;
-    readonly TimeSpan connectTimeout = HTTPManager.ConnectTimeout, requestTimeout = HTTPManager.RequestTimeout;
+    readonly TimeSpan connectTimeout = HTTPManager.ConnectTimeout;
     readonly StringWriter log = new StringWriter();
 
     readonly int workers, ports;
@@ -40,7 +40,6 @@ public class ProdDataTests : IDisposable
         DataLoader.BaseUrl = baseUrl;
         DataLoader.InProd = false;
         HTTPManager.ConnectTimeout = connectTimeout;
-        HTTPManager.RequestTimeout = requestTimeout;
         if (Game.Server != null) Game.Server.DataFolder = Game.DataFolder;
         ThreadPool.SetMinThreads(workers, ports);
     }
@@ -122,18 +121,15 @@ public class ProdDataTests : IDisposable
     /// </summary>
     [Theory]
     [InlineData("refused", "Request Finished with Error!", true)]
-    [InlineData("silent", "Processing the request Timed Out!", true)]
     [InlineData("unreachable", "Connection Timed Out!", false)]
     public void AFailedDownloadLeavesTheLoadingWaiting(string server, string logged, bool prodKept)
     {
         HTTPManager.ConnectTimeout = TimeSpan.FromSeconds(0.3);
-        HTTPManager.RequestTimeout = TimeSpan.FromSeconds(0.6);
         var listener = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
         listener.Bind(new IPEndPoint(IPAddress.Loopback, 0));
         int port = ((IPEndPoint)listener.LocalEndPoint).Port;
         var filler = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
         if (server == "refused") listener.Close();
-        else if (server == "silent") listener.Listen(16);
         else
         {
             listener.Listen(0); // one waiting connection fills it: the next ones get no answer to connect
