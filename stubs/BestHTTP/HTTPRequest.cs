@@ -17,8 +17,7 @@ namespace BestHTTP
 {
     public enum HTTPMethods
     {
-        Get,
-        Post
+        Get
     }
 
     public enum HTTPRequestStates
@@ -44,7 +43,6 @@ namespace BestHTTP
     public class HTTPResponse
     {
         public int StatusCode { get; internal set; }
-        public bool IsSuccess { get { return StatusCode >= 200 && StatusCode < 300; } }
         public string DataAsText { get; internal set; }
     }
 
@@ -60,19 +58,15 @@ namespace BestHTTP
         CancellationTokenSource limit;
         volatile bool connectTimedOut;
 
+        readonly Uri uri;
         readonly OnRequestFinishedDelegate callback;
 
         public HTTPRequest(Uri uri, HTTPMethods methodType, OnRequestFinishedDelegate callback)
         {
-            Uri = uri;
-            MethodType = methodType;
+            this.uri = uri;
             this.callback = callback;
         }
 
-        public Uri Uri { get; }
-        public HTTPMethods MethodType { get; }
-        /// <summary>Body sent with a Post.</summary>
-        public byte[] RawData { get; set; }
         public HTTPRequestStates State { get; private set; }
         public Exception Exception { get; private set; }
         public HTTPResponse Response { get; private set; }
@@ -118,10 +112,8 @@ namespace BestHTTP
             {
                 try
                 {
-                    var message = new HttpRequestMessage(MethodType == HTTPMethods.Post ? HttpMethod.Post : HttpMethod.Get, Uri);
+                    var message = new HttpRequestMessage(HttpMethod.Get, uri);
                     message.Options.Set(Key, this);
-                    if (RawData != null)
-                        message.Content = new ByteArrayContent(RawData);
                     using (var answer = await client.SendAsync(message, limit.Token))
                     {
                         Response = new HTTPResponse

@@ -14,9 +14,9 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InCirc, OutCirc, InOutCirc, InBack, OutBack, InOutBack, InElastic, OutElastic, InOutElastic, InBounce, OutBounce, InOutBounce }
+    public enum Ease { Linear, InSine, OutSine, InOutSine, OutQuad, InCirc, OutCirc, OutElastic, InBounce }
     public enum LoopType { Restart, Yoyo, Incremental }
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum RotateMode { Fast, FastBeyond360 }
 
     public abstract class Tween
     {
@@ -130,13 +130,11 @@ namespace DG.Tweening
                 case Ease.InSine: return (float)(1 - Math.Cos(p * Math.PI / 2));
                 case Ease.OutSine: return (float)Math.Sin(p * Math.PI / 2);
                 case Ease.InOutSine: return (float)(-(Math.Cos(Math.PI * p) - 1) / 2);
-                case Ease.InQuad: return t * t;
                 case Ease.InCirc: return (float)(1 - Math.Sqrt(1 - p * p));
                 case Ease.OutCirc: return (float)Math.Sqrt(1 - (p - 1) * (p - 1));
                 case Ease.OutElastic:
                     return t <= 0 || t >= 1 ? t : (float)(Math.Pow(2, -10 * p) * Math.Sin((p * 10 - 0.75) * (2 * Math.PI / 3)) + 1);
                 case Ease.InBounce: return 1 - OutBounce(1 - t);
-                case Ease.OutBounce: return OutBounce(t);
                 default: return 1 - (1 - t) * (1 - t); // OutQuad (DOTween's default)
             }
         }
@@ -168,7 +166,6 @@ namespace DG.Tweening
 
     public static class TweenExtensions
     {
-        public static bool IsActive(this Tween t) => t != null && !t.killed;
         public static bool IsPlaying(this Tween t) => t != null && !t.killed && !t.paused && !t.completed;
         public static void Kill(this Tween t, bool complete = false)
         {

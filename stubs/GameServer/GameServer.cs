@@ -395,7 +395,7 @@ public partial class GameServer : IServerStandIn
         int start = query.StartId == null ? 0 : Math.Max(0, board.FindIndex(r => r.Id == query.StartId));
         for (int i = start; i < board.Count && i < start + Math.Max(1, query.Count); i++)
         {
-            result.Results.Add(new LeaderboardRanking { Ranking = i + 1, Document = board[i] });
+            result.Results.Add(new LeaderboardRanking { Document = board[i] });
         }
         return result;
     }

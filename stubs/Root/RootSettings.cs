@@ -43,8 +43,6 @@ namespace Root.Settings
         {
             string url = string.IsNullOrEmpty(overrideUrl) ? GetJsonUrl(urlType) : overrideUrl;
             var request = new HTTPRequest(new Uri(url), method, onFinished);
-            if (!string.IsNullOrEmpty(postData))
-                request.RawData = System.Text.Encoding.UTF8.GetBytes(postData);
             request.Send();
         }
     }

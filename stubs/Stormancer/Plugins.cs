@@ -194,7 +194,6 @@ namespace Stormancer.Plugins
 
     public class LeaderboardRanking
     {
-        public long Ranking { get; set; }
         public ScoreRecord Document { get; set; }
     }
 

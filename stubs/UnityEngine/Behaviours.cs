@@ -1,5 +1,5 @@
 // Stand-in for Unity's Behaviour and MonoBehaviour (messages, coroutines, Invoke) and the yield
-// instructions (WaitForSeconds, Coroutine, CustomYieldInstruction, AsyncOperation).
+// instructions (WaitForSeconds, Coroutine, AsyncOperation).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -52,11 +52,6 @@ namespace UnityEngine
             return c;
         }
 
-        public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var c in EngineLoop.coroutines) if (c.owner == this && c.stack.Count > 0 && c.stack.ToArray()[^1] == routine) c.done = true;
-        }
         public void StopAllCoroutines()
         {
             foreach (var c in EngineLoop.coroutines) if (c.owner == this) c.done = true;
@@ -66,8 +61,6 @@ namespace UnityEngine
             EngineLoop.invokes.Add(new EngineLoop.Invocation { target = this, method = methodName, at = Time.timeD + Math.Max(0, time) });
         public void CancelInvoke() => EngineLoop.invokes.RemoveAll(i => i.target == this);
         public void CancelInvoke(string methodName) => EngineLoop.invokes.RemoveAll(i => i.target == this && i.method == methodName);
-        public bool IsInvoking() => EngineLoop.invokes.Exists(i => i.target == this);
-        public bool IsInvoking(string methodName) => EngineLoop.invokes.Exists(i => i.target == this && i.method == methodName);
     }
 
     public class YieldInstruction { }
@@ -76,14 +69,6 @@ namespace UnityEngine
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
     }
 
     public class AsyncOperation : YieldInstruction

@@ -234,9 +234,7 @@ namespace UnityEngine
     public class Time
     {
         internal static double timeD;
-        public static float time => (float)timeD;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime => EngineLoop.FrameStep;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 

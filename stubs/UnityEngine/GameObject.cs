@@ -45,7 +45,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public bool activeSelf => activeSelfField;
         public bool activeInHierarchy => activeSelfField && (tr.parent == null || tr.parent.gameObject.activeInHierarchy);
-        public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
 
         // Receives messages: active in the hierarchy, alive, not part of a prefab asset.
         internal bool IsLive => !destroyed && activeInHierarchy && !tr.root.gameObject.isAsset;
@@ -76,7 +75,7 @@ namespace UnityEngine
             }
             for (var t = componentType; t != null; t = t.BaseType)
                 foreach (RequireComponent rc in t.GetCustomAttributes(typeof(RequireComponent), false))
-                    foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                    foreach (var req in new[] { rc.m_Type0, rc.m_Type1 })
                         if (req != null && GetComponent(req) == null) AddComponent(req);
             var c = AddComponentRaw(componentType);
             c.Refresh();
@@ -122,12 +121,6 @@ namespace UnityEngine
         public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            var all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default;
-        }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
@@ -175,8 +168,6 @@ namespace UnityEngine
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
-        public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();

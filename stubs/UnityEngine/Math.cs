@@ -160,7 +160,6 @@ namespace UnityEngine
         public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : rng.Next(minInclusive, maxExclusive);
         // Both ends included: u takes 2^24 + 1 evenly spaced values in 0..1.
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)(rng.Next(0, (1 << 24) + 1) / (double)(1 << 24)) * (maxInclusive - minInclusive);
-        public static float value => Range(0f, 1f);
         public static Vector2 insideUnitCircle
         {
             get { double a = rng.NextDouble() * 2 * Math.PI, r = Math.Sqrt(rng.NextDouble()); return new Vector2((float)(r * Math.Cos(a)), (float)(r * Math.Sin(a))); }

@@ -13,11 +13,10 @@ namespace UnityEngine
 {
     public class Debug
     {
-        // Stand-in only: where Log and LogWarning/LogError go (standard output and standard error by
+        // Stand-in only: where Log and LogError go (standard output and standard error by
         // default; set to TextWriter.Null to silence).
         public static TextWriter logWriter = Console.Out, errorWriter = Console.Error;
         public static void Log(object message) => logWriter.WriteLine(message);
-        public static void LogWarning(object message) => errorWriter.WriteLine("Warning: " + message);
         public static void LogError(object message) => errorWriter.WriteLine("Error: " + message);
         public static void LogException(Exception exception) => errorWriter.WriteLine("Exception: " + exception);
     }
@@ -86,10 +85,6 @@ namespace UnityEngine
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => Values.TryGetValue(key, out var v) && int.TryParse(v, out var i) ? i : defaultValue;
         public static void SetInt(string key, int value) { Values[key] = value.ToString(); Save(); }
-        public static string GetString(string key) => GetString(key, "");
-        public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out var v) ? v : defaultValue;
-        public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
-        public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void Save() =>
             File.WriteAllLines(FilePath, Values.Select(kv => kv.Key + "\t" + kv.Value.Replace("\\", "\\\\").Replace("\n", "\\n")));
     }
@@ -134,7 +129,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0, m_Type1;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
         public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
@@ -153,7 +148,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool IsValid() => name != null;
     }
 
     public class SceneManager

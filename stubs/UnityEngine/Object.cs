@@ -205,13 +205,11 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public int width { get; set; } = 64;
-        public int height { get; set; } = 64;
     }
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     public sealed class Sprite : Object

@@ -6,7 +6,7 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+    public enum ShadowCastingMode { Off, On, TwoSided }
 }
 
 namespace UnityEngine
@@ -15,7 +15,6 @@ namespace UnityEngine
     {
         static readonly List<string> sortingLayers = new List<string> { "Default" };
         string layerName = "Default";
-        Material mat;
 
         public bool enabled { get; set; } = true;
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
@@ -26,8 +25,6 @@ namespace UnityEngine
             get { int i = sortingLayers.IndexOf(layerName); if (i < 0) { sortingLayers.Add(layerName); i = sortingLayers.Count - 1; } return i; }
             set => layerName = value >= 0 && value < sortingLayers.Count ? sortingLayers[value] : "Default";
         }
-        public int sortingOrder { get; set; }
-        public Material material { get => mat ??= new Material(); set => mat = value; }
     }
 
     public sealed class SpriteRenderer : Renderer
@@ -73,17 +70,10 @@ namespace UnityEngine
 
     public class Collider : Component { public bool enabled { get; set; } = true; }
     public class BoxCollider : Collider { }
-    public class Collider2D : Behaviour { }
     public sealed class Rigidbody2D : Component { }
 
     // Handed to OnCollisionEnter2D (the example sends it with GameObject.SendMessage).
-    public class Collision2D
-    {
-        public Collider2D collider { get; set; }
-        public Collider2D otherCollider { get; set; }
-        public GameObject gameObject => collider != null ? collider.gameObject : null;
-        public Transform transform => collider != null ? collider.transform : null;
-    }
+    public class Collision2D { }
 
     public sealed class RectTransformUtility
     {
@@ -102,7 +92,6 @@ namespace UnityEngine
         double playingUntil = -1;
         public AudioClip clip { get; set; }
         public bool mute { get; set; }
-        public float volume { get; set; } = 1;
         // Stand-in only: the last clip started with Play or PlayOneShot (null allowed).
         public AudioClip lastPlayed { get; private set; }
         // Playing for the clip's length after Play (scaled clock).
