@@ -75,8 +75,7 @@ namespace UnityEngine
             }
             for (var t = componentType; t != null; t = t.BaseType)
                 foreach (RequireComponent rc in t.GetCustomAttributes(typeof(RequireComponent), false))
-                    foreach (var req in new[] { rc.m_Type0, rc.m_Type1 })
-                        if (req != null && GetComponent(req) == null) AddComponent(req);
+                    if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             var c = AddComponentRaw(componentType);
             c.Refresh();
             return c;

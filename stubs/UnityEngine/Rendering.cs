@@ -1,4 +1,4 @@
-// Stand-in for Unity's renderers, camera, canvas, colliders/physics bodies and AudioSource. They hold the
+// Stand-in for Unity's renderers, camera, canvas, colliders, 2D collisions and AudioSource. They hold the
 // values the scripts set and read; nothing is drawn or simulated. The camera maps screen x,y to world
 // x,y (z kept), so screen points are world points.
 using System.Collections.Generic;
@@ -70,7 +70,6 @@ namespace UnityEngine
 
     public class Collider : Component { public bool enabled { get; set; } = true; }
     public class BoxCollider : Collider { }
-    public sealed class Rigidbody2D : Component { }
 
     // Handed to OnCollisionEnter2D (the example sends it with GameObject.SendMessage).
     public class Collision2D { }
