@@ -27,14 +27,15 @@ public class BoardTemp : MonoBehaviour
         card.OnPlayed();
         card.cardView.IsToken = true;
         card.cardView.ResetCard();
-        RoundManager.Instance.listCardByArrival.Add(card);
+        if (!RoundManager.Instance.listCardByArrival.Contains(card))
+            RoundManager.Instance.listCardByArrival.Add(card);
     }
 
     public void OnMouseEnter()
     {
-        // Highlights the slot only on player 0's turn, in PLAYCARD, when the slot is empty and a
-        // hand card is selected. The slot id becomes the drop target.
-        if (RoundManager.Instance.currentPlayer == 0 &&
+        // Highlights only player 0's own slots, on player 0's turn, in PLAYCARD, when the slot is
+        // empty and a hand card is selected. The slot id becomes the drop target.
+        if (player.id == 0 && RoundManager.Instance.currentPlayer == 0 &&
             RoundManager.Instance.currentPhase == RoundManager.e_GamePhase.PLAYCARD &&
             card == null && CardSelector.Instance.selectedHandCard != null)
         {

@@ -94,10 +94,10 @@ public class CardSelector : MonoBehaviour
         float xAxis = Input.GetAxis("Mouse Y") != 0 ? (Mathf.Sign(Input.GetAxis("Mouse Y")) * 20) : 0;
 
         if (yAxis == 0 || xAxis == 0)
-            selectedTransform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(xAxis, yAxis, 0), Time.deltaTime * speed * 2);
+            selectedTransform.rotation = Quaternion.Slerp(selectedTransform.rotation, Quaternion.Euler(xAxis, yAxis, 0), Time.deltaTime * speed * 2);
 
         else
-            selectedTransform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(xAxis, yAxis, 0), Time.deltaTime * speed);
+            selectedTransform.rotation = Quaternion.Slerp(selectedTransform.rotation, Quaternion.Euler(xAxis, yAxis, 0), Time.deltaTime * speed);
         
         selectedHandCard.cardView.ChangeSpriteLayer("Card Selected");
     }

@@ -78,7 +78,8 @@ public class CardTempScript : MonoBehaviour, IDamageable {
 
 		RoundManager.Instance.players[ownerID].board.boardPlacements[boardID].card = this;
 		
-        RoundManager.Instance.listCardByArrival.Add(this);
+        if (!RoundManager.Instance.listCardByArrival.Contains(this))
+            RoundManager.Instance.listCardByArrival.Add(this);
     }
 	
 	public void InitEffects()
@@ -174,9 +175,10 @@ public class CardTempScript : MonoBehaviour, IDamageable {
 
 		this.areEffectsEnabled = true;
         RoundManager.Instance.CheckAllCardEffects(e_TriggerType.TRIG_ON_MEME_SPAWNED, this);
-        // A card can be added to the arrival list more than once: here, by MoveCardOnBoard and by
-        // each TransformInto. Removal takes out only one entry.
-        RoundManager.Instance.listCardByArrival.Add(this);
+        // A card is in the arrival list once: here, MoveCardOnBoard, TransformInto and
+        // BoardTemp.SpawnCard add it only when it is not there yet, so one removal takes it out.
+        if (!RoundManager.Instance.listCardByArrival.Contains(this))
+            RoundManager.Instance.listCardByArrival.Add(this);
     }
 
 	public void TransformInto(CardTempScript _card)
@@ -195,22 +197,24 @@ public class CardTempScript : MonoBehaviour, IDamageable {
 			}
 		}
 		// Init adds new effect components from the new card's data, and the list is then rebuilt
-		// from the components. Destroy is deferred until end of frame, so GetComponents may still
-		// return the old effects here.
+		// from the components. Destroy is deferred until end of frame, so GetComponents still
+		// returns the old effects here: they are left out.
+		A_Effect[] oldEffects = GetComponents<A_Effect>();
 		this.Init(_card.card);
-		effects = GetComponents<A_Effect>().ToList();
+		effects = GetComponents<A_Effect>().Except(oldEffects).ToList();
 		tempHp = this.hp;
 		tempDmg = this.dmg;
 		cardView.UpdateView();
 
-        RoundManager.Instance.listCardByArrival.Add(this);
+        if (!RoundManager.Instance.listCardByArrival.Contains(this))
+            RoundManager.Instance.listCardByArrival.Add(this);
     }
 
 	public void TransformInto(Data_Meme _card)
 	{
 		// Destroy and RemoveAt run on the same first element, so each pass shrinks the list by
-		// one. The list is not rebuilt after Init, so the new effects stay outside it. A card not
-		// played yet (a first-blood card) has no list.
+		// one. The list is rebuilt after Init from the new effects alone, as in the overload
+		// above. A card not played yet (a first-blood card) has no list to empty.
 		while (effects != null && effects.Count > 0)
 		{
 			A_Effect tempEffect = effects[0];
@@ -221,9 +225,12 @@ public class CardTempScript : MonoBehaviour, IDamageable {
 			}
 		}
 
+		A_Effect[] oldEffects = GetComponents<A_Effect>();
 		this.Init(_card);
+		effects = GetComponents<A_Effect>().Except(oldEffects).ToList();
 
-        RoundManager.Instance.listCardByArrival.Add(this);
+        if (!RoundManager.Instance.listCardByArrival.Contains(this))
+            RoundManager.Instance.listCardByArrival.Add(this);
     }
 
 	//Appeler lorsque le jeux quitte : probleme avec les instance
@@ -422,10 +429,11 @@ public class CardTempScript : MonoBehaviour, IDamageable {
 		if (_healAmount > 0)
 		{
 		    cardView.FeedBackText(_healAmount, 0, "+");
-		    // The returned amount is clamped to the card's base HP. Example: hp 3, base 5, heal 4
-		    // gives 2. Current hp is not changed here, and the feedback text shows the unclamped
-		    // amount.
-		    _healAmount = this.hp + _healAmount > this.card.HP ? this.card.HP - this.hp : _healAmount;
+		    // The amount is clamped to the card's base HP. Example: hp 3, base 5, heal 4 gives 2,
+		    // and hp becomes 5; a card raised over its base gains 0. The feedback text shows the
+		    // unclamped amount.
+		    _healAmount = this.hp + _healAmount > this.card.HP ? Math.Max(0, this.card.HP - this.hp) : _healAmount;
+		    this.hp += _healAmount;
 			this.OnRecieveHeal();
 		}
 		else
