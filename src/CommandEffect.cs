@@ -171,12 +171,13 @@ public class CommandEffect : MonoBehaviour
     #endregion
 
     /// <summary>
-    /// Opens the rage choice panel. Only the PLAYCARD phase is accepted, and the panel shows only
-    /// if the current player can still play a card and has at least 100 RP.
+    /// Opens the rage choice panel. Only the PLAYCARD phase is accepted, and only if the current
+    /// player can still play a card and has at least 100 RP.
     /// </summary>
     public void ActivateRage()
     {
-        if (RoundManager.Instance.currentPhase != RoundManager.e_GamePhase.PLAYCARD)
+        if (RoundManager.Instance.currentPhase != RoundManager.e_GamePhase.PLAYCARD
+            || RoundManager.Instance.players[RoundManager.Instance.currentPlayer].nbCardPlayable <= 0 || RoundManager.Instance.players[RoundManager.Instance.currentPlayer].RP < 100)
             return;
 
         // The effect instance is destroyed after 0.5 s, matching the backdrop fade-in time.
@@ -185,8 +186,7 @@ public class CommandEffect : MonoBehaviour
         ImgRedBackRage.gameObject.SetActive(true);
         ImgRedBackRage.DOFade(0.66f, 0.5f);
         Destroy(part, 0.5f);
-        // The backdrop and isOnRage are set before the RP and playable-card checks, so they turn
-        // on even when the panel stays hidden.
+        // The checks above have passed, so the panel below shows with the backdrop.
         isOnRage = true;
 
         if (RoundManager.Instance.currentPhase == RoundManager.e_GamePhase.PLAYCARD)
@@ -253,8 +253,8 @@ public class CommandEffect : MonoBehaviour
     #region RageManager
 
     /// <summary>
-    /// Cancels the panel without spending RP; the later 0.25 s fade to zero replaces the 0.66 fade
-    /// and hides the backdrop.
+    /// Cancels the panel without spending RP; the 0.25 s fade to zero waits for the 0.66 fade to
+    /// end, then hides the backdrop.
     /// </summary>
     public void ReturnRage()
     {
@@ -262,7 +262,7 @@ public class CommandEffect : MonoBehaviour
         ImgRedBackRage.DOFade(0.66f, 0.5f);
 
         rageUI.SetActive(false);
-        ImgRedBackRage.DOFade(0f, 0.25f).OnComplete(() => ImgRedBackRage.gameObject.SetActive(false));
+        ImgRedBackRage.DOFade(0f, 0.25f).SetDelay(0.5f).OnComplete(() => ImgRedBackRage.gameObject.SetActive(false));
 
         isOnRage = false;
     }

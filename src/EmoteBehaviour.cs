@@ -31,10 +31,10 @@ public class EmoteBehaviour : MonoBehaviour
             {
                 for (int i = 0; i < GosEmotes.Length; i++)
                 {
-                    // Copied so each closure deactivates its own emote rather than the last value
-                    // of the loop.
+                    // Copied so each closure reaches its own emote rather than the last value of
+                    // the loop. Shown again meanwhile, the emote stays active.
                     int index = i;
-                    GosEmotes[i].transform.DOScale(Vector3.zero, 0.2f).OnComplete(() => GosEmotes[index].SetActive(false));
+                    GosEmotes[i].transform.DOScale(Vector3.zero, 0.2f).OnComplete(() => GosEmotes[index].SetActive(areEmotesVisible));
                 }
             }
         }

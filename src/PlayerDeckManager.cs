@@ -191,7 +191,7 @@ public class PlayerDeckManager : MonoBehaviour
             {
                 // Draws without replacement, capped at Player_Deck_NbCardMax. The result is
                 // appended to whatever cards already holds.
-                for (int i = 0; i < cardLibrary.Count && i < DataManager.Instance.GlobalDataSets[0].Player_Deck_NbCardMax; ++i)
+                for (int i = 0; cardLibrary.Count > 0 && i < DataManager.Instance.GlobalDataSets[0].Player_Deck_NbCardMax; ++i)
                 {
                     int _temp = RandomProvider.Range(0, cardLibrary.Count);
                     cards.Add(cardLibrary[_temp]);

@@ -149,6 +149,7 @@ public class PlayerHandManager : MonoBehaviour
 		// Only the id goes back to the deck, so the gold flag is lost and GoldCount is not
 		// restored.
 		RoundManager.Instance.players[ownerID].deck.AddCardAtRandomPlace(card.id);
+		Destroy(card.gameObject);
 
 		handView.UpdateView();
 	}
