@@ -745,8 +745,10 @@ public class RoundManager : MonoBehaviour
             {
                 SoundManager.Instance.AudioFx.PlayOneShot(ClipTimerUp);
                 // Online, only the player whose turn it is ends the turn on timeout, and the other
-                // client follows through the transaction, so the end is never sent twice.
-                if (!Online.IsOnline || currentPlayer == 0 || isAnIA)
+                // client follows through the transaction, so the end is never sent twice; there it
+                // stops its timer, so the clip plays once. In first blood each side makes its own
+                // choice.
+                if (!Online.IsOnline || currentPlayer == 0 || isAnIA || currentPhase == e_GamePhase.FIRST_BLOOD)
                 {
                     if (currentPhase == e_GamePhase.FIRST_BLOOD)
                     {
@@ -760,6 +762,10 @@ public class RoundManager : MonoBehaviour
                     {
                         FinishTurn();
                     }
+                }
+                else
+                {
+                    isTimerOn = false;
                 }
             }
         }
