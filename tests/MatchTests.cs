@@ -32,13 +32,14 @@ public class MatchTests : IDisposable
 
     static bool BotTurn() => Round.currentPlayer == 1 && Round.currentPhase == Phase.PLAYCARD;
 
-    /// <summary>A player who has done the tutorial presses ButtonVsAI in the menu; runs until the three first-blood cards are dealt.</summary>
-    static void MenuMatch()
+    /// <summary>A player who has done the tutorial presses ButtonVsAI in the menu (in the test-deck mode if asked); runs until the three first-blood cards are dealt.</summary>
+    static void MenuMatch(bool testDeck = false)
     {
         Game.Boot(Scenes.FreshSave());
         PlayerPrefs.SetInt("TutoDone", 1);
         SceneManager.LoadScene("MainMenu");
         Scenes.RunUntil(() => PlayerDataManager.Instance.isInit, 20);
+        PlayerDataManager.Instance.isTesting = testDeck;
         Run("press Canvas/ButtonVsAI");
         Scenes.RunUntil(() => Round != null && Shown("Canvas/TextFirstBlood") && Me.hand.cards.Count == 3, 30);
     }
@@ -321,5 +322,81 @@ public class MatchTests : IDisposable
         Assert.True(Bot.RP < 100); // spent (a destroyed meme gives some back)
         Assert.Contains(popup.text, new[] { "DEAL", "HEAL", "ONEMORE", "DRAWMAX", "SWAP", "DESTROY" }
             .Select(t => I2.Loc.LocalizationManager.GetTermTranslation("UI_GAME/RAGE_" + t)));
+    }
+
+    [Fact]
+    public void OnlyThePlayersOwnSlotsTakeTheDraggedCardAndItTiltsAndEasesBackGradually()
+    {
+        MenuMatchToMyTurn();
+        int free = Array.FindIndex(Bot.board.boardPlacements, s => s.card == null), hand = Me.hand.cards.Count;
+        Run("down Player0/Hand/HandCard(Clone)");
+        Run("enter Player1/Board/Slot" + free);
+        Run("exit Player1/Board/Slot" + free);
+        Assert.False(Bot.board.boardPlacements[free].EffectGlow.activeSelf);
+        Run("up"); // released off the player's slots: nothing is played
+        Assert.Equal(hand, Me.hand.cards.Count);
+
+        Run("down Player0/Hand/HandCard(Clone)");
+        var card = CardSelector.Instance.selectedHandCard.transform;
+        EngineLoop.Run(0.3f);
+        Run("enter Player0/DragZone"); // the pointer moves: the card leans
+        float tilt = Math.Abs(card.rotation.y);
+        EngineLoop.Frame(); // the pointer rests: the card eases back from its own lean
+        Assert.InRange(Math.Abs(card.rotation.y), tilt / 2, tilt * 0.999f);
+    }
+
+    [Fact]
+    public void RageUnder100ShowsNoBackdrop()
+    {
+        MenuMatchToMyTurn();
+        CommandEffect.instance.ActivateRage(); // what the rage button calls
+        Assert.False(CommandEffect.instance.isOnRage);
+        Assert.False(Shown("Canvas/RageBackground") || Shown("Canvas/RagePanel"));
+    }
+
+    [Fact]
+    public void BoardMemesTriggerOnceAreHealedAndTakeOnlyTheirNewCardsEffectsWhenTransformed()
+    {
+        MenuMatchToMyTurn();
+        for (int i = 0; i < 3; i++) Run("Do_EffectDestroy MEME_ALL 0 BOTH 1"); // a pinata may fill its slot again
+        EngineLoop.Frame();
+        CardTempScript Mine(int id) => Me.board.boardPlacements.Select(s => s.card).Single(c => c && c.id == id);
+        int hp = Bot.HP;
+        Run("Do_EffectSpawn 15 OWNER BOARD_RANDOM_EMPTY_SLOT"); // Watchful Owl: at the start of your turn, 1 to the opponent
+        Run("StartTurn");
+        Assert.Equal(hp - 1, Bot.HP);
+        Run("Do_EffectTransform MEME_SPECIFIC 15 OWNER MEME_SELF 0 HAND OWNER"); // into itself: new effects
+        EngineLoop.Frame();
+        Run("StartTurn");
+        Assert.Equal(hp - 2, Bot.HP);
+        Run("Do_EffectDestroy MEME_SPECIFIC 15 OWNER 1");
+        EngineLoop.Frame();
+        Run("StartTurn"); // a destroyed meme fires no more
+        Assert.Equal(hp - 2, Bot.HP);
+
+        Run("Do_EffectSpawn 1 OWNER BOARD_RANDOM_EMPTY_SLOT"); // Sleepy Toad 2/3
+        var toad = Mine(1);
+        Run("Do_EffectDeal MEME_SPECIFIC 1 OWNER VALUE 2");
+        Run("Do_EffectHeal MEME_SPECIFIC 1 OWNER VALUE 1");
+        Assert.Equal((2, "2"), (toad.hp, toad.cardView.m_textLife.text));
+        Run("Do_EffectHeal MEME_SPECIFIC 1 OWNER VALUE 5");
+        Assert.Equal(3, toad.hp); // up to its card's HP
+        Run("Do_EffectTransform MEME_SPECIFIC 1 OWNER MEME_SPECIFIC 15 HAND OWNER");
+        Assert.Same(toad, Mine(15));
+        Run("StartTurn");
+        Assert.Equal(hp - 3, Bot.HP);
+    }
+
+    [Fact]
+    public void TheComputersDeckTakesItsMaximumFromTheTestLibraryAndAHandCardGoesBackToTheDeck()
+    {
+        MenuMatch(testDeck: true); // the computer's deck: 20 of the 20 test-deck cards
+        Assert.Equal(20, Bot.deck.cards.Count + Bot.hand.cards.Count);
+        var card = Me.hand.cards[0];
+        int deck = Me.deck.cards.Count;
+        Me.hand.ReplaceInDeck(0);
+        EngineLoop.Frame();
+        Assert.True(card == null);
+        Assert.Equal(deck + 1, Me.deck.cards.Count);
     }
 }

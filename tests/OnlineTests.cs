@@ -256,4 +256,31 @@ public class OnlineTests
         Assert.Equal(0, Round.currentPlayer);
         Assert.Equal(0, Round.players[0].nbCardPlayable);
     }
+
+    [Fact]
+    public void WhenTheOpponentStartsTheTimerChoosesTheFirstBloodAndItsLongTurnRingsOnce()
+    {
+        try
+        {
+            for (int tries = 0; tries == 0 || Round.currentPlayer == 0 && tries < 20; tries++)
+            {
+                Menu();
+                Game.Server.ComputerThinkTime = 50; // longer than the first-blood reveal and a 30 s turn
+                Press("Canvas/ButtonPlay");
+                Scenes.RunUntil(() => Round != null && Round.TextForFirstBlood.gameObject.activeSelf, 40);
+            }
+            Assert.Equal(1, Round.currentPlayer);
+            Scenes.RunUntil(() => Round.currentPhase == RoundManager.e_GamePhase.PLAYCARD, 60); // no click: at 30 s card 0
+            Assert.Equal(0, Round.firstBloodChoices[0]);
+
+            var sound = SoundManager.Instance.AudioFx;
+            Scenes.RunUntil(() => Round.imgTimer.fillAmount == 1, 40); // the opponent's turn runs out here
+            sound.PlayOneShot(null);
+            EngineLoop.Frame();
+            Assert.NotEqual(Round.ClipTimerUp, sound.lastPlayed); // not rung again each frame
+            Scenes.RunUntil(() => Round.currentPlayer == 0 && Round.currentPhase == RoundManager.e_GamePhase.PLAYCARD, 30);
+            Assert.True(Round.isTimerOn && Round.imgTimer.fillAmount < 1);
+        }
+        finally { Game.Server.ComputerThinkTime = 15; }
+    }
 }
