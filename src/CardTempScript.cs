@@ -214,7 +214,7 @@ public class CardTempScript : MonoBehaviour, IDamageable {
 	{
 		// Destroy and RemoveAt run on the same first element, so each pass shrinks the list by
 		// one. The list is rebuilt after Init from the new effects alone, as in the overload
-		// above. A card not played yet (a first-blood card) has no list to empty.
+		// above. A card not played yet (a first-blood card) has no list: OnPlayed makes it.
 		while (effects != null && effects.Count > 0)
 		{
 			A_Effect tempEffect = effects[0];
@@ -227,7 +227,8 @@ public class CardTempScript : MonoBehaviour, IDamageable {
 
 		A_Effect[] oldEffects = GetComponents<A_Effect>();
 		this.Init(_card);
-		effects = GetComponents<A_Effect>().Except(oldEffects).ToList();
+		if (effects != null)
+			effects = GetComponents<A_Effect>().Except(oldEffects).ToList();
 
         if (!RoundManager.Instance.listCardByArrival.Contains(this))
             RoundManager.Instance.listCardByArrival.Add(this);
