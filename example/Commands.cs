@@ -123,19 +123,20 @@ public static class Commands
 
     static PointerEventData Pointer() => new PointerEventData { position = Input.mousePosition };
 
-    /// <summary>Press on the object, move the pointer to screen point X Y over one second, release.</summary>
+    /// <summary>Press on the object (held S seconds more if given), move the pointer to screen point X Y over one second, release.</summary>
     static string Drag(string arg)
     {
         var p = arg.Split(' ');
-        var go = p.Length == 3 ? Find(p[0]) : null;
-        if (go == null) return "usage: drag PATH X Y (an active object)";
+        var go = p.Length == 3 || p.Length == 4 ? Find(p[0]) : null;
+        if (go == null) return "usage: drag PATH X Y [S] (an active object)";
         Vector3 from = go.transform.position;
         var to = new Vector3(float.Parse(p[1], CultureInfo.InvariantCulture), float.Parse(p[2], CultureInfo.InvariantCulture), from.z);
         Input.mousePosition = from;
         go.SendMessage("OnMouseDown");
         foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(Pointer());
-        // The press is held a frame before the pointer moves past the drag threshold (a long press).
+        // The press is held a frame (and S seconds) before the pointer moves past the drag threshold.
         EngineLoop.Frame();
+        if (p.Length == 4) EngineLoop.Run(float.Parse(p[3], CultureInfo.InvariantCulture));
         foreach (var h in go.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(Pointer());
         int frames = (int)(1f / EngineLoop.FrameStep);
         for (int i = 1; i <= frames; i++)

@@ -108,6 +108,7 @@ public class ButtonOpenBooster : MonoBehaviour
         // AudioClipsBooster needs at least as many clips as tabSteps has entries, as currentStep
         // indexes both.
         SoundManager.Instance.AudioFx.PlayOneShot(AudioClipsBooster[currentStep]);
+        oldAudioStep = currentStep;
         ToggleAll(false);
     }
 
@@ -134,9 +135,10 @@ public class ButtonOpenBooster : MonoBehaviour
         if (task.IsFaulted)
         {
             Debug.LogError(task.Exception);
-            // On failure the card back is hidden and nothing else runs, so the hidden elements and
-            // GoEnd stay as they are.
+            // On failure the card back is hidden and the end button shown, which brings back the
+            // hidden elements.
             GoCardBack.SetActive(false);
+            GoEnd.SetActive(true);
             yield break;
         }
         

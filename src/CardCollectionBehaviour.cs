@@ -70,6 +70,8 @@ public class CardCollectionBehaviour : MonoBehaviour
         }
         else
         {
+            // The list is made again, so a newly chosen filter starts from the full set.
+            collection = null;
             ChangePage(0);
         }
     }
@@ -121,8 +123,8 @@ public class CardCollectionBehaviour : MonoBehaviour
 
         if (typeFilter != e_MemeType.NONE)
         {
-            // The filtered list replaces collection, so a later call filters what is left and does
-            // not go back to the full set.
+            // The filtered list replaces collection; paging keeps it, and RefreshPage makes the
+            // full set again for a new filter.
             collection = collection.FindAll(item => item.Type == typeFilter);
         }
 
@@ -345,10 +347,10 @@ public class CardCollectionBehaviour : MonoBehaviour
             collection = new List<Data_Meme>();
             return;
         }
-        if (collection.Count < 20)
+        if (collection.Count > 0)
         {
             collection.Remove(_card.Meme);
-            ChangePage(currentPage);
+            ChangePage(0);
         }
     }
 }

@@ -89,8 +89,8 @@ public class CardDragCollectionDeckView : MonoBehaviour, IPointerDownHandler, IP
         }
         if (card.Button.interactable && card.IsForDeck)
         {
-            // A delay of 0 means LongPress runs on the next frame rather than after a hold.
-            Invoke("LongPress", 0f);
+            // LongPress runs after half a second's hold; a drag begun before then scrolls instead.
+            Invoke("LongPress", 0.5f);
         }
     }
 }

@@ -72,8 +72,8 @@ public class CardUI : MonoBehaviour
             ImgPictureBack.color = !value ? Color.white : Color.gray;
             ImgPictureFront.color = !value ? Color.white : Color.gray;
             ImgRarity.color = !value ? Color.white : Color.gray;
-            // Any change to IsDark leaves the alpha at 0.75, whether it turns dark on or off.
-            CanvasGroup.alpha = 0.75f;
+            // A dark card is drawn at 0.75 alpha, a card no longer dark at full alpha.
+            CanvasGroup.alpha = !value ? 1f : 0.75f;
         }
     }
 
@@ -141,7 +141,7 @@ public class CardUI : MonoBehaviour
         if (isCraftCard)
         {
             // Craft cards show the gold look only when at least two copies are owned.
-            if (PlayerDataManager.Instance.PlayerData.Collection[_cardUI.Id].Count < 2)
+            if (!PlayerDataManager.Instance.PlayerData.Collection.ContainsKey(_cardUI.Id) || PlayerDataManager.Instance.PlayerData.Collection[_cardUI.Id].Count < 2)
             {
                 IsPoop = false;
             }
@@ -158,20 +158,24 @@ public class CardUI : MonoBehaviour
         }
         yield return TFCG_BundleManager.Instance.StartCoroutine(TFCG_BundleManager.Instance.LoadAsset<Sprite>("cards_textures", _meme.Id + "_back", (Sprite sprite) =>
         {
-            ImgPictureBack.sprite = sprite;
+            if (Meme == _meme) ImgPictureBack.sprite = sprite;
         }));
         yield return TFCG_BundleManager.Instance.StartCoroutine(TFCG_BundleManager.Instance.LoadAsset<Sprite>("cards_textures", _meme.Id + "_front", (Sprite sprite) =>
         {
-            ImgPictureFront.sprite = sprite;
+            if (Meme == _meme) ImgPictureFront.sprite = sprite;
         }));
         yield return TFCG_BundleManager.Instance.StartCoroutine(TFCG_BundleManager.Instance.LoadAsset<AudioClip>("card_audio", _meme.Id.ToString(), (AudioClip clip) =>
         {
-            Clip = clip;
+            if (Meme == _meme) Clip = clip;
         }));
 
         // Images are hidden when their sprite failed to load, so no empty sprite is drawn.
         ImgPictureBack.gameObject.SetActive(ImgPictureBack.sprite != null);
         ImgPictureFront.gameObject.SetActive(ImgPictureFront.sprite != null);
+        if (isCraftCard && Meme == _meme)
+        {
+            AudioSource.clip = Clip;
+        }
     }
 
     public void Refresh(Data_Meme _meme)
@@ -195,7 +199,8 @@ public class CardUI : MonoBehaviour
 
         if (dataManager != null && dataManager.UseAssetBundle)
         {
-            // Loading is asynchronous, so the art appears some frames after Refresh returns.
+            // Loading is asynchronous, so the art and a craft card's clip appear some frames after
+            // Refresh returns; a load for an earlier card is not applied.
             StartCoroutine(AssignAssets(_meme));
         }
         else

@@ -290,10 +290,10 @@ public class CardView : MonoBehaviour
         }
 
         // Loads run on the bundle manager, so they continue even if this card is disabled;
-        // callbacks check the renderer still exists.
+        // callbacks check the renderer still exists and the view still shows this card.
         TFCG_BundleManager.Instance.StartCoroutine(TFCG_BundleManager.Instance.LoadAsset<Sprite>("cards_textures", m_cardData.Id + "_back", (Sprite sprite) =>
         {
-            if (m_sprCardImgBack != null && sprite != null)
+            if (m_sprCardImgBack != null && sprite != null && this.m_cardData == m_cardData)
             {
                 m_sprCardImgBack.sprite = sprite;
             }
@@ -302,7 +302,7 @@ public class CardView : MonoBehaviour
 
         TFCG_BundleManager.Instance.StartCoroutine(TFCG_BundleManager.Instance.LoadAsset<Sprite>("cards_textures", m_cardData.Id + "_front", (Sprite sprite) =>
         {
-            if (m_sprCardImgFront != null && sprite != null)
+            if (m_sprCardImgFront != null && sprite != null && this.m_cardData == m_cardData)
             {
                 m_sprCardImgFront.sprite = sprite;
             }
@@ -310,7 +310,7 @@ public class CardView : MonoBehaviour
 
         TFCG_BundleManager.Instance.StartCoroutine(TFCG_BundleManager.Instance.LoadAsset<AudioClip>("card_audio", m_cardData.Id.ToString(), (AudioClip Clip) =>
         {
-            if (Clip)
+            if (Clip && this.m_cardData == m_cardData)
             {
                 clip = Clip;
             }

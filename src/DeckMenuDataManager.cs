@@ -397,10 +397,10 @@ public class DeckMenuDataManager : MonoBehaviour
             }
         }
 
-        // Marks gold on the strip. With copies grouped by id, the first copy is gold if the card
-        // has any gold, and later copies only if GoldCount > 1, so at most two copies ever show
-        // gold.
+        // Marks gold on the strip. With copies grouped by id, copy n of a card (from 0) is gold
+        // while n is below its GoldCount.
         int lastID = -1;
+        int copy = 0;
         if (Deck.Cards.Count > 0)
         {
             foreach (var item in cardsDeckBot)
@@ -409,9 +409,10 @@ public class DeckMenuDataManager : MonoBehaviour
                 {
                     break;
                 }
+                copy = item.Id == lastID ? copy + 1 : 0;
                 if (Deck.Cards.ContainsKey(item.Id))
                 {
-                    if ((item.Id != lastID && Deck.Cards[item.Id].GoldCount > 0) || (item.Id == lastID && Deck.Cards[item.Id].GoldCount > 1))
+                    if (Deck.Cards[item.Id].GoldCount > copy)
                     {
                         item.IsPoop = true;
                     }

@@ -303,7 +303,7 @@ public class DeckMenuTransitionManager : MonoBehaviour
     private void SwitchMenu(CanvasGroup _menuFrom, CanvasGroup _menuTo, bool _delay = false)
     {
         if (_menuFrom)
-            _menuFrom.DOFade(0, TransitionSpeed).OnComplete(ActivateObjects(_menuFrom.gameObject, false));
+            _menuFrom.DOFade(0, TransitionSpeed).OnComplete(() => ActivateObjects(_menuFrom.gameObject, false));
         if (_menuTo)
         {
             _menuTo.gameObject.SetActive(true);

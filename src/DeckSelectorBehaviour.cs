@@ -27,9 +27,9 @@ public class DeckSelectorBehaviour : MonoBehaviour
         get { return currentIdDeck; }
         set
         {
-            // Wraps the index into 0..decksAvailable-1; with 0 decks available Mathf.Repeat has a
-            // zero length, which makes the indexing below unreliable.
-            currentIdDeck = (int)Mathf.Repeat(value, decksAvailable);
+            // Wraps the index into 0..decksAvailable-1; with no deck available the first deck is
+            // shown, as Mathf.Repeat has no length to wrap in.
+            currentIdDeck = decksAvailable > 0 ? (int)Mathf.Repeat(value, decksAvailable) : 0;
             ImgAvatar.sprite = SpsAvatars[PlayerDataManager.Instance.PlayerData.Decks[currentIdDeck].Avatar];
             ImgAvatar.SetNativeSize();
             TextDeckName.text = PlayerDataManager.Instance.PlayerData.Decks[currentIdDeck].Name;

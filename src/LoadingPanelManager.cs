@@ -60,7 +60,7 @@ public class LoadingPanelManager : MonoBehaviour
     //============================
     public IDisposable ShowLoading(string _message, bool _withImage = false, bool _immediate = false,bool _isError = false)
     {
-        StartLoading (_message, _withImage, _immediate);
+        StartLoading (_message, _withImage, _immediate, _isError);
         // Disposing the returned handle hides the overlay at once, so a using block always closes
         // it.
         return new Stormancer.DisposableAction(() => StopLoading());
@@ -83,7 +83,8 @@ public class LoadingPanelManager : MonoBehaviour
         TLoading.gameObject.SetActive(true);
 
         // This rotates a full turn every 2 seconds and loops forever with Incremental, so it only
-        // stops when the tween is killed in StopLoading.
+        // stops when the tween is killed in StopLoading, or here when a loading starts again.
+        tweenLoading.Kill(false);
         tweenLoading = TLoading.DORotate(new Vector3(0, 0, -360f), 2f, RotateMode.FastBeyond360).SetLoops(-1, LoopType.Incremental).SetEase(Ease.Linear);
 
         BackgroundTransparent.raycastTarget = true;

@@ -12,6 +12,7 @@ public class SettingPanelBehaviour : MonoBehaviour
 
     private void Awake()
     {
+        currentIndexLang = LocalizationManager.GetAllLanguages().IndexOf(LocalizationManager.CurrentLanguage);
         ChangeLang(0);
     }
 

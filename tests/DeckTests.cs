@@ -104,17 +104,17 @@ public class DeckTests
         var pdm = LogIn(save);
         OpenDeck(1);
         Assert.Equal("Deck 00/20", Text(Menu + "MenuDeck/TextDeckCount"));
-        // Nine cards twice each from the card's preview, the tenth by the long-press drag onto the strip.
+        // Nine cards twice each from the card's preview, the tenth by a long press (held half a second) dragged onto the strip.
         for (int i = 0; i < 9; i++)
             Do("press " + Builder + "Card" + i, "press " + Preview + "ButtonAddToDeck", "press " + Preview + "ButtonAddToDeck", "press " + Preview + "ButtonClose");
-        Do("press " + Menu + "MenuBuilder/ButtonNext", "wait 0.5", "drag " + Builder + "Card0 0 -450", "drag " + Builder + "Card0 0 -450");
+        Do("press " + Menu + "MenuBuilder/ButtonNext", "wait 0.5", "drag " + Builder + "Card0 0 -450 0.5", "drag " + Builder + "Card0 0 -450 0.5");
         Assert.Equal("Deck 20/20", Text(Menu + "MenuDeck/TextDeckCount"));
         Assert.Equal(20, Names(Strip, 20).Count);
 
         Do("press " + Strip + "Card0");
         Assert.Equal("Deck 19/20", Text(Menu + "MenuDeck/TextDeckCount"));
         Assert.False(Interactable(Menu + "MenuDeck/ButtonValidate"));
-        Do("press " + Menu + "MenuBuilder/ButtonPrev", "wait 0.5", "drag " + Builder + "Card7 0 -450");
+        Do("press " + Menu + "MenuBuilder/ButtonPrev", "wait 0.5", "drag " + Builder + "Card7 0 -450 0.5");
         Assert.True(Interactable(Menu + "MenuDeck/ButtonValidate"));
         Do("press " + Menu + "MenuDeck/ButtonValidate", "press " + Menu + "Confirm/ButtonConfirm", "wait 1");
 
@@ -234,7 +234,7 @@ public class DeckTests
         Assert.True(Interactable(Menu + "MenuDeck/ButtonValidate"));
         // Every copy is in the deck: the collection's cards are dark and can't be dragged in.
         Assert.True(Commands.Find(Builder + "Card0").GetComponent<CardUI>().IsDark);
-        Do("drag " + Builder + "Card0 0 -450");
+        Do("drag " + Builder + "Card0 0 -450 0.5");
         Assert.Equal(20, Data.Deck.GetCount());
 
         Do("press " + Strip + "Card0");
@@ -249,13 +249,13 @@ public class DeckTests
         Do("press " + Menu + "Files/Deck0", "wait 1", "press " + Builder + "Card0");
         Assert.Equal("Alarm Clock", Text(Preview + "Card/Name"));
         Assert.Equal("not interactable: " + Preview + "ButtonAddToDeck", Commands.Run("press " + Preview + "ButtonAddToDeck"));
-        Do("press " + Preview + "ButtonClose", "drag " + Builder + "Card0 0 -450");
+        Do("press " + Preview + "ButtonClose", "drag " + Builder + "Card0 0 -450 0.5");
         Assert.Equal(20, Data.Deck.GetCount());
 
         // An empty deck takes the two copies owned, not a third.
         Do("press " + Menu + "MenuDeck/ButtonBack", "press " + Menu + "Confirm/ButtonConfirm", "wait 1", "press " + Menu + "Files/Deck1", "wait 1");
         string card = Text(Builder + "Card1/Name");
-        for (int i = 0; i < 3; i++) Do("drag " + Builder + "Card1 0 -450");
+        for (int i = 0; i < 3; i++) Do("drag " + Builder + "Card1 0 -450 0.5");
         Assert.Equal(new[] { card, card }, Names(Strip, 20));
         Assert.True(Commands.Find(Builder + "Card1").GetComponent<CardUI>().IsDark);
         Do("press " + Builder + "Card1");
@@ -344,7 +344,7 @@ public class DeckTests
         Do("press " + Menu + "MenuBuilder/ToggleAllCards");
         Assert.Equal("Alarm Clock", Text(Builder + "Card0/Name"));
         Assert.Equal(0.25f, Alpha(Builder + "Card0"));
-        Do("drag " + Builder + "Card0 0 -450");
+        Do("drag " + Builder + "Card0 0 -450 0.5");
         Assert.Empty(Data.Deck.Cards);
         for (int page = 1; page < 5; page++) Do("press " + Menu + "MenuBuilder/ButtonNext", "wait 0.5");
         Assert.Equal(4, Names(Builder).Count);
