@@ -211,21 +211,24 @@ public class CardCollectionBehaviour : MonoBehaviour
                     {
                         cards[i].Refresh(collection[i + numCard]);
                     }
+                    // A card missing from the player's collection counts as not owned.
+                    Dto.CardQuantity quantity;
+                    if (!PlayerDataManager.Instance.PlayerData.Collection.TryGetValue(cards[i].Id, out quantity)) quantity = new Dto.CardQuantity();
                     if (isSecondCards)
                     {
                         // The second-copy grid shows a slot only when exactly two copies are
                         // owned, and shows the gold look only when more than one gold copy is
                         // owned.
-                        canvasGroups[i].alpha = PlayerDataManager.Instance.PlayerData.Collection[cards[i].Id].Count == 2 ? 1f : 0f;
-                        cards[i].IsPoop = PlayerDataManager.Instance.PlayerData.Collection[cards[i].Id].GoldCount > 1;
+                        canvasGroups[i].alpha = quantity.Count == 2 ? 1f : 0f;
+                        cards[i].IsPoop = quantity.GoldCount > 1;
                     }
                     else
                     {
                         // Cards that are not owned are drawn at 25% opacity.
-                        canvasGroups[i].alpha = PlayerDataManager.Instance.PlayerData.Collection[cards[i].Id].Count < 1 ? 0.25f : 1f;
-                        cards[i].IsPoop = PlayerDataManager.Instance.PlayerData.Collection[cards[i].Id].GoldCount > 0;
+                        canvasGroups[i].alpha = quantity.Count < 1 ? 0.25f : 1f;
+                        cards[i].IsPoop = quantity.GoldCount > 0;
                     }
-                    cards[i].CardQuantity = PlayerDataManager.Instance.PlayerData.Collection[cards[i].Id];
+                    cards[i].CardQuantity = quantity;
                 }
                 else
                 {

@@ -421,4 +421,57 @@ public class DeckTests
         }
         finally { Spil.Instance.Events.Clear(); }
     }
+
+    [Fact]
+    public void AMenuFadesOutBeforeItHidesAndOnlyAHeldCardIsDraggedIn()
+    {
+        LogIn();
+        Do("press Canvas/Home/ButtonDecks", "press " + Menu + "Files/Deck1", "wait 0.2");
+        Assert.True(Shown(Menu + "MenuSelection"));
+        Assert.InRange(Alpha(Menu + "MenuSelection"), 0.1f, 0.9f);
+        Do("wait 1");
+        Assert.False(Shown(Menu + "MenuSelection"));
+
+        // A swipe scrolls the collection; a card held half a second is dragged into the deck.
+        Do("drag " + Builder + "Card0 0 -450");
+        Assert.Empty(Data.Deck.Cards);
+        Do("drag " + Builder + "Card0 0 -450 0.5");
+        Assert.Equal(1, Data.Deck.GetCount());
+    }
+
+    [Fact]
+    public void TheCollectionShowsAFewFilteredCardsAndACardMissingFromTheProfile()
+    {
+        LogIn();
+        // A card the profile does not list yet (one newer than the profile) shows as not owned.
+        OnServer(p => p.Collection.Remove(51));
+        OpenCollection();
+        Assert.Equal("Alarm Clock", Text(Browser + "Card0/Name"));
+        Assert.Equal(0.25f, Alpha(Browser + "Card0"));
+        Do("press " + Browser + "Card0");
+        Assert.Equal("Alarm Clock", Text(Preview + "Card/Name"));
+        Assert.Equal("50", Text(Preview + "ButtonCraft/TextCraftCost"));
+
+        // Six Pinata cards: one page, one dot.
+        Do("press " + Preview + "ButtonClose", "press " + Menu + "MenuCollection/PaperFilter/Pinata");
+        Assert.Equal(6, Names(Browser).Count);
+        Assert.True(Shown(Menu + "MenuCollection/Points/Point0"));
+        Assert.False(Shown(Menu + "MenuCollection/Points/Point1"));
+        Assert.False(Interactable(Menu + "MenuCollection/ButtonNext"));
+    }
+
+    [Fact]
+    public void TheHomePickerPagesTheDeckToItsLastCardsEachTimeItShows()
+    {
+        LogIn();
+        for (int i = 0; i < 6; i++) Do("press " + Picker + "DeckCards/ButtonNext");
+        Assert.Equal(2, Names(Picker + "DeckCards/Cards/", 3).Count);
+        Assert.False(Interactable(Picker + "DeckCards/ButtonNext"));
+
+        // Shown again after the deck menu: the same twenty cards from the first page.
+        Do("press Canvas/Home/ButtonDecks", "press " + Menu + "MenuSelection/ButtonClose");
+        for (int i = 0; i < 6; i++) Do("press " + Picker + "DeckCards/ButtonNext");
+        Assert.Equal(2, Names(Picker + "DeckCards/Cards/", 3).Count);
+        Assert.False(Interactable(Picker + "DeckCards/ButtonNext"));
+    }
 }

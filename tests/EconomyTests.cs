@@ -314,4 +314,23 @@ public class EconomyTests
         Assert.Equal(3, Pdm.PlayerData.TrollWheelAvailable);
         SpilEvents.Clear();
     }
+
+    [Fact]
+    public void AFailedBoosterOpeningEndsAndBringsThePanelBack()
+    {
+        Login();
+        Game.Server.Refused.Add("profile.openbooster");
+        try
+        {
+            var open = OpenBooster(0);
+            Assert.Empty(Shown(open));
+            Assert.Equal("", Commands.Run("press Canvas/BoosterPanel/ButtonEnd"));
+            Commands.Run("wait 3");
+            Assert.False(open.GoEnd.activeSelf);
+            Assert.NotNull(Commands.Find("Canvas/BoosterPanel/ButtonBack"));
+            Assert.NotNull(Commands.Find("Canvas/BoosterPanel/Slots/Booster0/Ticket"));
+        }
+        finally { Game.Server.Refused.Clear(); }
+        Assert.Equal(1, ServerProfile.Boosters[0]);
+    }
 }

@@ -199,4 +199,25 @@ public class MenuTests : IDisposable
         Assert.False(CardSelector.Instance.m_followMouse);
         Assert.True((new Vector3(0, 21, -10.5f) - card.localPosition).magnitude < 0.05f, "the card is lifted again");
     }
+
+    [Fact]
+    public void TheChosenLanguageStaysWhenTheMenuIsLoadedAgain()
+    {
+        Start(Scenes.FreshSave());
+        Run("press Canvas/Settings/ButtonSettings");
+        Run("press " + Panel + "ButtonLangNext");
+        SceneManager.LoadScene("MainMenu");
+        EngineLoop.Frame();
+        Assert.Equal("French", LocalizationManager.CurrentLanguage);
+        Run("press Canvas/Settings/ButtonSettings");
+        Assert.Equal("Français", Text(Panel + "TextLang"));
+    }
+
+    [Fact]
+    public void ALoadingShownAsAnErrorIsRed()
+    {
+        Start(Scenes.FreshSave());
+        LoadingPanelManager.Instance.ShowLoading("UI/LOADING_BAD", false, true, true);
+        Assert.Equal(Color.red, LoadingPanelManager.Instance.Message.color);
+    }
 }
