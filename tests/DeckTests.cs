@@ -446,7 +446,7 @@ public class DeckTests
         // A card the profile does not list yet (one newer than the profile) shows as not owned.
         OnServer(p => p.Collection.Remove(51));
         OpenCollection();
-        Assert.Equal("Alarm Clock", Text(Browser + "Card0/Name"));
+        Assert.Equal(new[] { "Alarm Clock", "Angry Bee" }, Names(Browser).Take(2));
         Assert.Equal(0.25f, Alpha(Browser + "Card0"));
         Do("press " + Browser + "Card0");
         Assert.Equal("Alarm Clock", Text(Preview + "Card/Name"));
