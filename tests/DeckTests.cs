@@ -104,17 +104,17 @@ public class DeckTests
         var pdm = LogIn(save);
         OpenDeck(1);
         Assert.Equal("Deck 00/20", Text(Menu + "MenuDeck/TextDeckCount"));
-        // Nine cards twice each from the card's preview, the tenth by the long-press drag onto the strip.
+        // Nine cards twice each from the card's preview, the tenth by a long press (held half a second) dragged onto the strip.
         for (int i = 0; i < 9; i++)
             Do("press " + Builder + "Card" + i, "press " + Preview + "ButtonAddToDeck", "press " + Preview + "ButtonAddToDeck", "press " + Preview + "ButtonClose");
-        Do("press " + Menu + "MenuBuilder/ButtonNext", "wait 0.5", "drag " + Builder + "Card0 0 -450", "drag " + Builder + "Card0 0 -450");
+        Do("press " + Menu + "MenuBuilder/ButtonNext", "wait 0.5", "drag " + Builder + "Card0 0 -450 0.5", "drag " + Builder + "Card0 0 -450 0.5");
         Assert.Equal("Deck 20/20", Text(Menu + "MenuDeck/TextDeckCount"));
         Assert.Equal(20, Names(Strip, 20).Count);
 
         Do("press " + Strip + "Card0");
         Assert.Equal("Deck 19/20", Text(Menu + "MenuDeck/TextDeckCount"));
         Assert.False(Interactable(Menu + "MenuDeck/ButtonValidate"));
-        Do("press " + Menu + "MenuBuilder/ButtonPrev", "wait 0.5", "drag " + Builder + "Card7 0 -450");
+        Do("press " + Menu + "MenuBuilder/ButtonPrev", "wait 0.5", "drag " + Builder + "Card7 0 -450 0.5");
         Assert.True(Interactable(Menu + "MenuDeck/ButtonValidate"));
         Do("press " + Menu + "MenuDeck/ButtonValidate", "press " + Menu + "Confirm/ButtonConfirm", "wait 1");
 
@@ -234,7 +234,7 @@ public class DeckTests
         Assert.True(Interactable(Menu + "MenuDeck/ButtonValidate"));
         // Every copy is in the deck: the collection's cards are dark and can't be dragged in.
         Assert.True(Commands.Find(Builder + "Card0").GetComponent<CardUI>().IsDark);
-        Do("drag " + Builder + "Card0 0 -450");
+        Do("drag " + Builder + "Card0 0 -450 0.5");
         Assert.Equal(20, Data.Deck.GetCount());
 
         Do("press " + Strip + "Card0");
@@ -249,13 +249,13 @@ public class DeckTests
         Do("press " + Menu + "Files/Deck0", "wait 1", "press " + Builder + "Card0");
         Assert.Equal("Alarm Clock", Text(Preview + "Card/Name"));
         Assert.Equal("not interactable: " + Preview + "ButtonAddToDeck", Commands.Run("press " + Preview + "ButtonAddToDeck"));
-        Do("press " + Preview + "ButtonClose", "drag " + Builder + "Card0 0 -450");
+        Do("press " + Preview + "ButtonClose", "drag " + Builder + "Card0 0 -450 0.5");
         Assert.Equal(20, Data.Deck.GetCount());
 
         // An empty deck takes the two copies owned, not a third.
         Do("press " + Menu + "MenuDeck/ButtonBack", "press " + Menu + "Confirm/ButtonConfirm", "wait 1", "press " + Menu + "Files/Deck1", "wait 1");
         string card = Text(Builder + "Card1/Name");
-        for (int i = 0; i < 3; i++) Do("drag " + Builder + "Card1 0 -450");
+        for (int i = 0; i < 3; i++) Do("drag " + Builder + "Card1 0 -450 0.5");
         Assert.Equal(new[] { card, card }, Names(Strip, 20));
         Assert.True(Commands.Find(Builder + "Card1").GetComponent<CardUI>().IsDark);
         Do("press " + Builder + "Card1");
@@ -344,7 +344,7 @@ public class DeckTests
         Do("press " + Menu + "MenuBuilder/ToggleAllCards");
         Assert.Equal("Alarm Clock", Text(Builder + "Card0/Name"));
         Assert.Equal(0.25f, Alpha(Builder + "Card0"));
-        Do("drag " + Builder + "Card0 0 -450");
+        Do("drag " + Builder + "Card0 0 -450 0.5");
         Assert.Empty(Data.Deck.Cards);
         for (int page = 1; page < 5; page++) Do("press " + Menu + "MenuBuilder/ButtonNext", "wait 0.5");
         Assert.Equal(4, Names(Builder).Count);
@@ -420,5 +420,58 @@ public class DeckTests
             Assert.Equal(1, pdm.PlayerData.Collection[2].GoldCount);
         }
         finally { Spil.Instance.Events.Clear(); }
+    }
+
+    [Fact]
+    public void AMenuFadesOutBeforeItHidesAndOnlyAHeldCardIsDraggedIn()
+    {
+        LogIn();
+        Do("press Canvas/Home/ButtonDecks", "press " + Menu + "Files/Deck1", "wait 0.2");
+        Assert.True(Shown(Menu + "MenuSelection"));
+        Assert.InRange(Alpha(Menu + "MenuSelection"), 0.1f, 0.9f);
+        Do("wait 1");
+        Assert.False(Shown(Menu + "MenuSelection"));
+
+        // A swipe scrolls the collection; a card held half a second is dragged into the deck.
+        Do("drag " + Builder + "Card0 0 -450");
+        Assert.Empty(Data.Deck.Cards);
+        Do("drag " + Builder + "Card0 0 -450 0.5");
+        Assert.Equal(1, Data.Deck.GetCount());
+    }
+
+    [Fact]
+    public void TheCollectionShowsAFewFilteredCardsAndACardMissingFromTheProfile()
+    {
+        LogIn();
+        // A card the profile does not list yet (one newer than the profile) shows as not owned.
+        OnServer(p => p.Collection.Remove(51));
+        OpenCollection();
+        Assert.Equal(new[] { "Alarm Clock", "Angry Bee" }, Names(Browser).Take(2));
+        Assert.Equal(0.25f, Alpha(Browser + "Card0"));
+        Do("press " + Browser + "Card0");
+        Assert.Equal("Alarm Clock", Text(Preview + "Card/Name"));
+        Assert.Equal("50", Text(Preview + "ButtonCraft/TextCraftCost"));
+
+        // Six Pinata cards: one page, one dot.
+        Do("press " + Preview + "ButtonClose", "press " + Menu + "MenuCollection/PaperFilter/Pinata");
+        Assert.Equal(6, Names(Browser).Count);
+        Assert.True(Shown(Menu + "MenuCollection/Points/Point0"));
+        Assert.False(Shown(Menu + "MenuCollection/Points/Point1"));
+        Assert.False(Interactable(Menu + "MenuCollection/ButtonNext"));
+    }
+
+    [Fact]
+    public void TheHomePickerPagesTheDeckToItsLastCardsEachTimeItShows()
+    {
+        LogIn();
+        for (int i = 0; i < 6; i++) Do("press " + Picker + "DeckCards/ButtonNext");
+        Assert.Equal(2, Names(Picker + "DeckCards/Cards/", 3).Count);
+        Assert.False(Interactable(Picker + "DeckCards/ButtonNext"));
+
+        // Shown again after the deck menu: the same twenty cards from the first page.
+        Do("press Canvas/Home/ButtonDecks", "press " + Menu + "MenuSelection/ButtonClose");
+        for (int i = 0; i < 6; i++) Do("press " + Picker + "DeckCards/ButtonNext");
+        Assert.Equal(2, Names(Picker + "DeckCards/Cards/", 3).Count);
+        Assert.False(Interactable(Picker + "DeckCards/ButtonNext"));
     }
 }
