@@ -76,47 +76,53 @@ public class DataManager : SingletonPattern<DataManager>
             if (profileServiceTask.IsFaulted)
             {
                 Debug.LogError(profileServiceTask.Exception);
-                // Ending here skips LoadCacheFile, so this file's step is never counted.
-                yield break;
-            }
-
-            profileService = profileServiceTask.Result;
-
-            string url = dataLoader.GetJsonUrl((int)_urlType);
-
-            string stormancerJsonIdentifier = string.Empty;
-
-            // These identifiers are the server-side keys for each file. Any e_JsonUrlType not
-            // listed here sends an empty identifier.
-            switch (_urlType)
-            {
-                case e_JsonUrlType.EXPORT_CARDS: stormancerJsonIdentifier = "cardList"; break;
-                case e_JsonUrlType.EXPORT_CARD_EXTENSIONS: stormancerJsonIdentifier = "extensions"; break;
-                case e_JsonUrlType.EXPORT_CARD_RARITIES: stormancerJsonIdentifier = "rarities"; break;
-                case e_JsonUrlType.EXPORT_CARD_TYPES: stormancerJsonIdentifier = "types"; break;
-                case e_JsonUrlType.EXPORT_CONFIG: stormancerJsonIdentifier = "config"; break;
-            }
-
-            // Hash validation
-            var hashValidation = profileService.ValidateHash(stormancerJsonIdentifier, localMD5);
-            yield return hashValidation.AsCouroutine();
-
-            Dto.SingleHashValidationResult hashValidationResult = hashValidation.Result;
-
-            if (!hashValidationResult.Success)
-            {
-                Debug.Log("Hashes pb " + url + " / " + hashValidationResult.Url);
+                // Without the service the hash is not checked: the file counts as changed and is
+                // downloaded from its default URL.
                 hashIsValid = false;
-
-                // The server supplies the address to download from when the hashes differ. It is
-                // handed to the loader below as the URL to use instead of the default one.
-                newUrl_WhenHashNotValid = hashValidationResult.Url;
-                Debug.Log("New  url " + newUrl_WhenHashNotValid);
             }
             else
             {
-                Debug.Log("Hashes validated for " + _urlType + " ( " + url + ")");
-                hashIsValid = true;
+                profileService = profileServiceTask.Result;
+
+                string url = dataLoader.GetJsonUrl((int)_urlType);
+
+                string stormancerJsonIdentifier = string.Empty;
+
+                // These identifiers are the server-side keys for each file. Any e_JsonUrlType not
+                // listed here sends an empty identifier.
+                switch (_urlType)
+                {
+                    case e_JsonUrlType.EXPORT_CARDS: stormancerJsonIdentifier = "cardList"; break;
+                    case e_JsonUrlType.EXPORT_CARD_EXTENSIONS: stormancerJsonIdentifier = "extensions"; break;
+                    case e_JsonUrlType.EXPORT_CARD_RARITIES: stormancerJsonIdentifier = "rarities"; break;
+                    case e_JsonUrlType.EXPORT_CARD_TYPES: stormancerJsonIdentifier = "types"; break;
+                    case e_JsonUrlType.EXPORT_CONFIG: stormancerJsonIdentifier = "config"; break;
+                }
+
+                // Hash validation
+                var hashValidation = profileService.ValidateHash(stormancerJsonIdentifier, localMD5);
+                yield return hashValidation.AsCouroutine();
+
+                // A failed check counts as a mismatch: the file is downloaded from its default URL.
+                if (hashValidation.IsFaulted)
+                    Debug.LogError(hashValidation.Exception);
+                Dto.SingleHashValidationResult hashValidationResult = hashValidation.IsFaulted ? new Dto.SingleHashValidationResult() : hashValidation.Result;
+
+                if (!hashValidationResult.Success)
+                {
+                    Debug.Log("Hashes pb " + url + " / " + hashValidationResult.Url);
+                    hashIsValid = false;
+
+                    // The server supplies the address to download from when the hashes differ. It is
+                    // handed to the loader below as the URL to use instead of the default one.
+                    newUrl_WhenHashNotValid = hashValidationResult.Url;
+                    Debug.Log("New  url " + newUrl_WhenHashNotValid);
+                }
+                else
+                {
+                    Debug.Log("Hashes validated for " + _urlType + " ( " + url + ")");
+                    hashIsValid = true;
+                }
             }
 
         }
@@ -158,8 +164,10 @@ public class DataManager : SingletonPattern<DataManager>
                 // Action to perform according to a certain URL Request we just executed
                 if (DataManager.RequestOrResponseContainsError(request, response))
                 {
-                    // A failed request returns before LoadCacheFile, so the step counter is not
-                    // advanced for this file.
+                    // A failed request keeps the cached copy and loads it; without one the step
+                    // counter is not advanced for this file.
+                    if (ES2.Exists(filePath))
+                        LoadCacheFile(_urlType);
                     return;
                 }
 
@@ -208,8 +216,8 @@ public class DataManager : SingletonPattern<DataManager>
     IEnumerator WaitForData()
     {
         // Five is the number of loaders: rules, types, rarities, extensions and cards each add
-        // exactly one to loadingData_Step. If a download fails, or the profile service is faulted,
-        // that loader never runs and this loop keeps waiting.
+        // exactly one to loadingData_Step. If a download fails with no cached copy, that loader
+        // never runs and this loop keeps waiting.
         while (loadingData_Step < 5)
         {
             yield return 0;
@@ -556,16 +564,16 @@ public class DataManager : SingletonPattern<DataManager>
     }
 
     /// <summary>
-    /// Only a Finished state counts as success. States not listed here also return false, so the
-    /// caller goes on to read the response.
+    /// Only a Finished state without an HTTP error status counts as success. States not listed here
+    /// also return false, so the caller goes on to read the response.
     /// </summary>
     public static bool RequestOrResponseContainsError(HTTPRequest request, HTTPResponse response)
     {
         switch (request.State)
         {
-            // The request finished without any problem.
+            // The request finished; an HTTP error status (404, 500...) is an error too.
             case HTTPRequestStates.Finished:
-                return false;
+                return response.StatusCode >= 400;
 
             // The request finished with an unexpected error. The request's Exception property may contain more info about the error.
             case HTTPRequestStates.Error:
@@ -812,8 +820,13 @@ public class DataManager : SingletonPattern<DataManager>
                             carEffect.effectType = e_EffectType.SWAP;
                         }
                         break;
-                    // An unrecognised type leaves carEffect null.
+                    // An unrecognised type gets a plain effect whose type is none of the known ones,
+                    // which PopulateData keeps as a plain Data_Effect.
                     default:
+                        {
+                            carEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect>(jsonList[i]["effects"][j].ToJson());
+                            carEffect.effectType = (e_EffectType)(-1);
+                        }
                         break;
                 }
 

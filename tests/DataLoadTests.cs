@@ -39,4 +39,18 @@ public class DataLoadTests
             Assert.All(ofType, e => Assert.IsType(cls, e));
         }
     }
+
+    [Fact]
+    public void AnEffectOfAnUnknownTypeLoadsAsAPlainEffect()
+    {
+        Scenes.Load("MainMenu");
+        var data = DataManager.Instance;
+        data.DataContentAsset = new UnityEngine.TextAsset(Game.DataFile("Cards.json").text.Replace("\"SwapEffect\"", "\"NewEffect\""));
+        data.StartCoroutine(data.FetchTfcqData());
+        Scenes.RunUntil(() => data.isPopulateFinished, 2);
+
+        var effects = data.Memes.Values.SelectMany(m => m.Effects).ToList();
+        Assert.Single(effects, e => e.GetType() == typeof(Data_Effect));
+        Assert.DoesNotContain(effects, e => e.Type == e_EffectType.SWAP);
+    }
 }

@@ -159,4 +159,57 @@ public class ProdDataTests : IDisposable
             listener.Dispose();
         }
     }
+
+    /// <summary>A cached file whose download fails (an HTTP error status, a refused connection) is kept and loaded.</summary>
+    [Theory]
+    [InlineData("http://127.0.0.1:8765/gone-")]
+    [InlineData("http://127.0.0.1:1/")]
+    public void AFailedDownloadKeepsAndLoadsTheCachedFile(string failingUrl)
+    {
+        string serverData = Scenes.FreshSave();
+        Directory.CreateDirectory(serverData);
+        foreach (var (_, file) in Files) File.Copy(Path.Combine(Game.DataFolder, file), Path.Combine(serverData, file));
+        Game.Server.DataFolder = serverData;
+        string save = Scenes.FreshSave();
+        Start(save);
+        Scenes.RunUntil(() => PlayerDataManager.Instance.isInit, 20);
+        string cached = File.ReadAllText(Path.Combine(save, "DataSet.tfcg"));
+
+        string rules = Path.Combine(serverData, "RulesSet.json");
+        File.WriteAllText(rules, File.ReadAllText(rules).Replace("\"player_start_hp\": 20", "\"player_start_hp\": 25"));
+        DataLoader.BaseUrl = failingUrl;
+        Start(save);
+        Scenes.RunUntil(() => PlayerDataManager.Instance.isInit, 20);
+        Assert.Equal(cached, File.ReadAllText(Path.Combine(save, "DataSet.tfcg")));
+        Assert.Equal(20, DataManager.Instance.GlobalDataSets.Single().Player_StartHp);
+    }
+
+    /// <summary>A hash that cannot be checked (the check refused, the service out of reach) counts as changed: the file is downloaded.</summary>
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AnUncheckedHashDownloadsTheFiles(bool serviceDown)
+    {
+        string endpoint = ClientProvider.ServerEndpoint;
+        Game.Server.Refused.Add("profile.validatehash");
+        try
+        {
+            string save = Scenes.FreshSave();
+            Start(save);
+            var data = DataManager.Instance;
+            if (serviceDown)
+            {
+                ClientProvider.ServerEndpoint = "nowhere";
+                data.StartCoroutine(data.FetchTfcqData());
+            }
+            Scenes.RunUntil(() => data.isPopulateFinished, 20);
+            foreach (var (cache, file) in Files)
+                Assert.Equal(File.ReadAllText(Path.Combine(Game.DataFolder, file)), File.ReadAllText(Path.Combine(save, cache)));
+        }
+        finally
+        {
+            ClientProvider.ServerEndpoint = endpoint;
+            Game.Server.Refused.Clear();
+        }
+    }
 }
