@@ -168,6 +168,7 @@ public class ContactServer : MonoBehaviour
                 Debug.LogError(profileTask.Exception);
                 yield break;
             }
+            playerProfile = profileTask.Result;
         }
 
         Task<Stormancer.Plugins.Friends.FriendsService> taskFriend = ClientProvider.GetService<Stormancer.Plugins.Friends.FriendsService>("services");
@@ -215,13 +216,15 @@ public class ContactServer : MonoBehaviour
         }
 
         var clock = clockTask.Result;
-        yield return clock.SyncServerTime().AsCouroutine();
+        Task syncTask = clock.SyncServerTime();
+        yield return syncTask.AsCouroutine();
 
         Debug.Log("server time is " + clock.ServerTime);
 
         // Daily reward reset needs a full 24 hours. Last reward 10:00 and now 09:59 the next day
-        // gives 0.999 days, so no reset. The date and the count of 3 are saved with ES2.
-        if ((clock.ServerTime - PlayerDataManager.Instance.lastRewardDate).TotalDays >= 1)
+        // gives 0.999 days, so no reset. The date and the count of 3 are saved with ES2. A failed
+        // sync leaves the reset for a later login.
+        if (!syncTask.IsFaulted && (clock.ServerTime - PlayerDataManager.Instance.lastRewardDate).TotalDays >= 1)
         {
             PlayerDataManager.Instance.lastRewardDate = clock.ServerTime;
             ES2.Save(PlayerDataManager.Instance.lastRewardDate, "lastRewardDate");
@@ -250,9 +253,9 @@ public class ContactServer : MonoBehaviour
         // Set only once the data fetch has finished.
         PlayerDataManager.Instance.isInit = true;
 
-        // Pads the profile to at least four decks. With two decks each check adds one, and the
-        // fourth is named "---".
-        if (PlayerDataManager.Instance.PlayerData.Decks.Count < 3)
+        // Pads the profile to at least four decks: up to three unnamed ones, then a fourth named
+        // "---".
+        while (PlayerDataManager.Instance.PlayerData.Decks.Count < 3)
         {
             PlayerDataManager.Instance.PlayerData.Decks.Add(new Dto.Deck());
         }

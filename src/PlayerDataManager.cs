@@ -163,7 +163,7 @@ public class PlayerDataManager : MonoBehaviour
 
         // A missing key leaves the field at its inline default.
         if(ES2.Exists("isRateOK"))
-            isRateOK = ES2.Exists("isRateOK");
+            isRateOK = ES2.Load<bool>("isRateOK");
         if(ES2.Exists("nbBattle"))
             nbBattle = ES2.Load<int>("nbBattle");
         if(ES2.Exists("nbRewardAvailable"))
@@ -209,7 +209,7 @@ public class PlayerDataManager : MonoBehaviour
         {
             if (_isInApp)
             {
-                Spil.PlayerData.Wallet.Add(0, (int)_spam, "InApp purchase", "Shop Panel");
+                Spil.PlayerData.Wallet.Add(SPAM_ID, (int)_spam, "InApp purchase", "Shop Panel");
                 yield return new WaitForSeconds(0.5f);
             }
             else
@@ -238,7 +238,7 @@ public class PlayerDataManager : MonoBehaviour
 
     /// <summary>
     /// The server receives an absolute count: 2 available plus value 1 sends 3. The reward path
-    /// waits a fixed 0.5 s instead of waiting on that task.
+    /// waits a fixed 0.5 s, then on that task too.
     /// </summary>
     public IEnumerator SetSpin(int value = 1, bool _isReward = false)
     {
@@ -250,22 +250,19 @@ public class PlayerDataManager : MonoBehaviour
                 Spil.PlayerData.Wallet.Add(SPIN_ID, value, "Reward Video", "Wheel Panel");                
                 yield return new WaitForSeconds(0.5f);
             }
-            else
+            yield return profileTask.AsCouroutine();
+            if (profileTask.IsFaulted)
             {
-                yield return profileTask.AsCouroutine();
-                if (profileTask.IsFaulted)
-                {
-                    LoadingPanelManager.Instance.SetMessage("UI/LOADING_BAD", true);
-                    Debug.LogError(profileTask.Exception);
-                    yield return new WaitForSeconds(2f);
-                    yield break;
-                }  
+                LoadingPanelManager.Instance.SetMessage("UI/LOADING_BAD", true);
+                Debug.LogError(profileTask.Exception);
+                yield return new WaitForSeconds(2f);
+                yield break;
             }
                
         }
 
         PlayerData.TrollWheelAvailable += value;
-        UpdateTrackingWalletCurrencies("Button SetSpin", "MainMenu" , 1, e_TrackingCurrencies.Spin);
+        UpdateTrackingWalletCurrencies("Button SetSpin", "MainMenu" , value, e_TrackingCurrencies.Spin);
 
         yield return RefreshPlayerData();
     }
@@ -295,7 +292,7 @@ public class PlayerDataManager : MonoBehaviour
 
         if (PlayerData.Boosters.ContainsKey(_boosterKind))
         {
-            PlayerData.Boosters[_boosterKind] = _quantity; 
+            PlayerData.Boosters[_boosterKind] += _quantity;
         }
         else
         {
@@ -485,8 +482,15 @@ public class PlayerDataManager : MonoBehaviour
 
         Task<LeaderboardResult> getFIP = lb.Query(query);
         yield return getFIP.AsCouroutine();
-        
-        FIP = getFIP.Result.Results[0].Document.Score;
+        if (getFIP.IsFaulted)
+        {
+            Debug.LogError(getFIP.Exception);
+            yield break;
+        }
+
+        // A board without this player's entry leaves FIP as it was.
+        if (getFIP.Result.Results.Count > 0)
+            FIP = getFIP.Result.Results[0].Document.Score;
     }
 
 

@@ -117,7 +117,7 @@ public class EconomyTests
         Do(Pdm.SetSpin(2));
         Assert.Equal(3, ServerProfile.TrollWheelAvailable);
         Assert.Equal(3, Pdm.PlayerData.TrollWheelAvailable);
-        Assert.Equal(2, Pdm.GetSpinSpil());
+        Assert.Equal(3, Pdm.GetSpinSpil());
 
         Do(Pdm.AddBooster(1, 2));
         Assert.Equal(2, ServerProfile.Boosters[1]);
@@ -142,11 +142,11 @@ public class EconomyTests
         Assert.Equal(new[]
         {
             "wallet Button SetSpam | Main Menu | Spam_current:30/1030,Spins:0/1 | Boosters_bought:0/1",
-            "wallet Button SetSpin | MainMenu | Spam_current:30/1030,Spins:1/2 | Boosters_bought:0/1",
-            "wallet Button Buy | Shop Menu | Spam_current:30/1030,Spins:1/2 | Boosters_bought:2/3",
-            "wallet Button Buy | Shop Menu | Spam_current:30/1030,Spins:1/2 | Boosters_bought:1/4",
-            "wallet Button Buy | Shop Menu | Spam_current:30/1030,Spins:1/2 | Boosters_bought:1/5",
-            "wallet Button SetSpam | Main Menu | Spam_current:50/1080,Spins:1/2 | Boosters_bought:1/5",
+            "wallet Button SetSpin | MainMenu | Spam_current:30/1030,Spins:2/3 | Boosters_bought:0/1",
+            "wallet Button Buy | Shop Menu | Spam_current:30/1030,Spins:2/3 | Boosters_bought:2/3",
+            "wallet Button Buy | Shop Menu | Spam_current:30/1030,Spins:2/3 | Boosters_bought:1/4",
+            "wallet Button Buy | Shop Menu | Spam_current:30/1030,Spins:2/3 | Boosters_bought:1/5",
+            "wallet Button SetSpam | Main Menu | Spam_current:50/1080,Spins:2/3 | Boosters_bought:1/5",
             "wallet itemCrafted | Deck builder |  | card_094:1/1",
             "updatePlayerData",
         }, SpilEvents);
@@ -304,7 +304,7 @@ public class EconomyTests
         long spam = Pdm.PlayerData.Spam;
 
         Do(Pdm.AddSpam(100, spam + 100, true));
-        Assert.Contains("walletAdd 0 100 InApp purchase | Shop Panel", SpilEvents);
+        Assert.Contains("walletAdd 205 100 InApp purchase | Shop Panel", SpilEvents);
         Assert.Equal(spam, ServerProfile.Spam);
         Assert.Equal(spam, Pdm.PlayerData.Spam);
 
@@ -313,5 +313,26 @@ public class EconomyTests
         Assert.Equal(3, ServerProfile.TrollWheelAvailable);
         Assert.Equal(3, Pdm.PlayerData.TrollWheelAvailable);
         SpilEvents.Clear();
+    }
+
+    [Fact]
+    public void ARefusedRewardSpinShowsLoadingBadAndLeavesTheSpins()
+    {
+        Login();
+        var before = Pdm.PlayerData;
+        Game.Server.Refused.Add("profile.setspins");
+        try
+        {
+            Do(Pdm.SetSpin(1, true), out bool seen);
+            Assert.True(seen);
+            Assert.Same(before, Pdm.PlayerData);
+            Assert.Equal(1, Pdm.PlayerData.TrollWheelAvailable);
+            Assert.Equal(1, Pdm.GetSpinSpil());
+        }
+        finally
+        {
+            Game.Server.Refused.Clear();
+            SpilEvents.Clear();
+        }
     }
 }

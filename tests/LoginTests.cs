@@ -38,6 +38,7 @@ public class LoginTests
         Assert.False(LoadingPanelManager.Instance.CanvasGroup.blocksRaycasts);
         Assert.Equal(0, LoadingPanelManager.Instance.CanvasGroup.alpha);
         Assert.Equal("en", Game.Server.GetProfile(pdm.PlayerData.Id).Country);
+        Assert.Equal("en", pdm.PlayerData.Country);
     }
 
     [Fact]
@@ -68,6 +69,38 @@ public class LoginTests
         Scenes.RunUntil(() => pdm.isInit, 10);
 
         Assert.Equal(new[] { "Starter Deck", null, "---", "---" }, pdm.PlayerData.Decks.Select(d => d.Name));
+    }
+
+    [Theory]
+    [InlineData(1, "Starter Deck")]
+    [InlineData(0, null)]
+    public void AProfileWithOneOrNoDeckIsPaddedToFourAtLogin(int kept, string first)
+    {
+        Start(tutoDone: true);
+        var pdm = PlayerDataManager.Instance;
+        Scenes.RunUntil(() => pdm.isInit, 10);
+        var onServer = Game.Server.GetProfile(pdm.PlayerData.Id);
+        onServer.Decks.RemoveRange(kept, onServer.Decks.Count - kept);
+        pdm.isInit = false;
+        Commands.Run("disconnect");
+        Scenes.RunUntil(() => pdm.isInit, 10);
+        EngineLoop.Run(1);
+
+        Assert.Equal(new[] { first, null, "---", "---" }, pdm.PlayerData.Decks.Select(d => d.Name));
+        Assert.False(LoadingPanelManager.Instance.CanvasGroup.blocksRaycasts);
+    }
+
+    [Fact]
+    public void ARefusedLeaderboardQueryLeavesTheFipAndLoginGoesOn()
+    {
+        Game.Server.Refused.Add("leaderboard.query");
+        try
+        {
+            Start(tutoDone: true);
+            Scenes.RunUntil(() => PlayerDataManager.Instance.isInit, 10);
+            Assert.Equal("0", ShownText("Canvas/TextFIP"));
+        }
+        finally { Game.Server.Refused.Clear(); }
     }
 
     [Fact]
