@@ -93,10 +93,10 @@ public class LoginTests
     [Fact]
     public void ARefusedLeaderboardQueryLeavesTheFipAndLoginGoesOn()
     {
-        Game.Server.Refused.Add("leaderboard.query");
         try
         {
             Start(tutoDone: true);
+            Game.Server.Refused.Add("leaderboard.query");
             Scenes.RunUntil(() => PlayerDataManager.Instance.isInit, 10);
             Assert.Equal("0", ShownText("Canvas/TextFIP"));
         }

@@ -169,9 +169,9 @@ public class ProdDataTests : IDisposable
         string serverData = Scenes.FreshSave();
         Directory.CreateDirectory(serverData);
         foreach (var (_, file) in Files) File.Copy(Path.Combine(Game.DataFolder, file), Path.Combine(serverData, file));
-        Game.Server.DataFolder = serverData;
         string save = Scenes.FreshSave();
         Start(save);
+        Game.Server.DataFolder = serverData;
         Scenes.RunUntil(() => PlayerDataManager.Instance.isInit, 20);
         string cached = File.ReadAllText(Path.Combine(save, "DataSet.tfcg"));
 
@@ -191,11 +191,11 @@ public class ProdDataTests : IDisposable
     public void AnUncheckedHashDownloadsTheFiles(bool serviceDown)
     {
         string endpoint = ClientProvider.ServerEndpoint;
-        Game.Server.Refused.Add("profile.validatehash");
         try
         {
             string save = Scenes.FreshSave();
             Start(save);
+            Game.Server.Refused.Add("profile.validatehash");
             var data = DataManager.Instance;
             if (serviceDown)
             {
