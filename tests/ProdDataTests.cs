@@ -115,9 +115,9 @@ public class ProdDataTests : IDisposable
     }
 
     /// <summary>
-    /// A download that fails leaves its file unloaded, so the loading waits on (the menu is not
-    /// initialised); only a connection time-out runs DataManager's Init again (seen here as the
-    /// production setting read anew once it changed after the five downloads were sent).
+    /// A download that fails with no cached copy leaves its file unloaded, so the loading waits on
+    /// (the menu is not initialised); only a connection time-out runs DataManager's Init again (seen
+    /// here as the production setting read anew once it changed after the five downloads were sent).
     /// </summary>
     [Theory]
     [InlineData("refused", "Request Finished with Error!", true)]
