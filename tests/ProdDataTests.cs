@@ -115,9 +115,9 @@ public class ProdDataTests : IDisposable
     }
 
     /// <summary>
-    /// A download that fails leaves its file unloaded, so the loading waits on (the menu is not
-    /// initialised); only a connection time-out runs DataManager's Init again (seen here as the
-    /// production setting read anew once it changed after the five downloads were sent).
+    /// A download that fails with no cached copy leaves its file unloaded, so the loading waits on
+    /// (the menu is not initialised); only a connection time-out runs DataManager's Init again (seen
+    /// here as the production setting read anew once it changed after the five downloads were sent).
     /// </summary>
     [Theory]
     [InlineData("refused", "Request Finished with Error!", true)]
@@ -157,6 +157,59 @@ public class ProdDataTests : IDisposable
         {
             filler.Dispose();
             listener.Dispose();
+        }
+    }
+
+    /// <summary>A cached file whose download fails (an HTTP error status, a refused connection) is kept and loaded.</summary>
+    [Theory]
+    [InlineData("http://127.0.0.1:8765/gone-")]
+    [InlineData("http://127.0.0.1:1/")]
+    public void AFailedDownloadKeepsAndLoadsTheCachedFile(string failingUrl)
+    {
+        string serverData = Scenes.FreshSave();
+        Directory.CreateDirectory(serverData);
+        foreach (var (_, file) in Files) File.Copy(Path.Combine(Game.DataFolder, file), Path.Combine(serverData, file));
+        string save = Scenes.FreshSave();
+        Start(save);
+        Game.Server.DataFolder = serverData;
+        Scenes.RunUntil(() => PlayerDataManager.Instance.isInit, 20);
+        string cached = File.ReadAllText(Path.Combine(save, "DataSet.tfcg"));
+
+        string rules = Path.Combine(serverData, "RulesSet.json");
+        File.WriteAllText(rules, File.ReadAllText(rules).Replace("\"player_start_hp\": 20", "\"player_start_hp\": 25"));
+        DataLoader.BaseUrl = failingUrl;
+        Start(save);
+        Scenes.RunUntil(() => PlayerDataManager.Instance.isInit, 20);
+        Assert.Equal(cached, File.ReadAllText(Path.Combine(save, "DataSet.tfcg")));
+        Assert.Equal(20, DataManager.Instance.GlobalDataSets.Single().Player_StartHp);
+    }
+
+    /// <summary>A hash that cannot be checked (the check refused, the service out of reach) counts as changed: the file is downloaded.</summary>
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AnUncheckedHashDownloadsTheFiles(bool serviceDown)
+    {
+        string endpoint = ClientProvider.ServerEndpoint;
+        try
+        {
+            string save = Scenes.FreshSave();
+            Start(save);
+            Game.Server.Refused.Add("profile.validatehash");
+            var data = DataManager.Instance;
+            if (serviceDown)
+            {
+                ClientProvider.ServerEndpoint = "nowhere";
+                data.StartCoroutine(data.FetchTfcqData());
+            }
+            Scenes.RunUntil(() => data.isPopulateFinished, 20);
+            foreach (var (cache, file) in Files)
+                Assert.Equal(File.ReadAllText(Path.Combine(Game.DataFolder, file)), File.ReadAllText(Path.Combine(save, cache)));
+        }
+        finally
+        {
+            ClientProvider.ServerEndpoint = endpoint;
+            Game.Server.Refused.Clear();
         }
     }
 }
