@@ -131,7 +131,7 @@ public class EffectDeal : A_Effect {
 
 
             // An unset meme type (the enum default) counts as any meme.
-            if (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_ANY || dataEffect.Trigger_MemeType == default(e_TriggerTarget) || (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SELF && _source == card) || (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SPECIFIC && dataEffect.Trigger_TargetId == card.id))
+            if (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_ANY || dataEffect.Trigger_MemeType == default(e_TriggerTarget) || (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SELF && _source == card) || (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SPECIFIC && dataEffect.Trigger_TargetId == sourceCardID))
             {
                 return true;
             }

@@ -100,7 +100,7 @@ public class EffectGiveRage : A_Effect
                 return true;
             else if (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SELF && _source == card)
                 return true;
-            else if (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SPECIFIC && dataEffect.Trigger_TargetId == card.id)
+            else if (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SPECIFIC && dataEffect.Trigger_TargetId == memeID)
                 return true;
         }
 

@@ -106,7 +106,7 @@ public class EffectHeal : A_Effect
                 return true;
             else if (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SELF && _source == card)
                 return true;
-            else if (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SPECIFIC)
+            else if (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SPECIFIC && dataEffect.Trigger_TargetId == memeID)
                 return true;
         }
 

@@ -245,7 +245,7 @@ public class EffectPut : A_Effect
                 return true;
             else if (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SELF && _source == card)
                 return true;
-            else if (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SPECIFIC && dataEffect.Trigger_TargetId == card.id)
+            else if (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SPECIFIC && dataEffect.Trigger_TargetId == memeID)
                 return true;
         }
 

@@ -199,10 +199,10 @@ public class EffectSpawn : A_Effect
         if (_type == dataEffect.Trigger_Type)
         {
             // MEME_NEVER passes here just like MEME_ANY. MEME_SPECIFIC compares the configured id
-            // with this card's id, not the source's.
+            // with the source's id.
             if (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_ANY || dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_NEVER ||
                 (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SELF && _source == card) ||
-                (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SPECIFIC && dataEffect.Trigger_TargetId == card.id))
+                (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SPECIFIC && dataEffect.Trigger_TargetId == sourceId))
             {
                 return true;
             }

@@ -147,7 +147,7 @@ public class EffectTransform : A_Effect
         {
             if (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_ANY || dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_NEVER ||
                 (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SELF && _source == card) ||
-                (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SPECIFIC && dataEffect.Trigger_TargetId == card.id))
+                (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SPECIFIC && dataEffect.Trigger_TargetId == sourceId))
             {
                 return true;
             }
