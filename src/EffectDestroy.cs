@@ -20,10 +20,7 @@ public class EffectDestroy : A_Effect
 
     public override void Execute()
     {
-        Debug.Log("\"" + card.card.name + "\" DESTROY " + dataEffect.Destroy_Quantity + " TO " + dataEffect.Trigger_TargetOwnership);
-        // Card-triggered destroys target the same side as the trigger, overwriting the asset's
-        // TargetOwnership on a shared data object.
-        dataEffect.TargetOwnership = dataEffect.Trigger_TargetOwnership;
+        Debug.Log("\"" + card.card.name + "\" DESTROY " + dataEffect.Destroy_Quantity + " TO " + dataEffect.TargetOwnership);
         card.cardView.EffectView(DoEffect);
     }
 
@@ -49,8 +46,10 @@ public class EffectDestroy : A_Effect
                     // Records the destroyed id on its owner's list before the object goes.
                     RoundManager.Instance.players[_target.ownerID].NbMemeDestroyed.Add(_target.id);
 
-                    // Object.Destroy is deferred to end of frame, so a later pass in this call may
-                    // return the same card again.
+                    // Object.Destroy is deferred to end of frame, so a board card's slot is freed now:
+                    // a later pass in this call must not return the same card again.
+                    if (_target.boardID != -1)
+                        RoundManager.Instance.players[_target.ownerID].board.boardPlacements[_target.boardID].card = null;
                     Object.Destroy(_target.gameObject);
                 }
             }
