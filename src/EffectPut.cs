@@ -50,15 +50,15 @@ public class EffectPut : A_Effect
                     case e_WhereFrom.HAND:
                         targetCards = TargetManager.Instance.GetTargets<CardTempScript>(e_TargetSelector.HAND, _dataEffectPut.Owner_From, _dataEffectPut, _source, _dataEffectPut.Put_Target_Specific);
 
-                        // An empty hand ends the whole command, including the remaining steps and
-                        // repetitions.
+                        // The source card is taken out so it never moves itself; the owner is then
+                        // read from the first remaining card.
+                        targetCards.Remove(_source);
+
+                        // A hand with no card but the source ends the whole command, including the
+                        // remaining steps and repetitions.
                         if (targetCards.Count == 0)
                             return;
 
-                        // The source card is taken out so it never moves itself; the owner is then
-                        // read from the first remaining card, so the list must not be empty after
-                        // removal.
-                        targetCards.Remove(_source);
                         int playerOwner = targetCards[0].ownerID;
 
                         // Unless the selector is HAND, a single random card is kept; HAND moves
@@ -125,7 +125,7 @@ public class EffectPut : A_Effect
                      || (_dataEffectPut.Owner_To == e_Ownership.RANDOM && random == playerID))
                     {
                         // For BOTH, player 0 gets the picked cards and copies are made first for
-                        // player 1, each built again from Put_Target_Specific.
+                        // player 1, each built again from its picked card's data.
                         if (playerID == 0 && _dataEffectPut.Owner_To == e_Ownership.BOTH)
                         {
                             foreach (CardTempScript c in targetCards)
@@ -136,7 +136,7 @@ public class EffectPut : A_Effect
 
                                 CardTempScript cCard = tmpCard.GetComponent<CardTempScript>();
 
-                                cCard.Init(DataManager.Instance.Memes[_dataEffectPut.Put_Target_Specific]);
+                                cCard.Init(c.card);
 
                                 targetCardsFinal.Add(cCard);
                             }
