@@ -58,6 +58,7 @@ public class EffectRefresh : A_Effect
     public void ExecuteCommand(Data_Effect_Refresh _dataEffectRefresh, CardTempScript _source)
     {
         // Targets are fetched again on each repetition, so stats stack across the multiplier.
+        int newRefreshValue = oldRefreshValue;
         for (int x = TargetManager.Instance.GetNbMultiply(_dataEffectRefresh, _source); x > 0; x--)
         {
             List<CardTempScript> target = TargetManager.Instance.GetTargets<CardTempScript>(_dataEffectRefresh.Refresh_Target, _dataEffectRefresh.TargetOwnership, _dataEffectRefresh, _source, _dataEffectRefresh.Refresh_Target_Specific);
@@ -102,9 +103,9 @@ public class EffectRefresh : A_Effect
                                     c.cardView.FeedBackText(c.hp - initialHp, 2, string.Empty);
                             }
 
-                            // Stored after every target, so with several targets later cards
-                            // compare against the count already stored.
-                            oldRefreshValue = checkPresence;
+                            // Stored once the command is done, so every target and pass gets
+                            // the same change.
+                            newRefreshValue = checkPresence;
 
                             c.RefreshStats();
                         }
@@ -159,6 +160,7 @@ public class EffectRefresh : A_Effect
                 }
             }
         }
+        oldRefreshValue = newRefreshValue;
     }
 
     public override e_TriggerType GetTriggerType()
