@@ -130,19 +130,21 @@ public class EffectSpawn : A_Effect
                         case e_SlotOption.OPPOSITE_SLOT:
                             // Spawns only when the source has no card facing it, into the same
                             // slot index on the other player's board.
-                            if (_source.GetOpposite() == null)
+                            int ownerOpposite = (ownerS != 0) ? 0 : 1;
+                            if (RoundManager.Instance.players[ownerOpposite].board.boardPlacements[boardS].card == null)
                             {
-                                int ownerOpposite = (ownerS != 0) ? 0 : 1;
                                 RoundManager.Instance.players[ownerOpposite].board.boardPlacements[boardS].SpawnCard(memeDataToSpawn);
                             }
 
                             break;
 
                         case e_SlotOption.PINATA_SLOT:
-                            // Uses the source's own slot, with no emptiness check.
+                            // Uses the source's own slot, with no emptiness check; with BOTH it
+                            // spawns once, on the owner's pass.
                             BoardTemp boardS2 = RoundManager.Instance.players[ownerS].board.boardPlacements[boardS];
 
-                            boardS2.SpawnCard(memeDataToSpawn);
+                            if (_dataEffectSpawn.TargetOwnership != e_Ownership.BOTH || j == ownerS)
+                                boardS2.SpawnCard(memeDataToSpawn);
                             break;
 
                         default:
