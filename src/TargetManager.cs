@@ -99,6 +99,9 @@ public class TargetManager : MonoBehaviour
 				}
 
 				if (_target == e_TargetSelector.MEME_RANDOM || _target == e_TargetSelector.MEME_OTHER_RANDOM) {
+					// Cards failing the condition are dropped before the draw, so a side with a valid
+					// card always yields one.
+					targets [i].RemoveAll (t => !CheckCondition (_effect, (CardTempScript)(object)t, _source));
 					if (targets [i].Count > 0) {
 						// One seeded draw per slot keeps online clients picking the same card.
 						T time = targets [i][RandomProvider.Range (0, targets [i].Count)];
