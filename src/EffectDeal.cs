@@ -20,11 +20,11 @@ public class EffectDeal : A_Effect {
 
     public override void Execute() {
 
-        // For destroyed-meme triggers with one-sided ownership, OWNER reacts only to player 0's
-        // cards and OPPONENT only to player 1's, whoever owns this card.
+        // For destroyed-meme triggers with one-sided ownership, OWNER reacts only to this card's
+        // owner's cards and OPPONENT only to the other player's.
         if (dataEffect.Trigger_Type == e_TriggerType.TRIG_ON_MEME_DESTROYED && RoundManager.Instance.cardThatTriggered && dataEffect.Trigger_TargetOwnership != e_Ownership.BOTH)
         {
-            if (!(RoundManager.Instance.cardThatTriggered.ownerID == 0 && dataEffect.Trigger_TargetOwnership == e_Ownership.OWNER || RoundManager.Instance.cardThatTriggered.ownerID == 1 && dataEffect.Trigger_TargetOwnership == e_Ownership.OPPONENT))
+            if (!(RoundManager.Instance.cardThatTriggered.ownerID == card.ownerID && dataEffect.Trigger_TargetOwnership == e_Ownership.OWNER || RoundManager.Instance.cardThatTriggered.ownerID != card.ownerID && dataEffect.Trigger_TargetOwnership == e_Ownership.OPPONENT))
                 return;
         }
 
