@@ -305,6 +305,141 @@ public class EffectTests
         Assert.Equal(deck - 3, Me.deck.cards.Count);
     }
 
+    // ---- Effects given to a card's data (as DataManager builds them), then spawned, played or run ----
+
+    static T Effect<T>(e_EffectType type, int card) where T : Data_Effect
+    {
+        var data = ScriptableObject.CreateInstance<T>();
+        data.Type = type;
+        DataManager.Instance.Memes[card].Effects.Add(data);
+        return data;
+    }
+
+    [Fact]
+    public void SpecificMemeTriggersFireForThatMemeOnly()
+    {
+        MyTurn();
+        foreach (var d in new Data_Effect[] { Effect<Data_Effect_Heal>(e_EffectType.HEAL, 5), Effect<Data_Effect_Deal>(e_EffectType.DEAL, 5), Effect<Data_Effect_Spawn>(e_EffectType.SPAWN, 5) })
+            (d.Trigger_Type, d.Trigger_MemeType, d.Trigger_TargetId, d.TargetOwnership) = (e_TriggerType.TRIG_ON_MEME_SPAWNED, e_TriggerTarget.MEME_SPECIFIC, 3, e_Ownership.OPPONENT);
+        var memes = DataManager.Instance.Memes[5].Effects;
+        (((Data_Effect_Heal)memes[0]).Heal_Target, ((Data_Effect_Heal)memes[0]).Heal_Quantity, memes[0].TargetOwnership) = (e_TargetSelector.PLAYER, 1, e_Ownership.OWNER);
+        (((Data_Effect_Deal)memes[1]).Deal_Target, ((Data_Effect_Deal)memes[1]).Deal_Quantity) = (e_TargetSelector.PLAYER, 1);
+        ((Data_Effect_Spawn)memes[2]).Spawn_Target_Specific = 18;
+        int hp = Me.HP - 5, botHp = Bot.HP;
+        Run("Do_EffectDeal PLAYER 0 OWNER VALUE 5");
+        var duck = Play(5, 0, keepTurn: true); // Lucky Duck: when a Tiny Knight comes, heal 1, 1 to the opponent, a Rubber Duck for him
+        Spawn(1, "OWNER");
+        Assert.Equal((hp, botHp), (Me.HP, Bot.HP));
+        Spawn(3, "OWNER");
+        Assert.Equal((hp + 1, botHp - 1), (Me.HP, Bot.HP));
+        Assert.Equal(new[] { 18 }, Ids(Board(Bot)));
+
+        // The same test in the other effects
+        var knight = Board(Me).Single(c => c.id == 3);
+        void Check<TFx, TData>() where TFx : A_Effect where TData : Data_Effect
+        {
+            var d = ScriptableObject.CreateInstance<TData>();
+            (d.Trigger_Type, d.Trigger_MemeType, d.Trigger_TargetId) = (e_TriggerType.TRIG_ON_MEME_SPAWNED, e_TriggerTarget.MEME_SPECIFIC, 3);
+            var fx = duck.gameObject.AddComponent<TFx>();
+            fx.Init(duck, d);
+            Assert.True(fx.CheckTrigger(e_TriggerType.TRIG_ON_MEME_SPAWNED, knight), typeof(TFx).Name);
+            Assert.False(fx.CheckTrigger(e_TriggerType.TRIG_ON_MEME_SPAWNED, duck), typeof(TFx).Name);
+        }
+        Check<EffectDestroy, Data_Effect_Destroy>();
+        Check<EffectDiscard, Data_Effect_Discard>();
+        Check<EffectDraw, Data_Effect_Draw>();
+        Check<EffectGiveRage, Data_Effect_GiveRage>();
+        Check<EffectPut, Data_Effect_Put>();
+        Check<EffectSwap, Data_Effect_Swap>();
+        Check<EffectTransform, Data_Effect_Transform>();
+    }
+
+    [Fact]
+    public void DestroyTakesDistinctMemesOnTheSideItTargets()
+    {
+        TargetBoards();
+        Run("Do_EffectDestroy MEME_RANDOM 0 OPPONENT 3"); // three random picks, three memes
+        Assert.Empty(Board(Bot));
+
+        Spawn(3, "OPPONENT");
+        var destroy = Effect<Data_Effect_Destroy>(e_EffectType.DESTROY_MEME, 5);
+        (destroy.Trigger_MemeType, destroy.TargetOwnership, destroy.Destroy_Target, destroy.Destroy_Quantity) = (e_TriggerTarget.MEME_SELF, e_Ownership.OPPONENT, e_TargetSelector.MEME_ALL, 1);
+        Play(5, EmptySlot(Me)); // Lucky Duck: destroy the opponent's memes (its trigger's side is its owner's)
+        EngineLoop.Frame();
+        Assert.Empty(Board(Bot));
+        Assert.Equal(new[] { 1, 2, 5 }, Ids(Board(Me)));
+        Assert.Equal(e_Ownership.OPPONENT, destroy.TargetOwnership);
+    }
+
+    [Fact]
+    public void PutFromAHandOfOnlyItsSourceMovesNothingAndToBothCopiesThePickedCard()
+    {
+        MyTurn();
+        var put = ScriptableObject.CreateInstance<Data_Effect_Put>();
+        (put.Put_Target, put.Put_Target_Specific, put.Put_Quantity, put.Put_From, put.Put_To) = (e_TargetSelector.MEME_RANDOM, 1, 1, e_WhereFrom.HAND, e_WhereTo.HAND);
+        Run("DrawSpecific 5");
+        var duck = Me.hand.cards.Single();
+        EffectPut.ExecuteCommand(put, duck);
+        Assert.Same(duck, Me.hand.cards.Single());
+
+        put.Owner_To = e_Ownership.BOTH; // the hand's card back to its owner, a copy of it to the other
+        EffectPut.ExecuteCommand(put);
+        Assert.Equal((5, 5), (Me.hand.cards.Single().id, Bot.hand.cards.Single().id));
+        Assert.Equal("Lucky Duck", Bot.hand.cards.Single().cardView.m_textName.text);
+    }
+
+    [Fact]
+    public void OngoingRefreshGivesItsChangeToEveryTarget()
+    {
+        MyTurn();
+        var refresh = Effect<Data_Effect_Refresh>(e_EffectType.REFRESH, 5);
+        (refresh.Trigger_Type, refresh.Trigger_MemeType, refresh.Trigger_TargetId) = (e_TriggerType.TRIG_ON_REFRESH, e_TriggerTarget.MEME_SPECIFIC, 3);
+        (refresh.Refresh_Target, refresh.Refresh_Quantity_Type, refresh.Refresh_Quantity_Attack) = (e_TargetSelector.MEME_ALL, e_Quantifier.STATS_ADD, 1);
+        Play(5, 0, keepTurn: true); // Lucky Duck: your memes +1 attack while you have a Tiny Knight
+        Spawn(1, "OWNER");
+        Assert.All(Board(Me), c => Assert.Equal(c.card.ATK, c.dmg));
+        Spawn(3, "OWNER");
+        Assert.All(Board(Me), c => Assert.Equal(c.card.ATK + 1, c.dmg));
+        Run("Do_EffectDestroy MEME_SPECIFIC 3 OWNER 1");
+        Assert.All(Board(Me), c => Assert.Equal(c.card.ATK, c.dmg));
+    }
+
+    [Fact]
+    public void RandomTargetIsDrawnAmongTheCardsMeetingTheCondition()
+    {
+        var pixel = TargetBoards();
+        var knight = ScriptableObject.CreateInstance<Data_Effect>();
+        (knight.Condition_Type, knight.Condition_Operator, knight.Condition_Arg) = (e_Condition.MEME_HP, e_ConditionOperator.EQUALS, 4);
+        for (int i = 0; i < 10; i++)
+            Assert.Equal(new[] { 3 }, Ids(Get<CardTempScript>(e_TargetSelector.MEME_RANDOM, e_Ownership.OPPONENT, knight, pixel)));
+    }
+
+    [Fact]
+    public void DestroyedMemeDealTriggerReactsToItsOwnersSide()
+    {
+        MyTurn();
+        var deal = Effect<Data_Effect_Deal>(e_EffectType.DEAL, 3);
+        (deal.Trigger_Type, deal.Trigger_MemeType, deal.Trigger_TargetOwnership) = (e_TriggerType.TRIG_ON_MEME_DESTROYED, e_TriggerTarget.MEME_ANY, e_Ownership.OWNER);
+        (deal.Deal_Target, deal.TargetOwnership, deal.Deal_Quantity) = (e_TargetSelector.PLAYER, e_Ownership.OPPONENT, 1);
+        Play(3, 0, keepTurn: true); // Tiny Knight: when one of its owner's memes is destroyed, 1 to the other player
+        Run("Do_EffectSwap BOARDS"); // now the computer's
+        Spawn(1, "OPPONENT");
+        Spawn(1, "OWNER");
+        int hp = Me.HP;
+        Run("Do_EffectDestroy MEME_SPECIFIC 1 OWNER 1");
+        Assert.Equal(hp, Me.HP);
+        Run("Do_EffectDestroy MEME_SPECIFIC 1 OPPONENT 1");
+        Assert.Equal(hp - 1, Me.HP);
+    }
+
+    [Fact]
+    public void ConsoleSpawnInTheOppositeSlotRunsWithNoSourceCard()
+    {
+        MyTurn();
+        Run("Do_EffectSpawn 1 OWNER OPPOSITE_SLOT 2"); // the current player's slot 2 faces the computer's
+        Assert.Equal(1, Bot.board.boardPlacements[2].card.id);
+    }
+
     // ---- TargetManager ----
 
     /// <summary>Boards: the player's Sleepy Toad (1, 2/3) and Angry Pixel (2, 3/2); the computer's Sleepy Toad,
