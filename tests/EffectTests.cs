@@ -319,12 +319,13 @@ public class EffectTests
     public void SpecificMemeTriggersFireForThatMemeOnly()
     {
         MyTurn();
-        foreach (var d in new Data_Effect[] { Effect<Data_Effect_Heal>(e_EffectType.HEAL, 5), Effect<Data_Effect_Deal>(e_EffectType.DEAL, 5), Effect<Data_Effect_Spawn>(e_EffectType.SPAWN, 5) })
-            (d.Trigger_Type, d.Trigger_MemeType, d.Trigger_TargetId, d.TargetOwnership) = (e_TriggerType.TRIG_ON_MEME_SPAWNED, e_TriggerTarget.MEME_SPECIFIC, 3, e_Ownership.OPPONENT);
-        var memes = DataManager.Instance.Memes[5].Effects;
-        (((Data_Effect_Heal)memes[0]).Heal_Target, ((Data_Effect_Heal)memes[0]).Heal_Quantity, memes[0].TargetOwnership) = (e_TargetSelector.PLAYER, 1, e_Ownership.OWNER);
-        (((Data_Effect_Deal)memes[1]).Deal_Target, ((Data_Effect_Deal)memes[1]).Deal_Quantity) = (e_TargetSelector.PLAYER, 1);
-        ((Data_Effect_Spawn)memes[2]).Spawn_Target_Specific = 18;
+        var heal = Effect<Data_Effect_Heal>(e_EffectType.HEAL, 5);
+        var deal = Effect<Data_Effect_Deal>(e_EffectType.DEAL, 5);
+        var spawn = Effect<Data_Effect_Spawn>(e_EffectType.SPAWN, 5);
+        foreach (var d in new Data_Effect[] { heal, deal, spawn })
+            (d.Trigger_Type, d.Trigger_MemeType, d.Trigger_TargetId) = (e_TriggerType.TRIG_ON_MEME_SPAWNED, e_TriggerTarget.MEME_SPECIFIC, 3);
+        (heal.Heal_Target, heal.Heal_Quantity, deal.Deal_Target, deal.Deal_Quantity) = (e_TargetSelector.PLAYER, 1, e_TargetSelector.PLAYER, 1);
+        (deal.TargetOwnership, spawn.TargetOwnership, spawn.Spawn_Target_Specific) = (e_Ownership.OPPONENT, e_Ownership.OPPONENT, 18);
         int hp = Me.HP - 5, botHp = Bot.HP;
         Run("Do_EffectDeal PLAYER 0 OWNER VALUE 5");
         var duck = Play(5, 0, keepTurn: true); // Lucky Duck: when a Tiny Knight comes, heal 1, 1 to the opponent, a Rubber Duck for him
