@@ -20,11 +20,11 @@ public class EffectDeal : A_Effect {
 
     public override void Execute() {
 
-        // For destroyed-meme triggers with one-sided ownership, OWNER reacts only to player 0's
-        // cards and OPPONENT only to player 1's, whoever owns this card.
+        // For destroyed-meme triggers with one-sided ownership, OWNER reacts only to this card's
+        // owner's cards and OPPONENT only to the other player's.
         if (dataEffect.Trigger_Type == e_TriggerType.TRIG_ON_MEME_DESTROYED && RoundManager.Instance.cardThatTriggered && dataEffect.Trigger_TargetOwnership != e_Ownership.BOTH)
         {
-            if (!(RoundManager.Instance.cardThatTriggered.ownerID == 0 && dataEffect.Trigger_TargetOwnership == e_Ownership.OWNER || RoundManager.Instance.cardThatTriggered.ownerID == 1 && dataEffect.Trigger_TargetOwnership == e_Ownership.OPPONENT))
+            if (!(RoundManager.Instance.cardThatTriggered.ownerID == card.ownerID && dataEffect.Trigger_TargetOwnership == e_Ownership.OWNER || RoundManager.Instance.cardThatTriggered.ownerID != card.ownerID && dataEffect.Trigger_TargetOwnership == e_Ownership.OPPONENT))
                 return;
         }
 
@@ -131,7 +131,7 @@ public class EffectDeal : A_Effect {
 
 
             // An unset meme type (the enum default) counts as any meme.
-            if (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_ANY || dataEffect.Trigger_MemeType == default(e_TriggerTarget) || (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SELF && _source == card) || (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SPECIFIC && dataEffect.Trigger_TargetId == card.id))
+            if (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_ANY || dataEffect.Trigger_MemeType == default(e_TriggerTarget) || (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SELF && _source == card) || (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SPECIFIC && dataEffect.Trigger_TargetId == sourceCardID))
             {
                 return true;
             }

@@ -130,19 +130,21 @@ public class EffectSpawn : A_Effect
                         case e_SlotOption.OPPOSITE_SLOT:
                             // Spawns only when the source has no card facing it, into the same
                             // slot index on the other player's board.
-                            if (_source.GetOpposite() == null)
+                            int ownerOpposite = (ownerS != 0) ? 0 : 1;
+                            if (RoundManager.Instance.players[ownerOpposite].board.boardPlacements[boardS].card == null)
                             {
-                                int ownerOpposite = (ownerS != 0) ? 0 : 1;
                                 RoundManager.Instance.players[ownerOpposite].board.boardPlacements[boardS].SpawnCard(memeDataToSpawn);
                             }
 
                             break;
 
                         case e_SlotOption.PINATA_SLOT:
-                            // Uses the source's own slot, with no emptiness check.
+                            // Uses the source's own slot, with no emptiness check; with BOTH it
+                            // spawns once, on the owner's pass.
                             BoardTemp boardS2 = RoundManager.Instance.players[ownerS].board.boardPlacements[boardS];
 
-                            boardS2.SpawnCard(memeDataToSpawn);
+                            if (_dataEffectSpawn.TargetOwnership != e_Ownership.BOTH || j == ownerS)
+                                boardS2.SpawnCard(memeDataToSpawn);
                             break;
 
                         default:
@@ -199,10 +201,10 @@ public class EffectSpawn : A_Effect
         if (_type == dataEffect.Trigger_Type)
         {
             // MEME_NEVER passes here just like MEME_ANY. MEME_SPECIFIC compares the configured id
-            // with this card's id, not the source's.
+            // with the source's id.
             if (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_ANY || dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_NEVER ||
                 (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SELF && _source == card) ||
-                (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SPECIFIC && dataEffect.Trigger_TargetId == card.id))
+                (dataEffect.Trigger_MemeType == e_TriggerTarget.MEME_SPECIFIC && dataEffect.Trigger_TargetId == sourceId))
             {
                 return true;
             }
