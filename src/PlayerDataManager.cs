@@ -368,8 +368,8 @@ public class PlayerDataManager : MonoBehaviour
         using (LoadingPanelManager.Instance.ShowLoading("UI/LOADING_CRAFT"))
         {
             // Gold is requested when exactly 2 copies are owned and fewer than 2 of them are gold.
-            // _toBrown forces the gold request.
-            bool isGold = PlayerData.Collection[_id].Count == 2 && PlayerData.Collection[_id].GoldCount < 2;
+            // _toBrown forces the gold request. A card missing from the collection is not owned.
+            bool isGold = PlayerData.Collection.ContainsKey(_id) && PlayerData.Collection[_id].Count == 2 && PlayerData.Collection[_id].GoldCount < 2;
             Task<bool> craftCardTask = profileService.Craft(_id, _toBrown ? true : isGold);
             yield return craftCardTask.AsCouroutine();
             if (craftCardTask.IsFaulted)

@@ -451,6 +451,8 @@ public class DeckTests
         Do("press " + Browser + "Card0");
         Assert.Equal("Alarm Clock", Text(Preview + "Card/Name"));
         Assert.Equal("50", Text(Preview + "ButtonCraft/TextCraftCost"));
+        Do("press " + Preview + "ButtonCraft", "wait 1");
+        Assert.Equal(1, PlayerDataManager.Instance.PlayerData.Collection[51].Count);
 
         // Six Pinata cards: one page, one dot.
         Do("press " + Preview + "ButtonClose", "press " + Menu + "MenuCollection/PaperFilter/Pinata");
