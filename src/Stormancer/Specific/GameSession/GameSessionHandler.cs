@@ -142,15 +142,15 @@ namespace Stormancer.Specific.GameSession
 
 		private void OnFirstBlood(Stormancer.Plugins.TransactionBroker.UpdateDto update, TaskCompletionSource<int> tcs)
 		{
-			// Arguments are "heroIndex,cost,cardID"; fewer than three parts or a non-number throws
+			// Arguments are "handIndex,boardIndex,playerId"; fewer than three parts or a non-number throws
 			// before tcs is set.
-			string[] t = update.Arguments.Split(',') ;
-			int heroIndex = int.Parse(t[0]);
-			int cost = int.Parse(t[1]);
-			string cardID = t[2] ;
+			string[] parts = update.Arguments.Split(',') ;
+			int handIndex = int.Parse(parts[0]);
+			int boardIndex = int.Parse(parts[1]);
+			string playerId = parts[2] ;
 			// On success the round manager is handed tcs and completes it itself; on failure it is
 			// faulted here.
-			if (!RoundManager.Instance.DoFirstBlood(heroIndex, cost, cardID, tcs))
+			if (!RoundManager.Instance.DoFirstBlood(handIndex, boardIndex, playerId, tcs))
 			{
 				tcs.SetException(new InvalidOperationException("Could not play the card!"));
 			}
@@ -158,11 +158,11 @@ namespace Stormancer.Specific.GameSession
 
 		private void OnPlayCard(Stormancer.Plugins.TransactionBroker.UpdateDto update, TaskCompletionSource<int> tcs)
 		{
-			// Arguments are "cardId,heroID", both integers.
-			string[] t = update.Arguments.Split(',');
-			int cardId = int.Parse(t[0]);
-			int heroID= int.Parse(t[1]) ;
-			if (!RoundManager.Instance.DoPlayCard(cardId,heroID))
+			// Arguments are "handIndex,boardIndex", both integers.
+			string[] parts = update.Arguments.Split(',');
+			int handIndex = int.Parse(parts[0]);
+			int boardIndex= int.Parse(parts[1]) ;
+			if (!RoundManager.Instance.DoPlayCard(handIndex,boardIndex))
 			{
 				tcs.SetException(new InvalidOperationException("Could not play the card!"));
 			}
