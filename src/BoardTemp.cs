@@ -14,7 +14,7 @@ public class BoardTemp : MonoBehaviour
     /// </summary>
     public void SpawnCard(Data_Meme _meme)
     {
-        GameObject go = Instantiate(player.hand.prefabHandCard, Vector3.zero, Quaternion.Euler(0, 0, 0), transform) as GameObject;
+        GameObject go = Instantiate(player.hand.prefabHandCard, Vector3.zero, Quaternion.Euler(0, 0, 0), transform);
 
         go.transform.localPosition = Vector3.zero;
         go.transform.localEulerAngles = Vector3.zero;

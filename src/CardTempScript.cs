@@ -261,7 +261,7 @@ public class CardTempScript : MonoBehaviour, IDamageable {
                     PlayerDataManager.Instance.IsTutoRageDone = true;
                 }
 		        
-		        var newRagePoints =Instantiate(Resources.Load<GameObject>("Prefab/FX/RagePoints"), this.transform.position, Quaternion.identity) as GameObject;
+		        var newRagePoints =Instantiate(Resources.Load<GameObject>("Prefab/FX/RagePoints"), this.transform.position, Quaternion.identity);
 		        Destroy(newRagePoints,1.1f);
 		        Vector3 targetPos = RoundManager.Instance.buttonRage.transform.position;
 		        targetPos.z = -1;

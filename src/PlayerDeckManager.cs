@@ -48,21 +48,21 @@ public class PlayerDeckManager : MonoBehaviour
             if (Deck != null && Deck.Avatar != 0)
             {
                 // The avatar number is padded to two digits, so 7 loads "Model-07".
-                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-" + Deck.Avatar.ToString("00")), AvatarPlacement) as GameObject;
+                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-" + Deck.Avatar.ToString("00")), AvatarPlacement);
             }
             else if (id != 0 && !PlayerDataManager.Instance.IsTutoDone)
             {
-                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-09"), AvatarPlacement) as GameObject;
+                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-09"), AvatarPlacement);
             }
             else if (id != 0 && PlayerDataManager.Instance.VsAI)
             {
-                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-08"), AvatarPlacement) as GameObject;
+                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-08"), AvatarPlacement);
             }
             else if (id != 0)
             {
                 // The upper bound of UnityEngine.Random.Range for ints is exclusive, so this picks
                 // models 01 to 10.
-                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-" + UnityEngine.Random.Range(1, 11).ToString("00")), AvatarPlacement) as GameObject;
+                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-" + UnityEngine.Random.Range(1, 11).ToString("00")), AvatarPlacement);
             }
             else
             {
@@ -71,7 +71,7 @@ public class PlayerDeckManager : MonoBehaviour
 
                 Debug.Log(_avatarData + " -------------");
 
-                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-" + _avatarData.ToString("00")), AvatarPlacement) as GameObject;
+                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-" + _avatarData.ToString("00")), AvatarPlacement);
             }
 
             if (id != 0)

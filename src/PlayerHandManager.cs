@@ -46,7 +46,7 @@ public class PlayerHandManager : MonoBehaviour
             return;
 		}
         
-        GameObject card = Instantiate(prefabHandCard, Vector3.zero, Quaternion.Euler(0, 0, 0)) as GameObject;
+        GameObject card = Instantiate(prefabHandCard, Vector3.zero, Quaternion.Euler(0, 0, 0));
         CardTempScript _cardScript = card.GetComponent<CardTempScript>();
         _cardScript.ownerID = ownerID;
         _cardScript.Init(_card);

@@ -98,7 +98,7 @@ public class PlayerTemp : MonoBehaviour, IDamageable
         for (int i = 0; i < 3; i++)
         {
             float delay = 0.5f * i;
-            var go = Instantiate(hand.prefabHandCard, hand.transform) as GameObject;
+            var go = Instantiate(hand.prefabHandCard, hand.transform);
             var card = go.GetComponent<CardTempScript>();
 
             card.ownerID = 0;
@@ -517,7 +517,7 @@ public class PlayerTemp : MonoBehaviour, IDamageable
                            AvatarBehaviour.transform.position;
             position = new Vector3(position.x, position.y, 0);
 
-            var go = Instantiate(Resources.Load<GameObject>("Prefab/FX/RagePoints"), position, Quaternion.identity) as GameObject;
+            var go = Instantiate(Resources.Load<GameObject>("Prefab/FX/RagePoints"), position, Quaternion.identity);
 
             Destroy(go, 1.1f);
 
