@@ -98,18 +98,18 @@ public class PlayerDeckManager : MonoBehaviour
         isAvatarChoose = true;
         if (!PlayerDataManager.Instance.IsTutoDone)
         {
-            List<int> _cardID = new List<int>();
+            List<int> tutorialCardIds = new List<int>();
 
             if (id == 0)
             {
-                _cardID = new List<int>() { 1, 1, 125, 125, 39, 39, 23, 24, 25, 25, 10, 10, 13, 51, 49, 49, 4, 15, 46, 46 };
+                tutorialCardIds = new List<int>() { 1, 1, 125, 125, 39, 39, 23, 24, 25, 25, 10, 10, 13, 51, 49, 49, 4, 15, 46, 46 };
             }
             else
             {
-                _cardID = new List<int>() { 1, 1, 2, 2, 3, 3, 12, 12, 40, 40, 74, 74, 15, 15, 108, 108, 113, 113, 114, 114 };
+                tutorialCardIds = new List<int>() { 1, 1, 2, 2, 3, 3, 12, 12, 40, 40, 74, 74, 15, 15, 108, 108, 113, 113, 114, 114 };
             }
 
-            foreach (int item in _cardID)
+            foreach (int item in tutorialCardIds)
             {
                 cardLibrary.Add(DataManager.Instance.Memes[item]);
             }
@@ -193,9 +193,9 @@ public class PlayerDeckManager : MonoBehaviour
                 // appended to whatever cards already holds.
                 for (int i = 0; cardLibrary.Count > 0 && i < DataManager.Instance.GlobalDataSets[0].Player_Deck_NbCardMax; ++i)
                 {
-                    int _temp = RandomProvider.Range(0, cardLibrary.Count);
-                    cards.Add(cardLibrary[_temp]);
-                    cardLibrary.RemoveAt(_temp);
+                    int randomIndex = RandomProvider.Range(0, cardLibrary.Count);
+                    cards.Add(cardLibrary[randomIndex]);
+                    cardLibrary.RemoveAt(randomIndex);
                 }
             }
         }

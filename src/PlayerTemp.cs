@@ -158,9 +158,9 @@ public class PlayerTemp : MonoBehaviour, IDamageable
             card.transform.DOLocalRotate(new Vector3(0, -180, 0), 1);
             card.transform.DOScale(Vector3.one, 1);
 
-            foreach (var boardPlacement in hand.cards)
+            foreach (var handCard in hand.cards)
             {
-                boardPlacement.transform.DOMove(new Vector3(boardPlacement.transform.position.x, -10, boardPlacement.transform.position.z), 1);
+                handCard.transform.DOMove(new Vector3(handCard.transform.position.x, -10, handCard.transform.position.z), 1);
             }
         }
         else

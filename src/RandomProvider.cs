@@ -30,9 +30,7 @@ public static class RandomProvider
 
 
 		// Upper bound is exclusive: Range(0, 2) gives 0 or 1.
-		int result = rnd.Next (_min, _max);
-
-		return result;
+		return rnd.Next (_min, _max);
 	}
 
 	public static void Reset ()
