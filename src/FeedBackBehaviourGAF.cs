@@ -41,12 +41,12 @@ public class FeedBackBehaviourGAF : MonoBehaviour
         var effectGAF = Instantiate(Resources.Load(pathFX_GAF[_index]), transform.position, transform.rotation, transform) as GameObject;
         effectGAF.transform.localScale = Vector3.one;
 
-        if (_index == 5)
+        if (_index == (int)e_ElemGAF.ATTACK)
         {
             effectGAF.transform.localPosition = new Vector3(-65, 135, 0);
         }
 
-        if (_index == 6 || _index == 7)
+        if (_index == (int)e_ElemGAF.PUT || _index == (int)e_ElemGAF.PUTPOOP)
         {
             effectGAF.transform.localPosition = new Vector3(5, -175, 0);
         }
@@ -54,7 +54,7 @@ public class FeedBackBehaviourGAF : MonoBehaviour
         effectGAF.GetComponent<GAF.Core.GAFBakedMovieClip>().settings.spriteLayerName = SortingLayerName;
         // DEATH and PINATA are detached so they stay where they were spawned and outlive this
         // object.
-        if (_index == 0 || _index == 2)
+        if (_index == (int)e_ElemGAF.DEATH || _index == (int)e_ElemGAF.PINATA)
             effectGAF.transform.parent = null;
 
         AudioClip clip;
@@ -74,7 +74,7 @@ public class FeedBackBehaviourGAF : MonoBehaviour
     public IEnumerator CreateEffectRoutine(int _index)
     {
         // WHOOP starts one second late; all others wait a single frame.
-        if (_index == 4)
+        if (_index == (int)e_ElemGAF.WHOOP)
             yield return new WaitForSeconds(1);
         else
             yield return 0;
@@ -82,18 +82,18 @@ public class FeedBackBehaviourGAF : MonoBehaviour
         var effectGAF = Instantiate(Resources.Load(pathFX_GAF[_index]), transform.position, transform.rotation, transform) as GameObject;
         effectGAF.transform.localScale = Vector3.one;
 
-        if (_index == 5)
+        if (_index == (int)e_ElemGAF.ATTACK)
         {
             effectGAF.transform.localPosition = new Vector3(-65, 135, 0);
         }
 
-        if (_index == 6 || _index == 7)
+        if (_index == (int)e_ElemGAF.PUT || _index == (int)e_ElemGAF.PUTPOOP)
         {
             effectGAF.transform.localPosition = new Vector3(5, -175, 0);
         }
 
         effectGAF.GetComponent<GAF.Core.GAFBakedMovieClip>().settings.spriteLayerName = SortingLayerName;
-        if (_index == 0 || _index == 2)
+        if (_index == (int)e_ElemGAF.DEATH || _index == (int)e_ElemGAF.PINATA)
             effectGAF.transform.parent = null;
 
         // Unlike CreateEffect, this ignores clips and plays on AudioFx.
