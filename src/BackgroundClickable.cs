@@ -21,7 +21,7 @@ public class BackgroundClickable : MonoBehaviour
 		GAF_Action.gotoAndPlay(0);
 
 		// Clip length in seconds, e.g. 48 frames at 24 fps gives 2 s.
-		float time = (float)GAF_Action.getFramesCount() / (float)(GAF_Action.settings.targetFPS);
+		float time = (float)GAF_Action.getFramesCount() / GAF_Action.settings.targetFPS;
 		Invoke("OnStopPlay", time);
 		}
 

@@ -206,17 +206,17 @@ public class CommandEffect : MonoBehaviour
 
                     // Pool of bonus ids 0 to 5; each id indexes both SpsRageChoices and the switch
                     // below, so SpsRageChoices needs at least six sprites.
-                    List<int> rageQty = new List<int>() { 0, 1, 2, 3, 4, 5 };
+                    List<int> rageChoicePool = new List<int>() { 0, 1, 2, 3, 4, 5 };
                     for (int i = 0; i < 3; i++)
                     {
                         // Removing each drawn id makes the three choices distinct, e.g. drawing 2
                         // leaves {0,1,3,4,5} for the next pick.
-                        int _choice = Random.Range(0, rageQty.Count);
+                        int _choice = Random.Range(0, rageChoicePool.Count);
 
-                        possibleChoices.Add(rageQty[_choice]);
-                        ImgRageChoices[i].sprite = SpsRageChoices[rageQty[_choice]];
+                        possibleChoices.Add(rageChoicePool[_choice]);
+                        ImgRageChoices[i].sprite = SpsRageChoices[rageChoicePool[_choice]];
 
-                        switch (rageQty[_choice])
+                        switch (rageChoicePool[_choice])
                         {
                             case 0:
                                 rageUITexts[i].text = LocalizationManager.GetTermTranslation("UI_GAME/RAGE_DEAL");
@@ -243,7 +243,7 @@ public class CommandEffect : MonoBehaviour
                                 break;
                         }
 
-                        rageQty.Remove(rageQty[_choice]);
+                        rageChoicePool.Remove(rageChoicePool[_choice]);
                     }
                 }
             }

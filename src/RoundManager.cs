@@ -240,15 +240,15 @@ public class RoundManager : MonoBehaviour
         SceneManager.LoadScene("MainMenu");
     }
 
-    void ReceiveEmote(ChatMessageDto test)
+    void ReceiveEmote(ChatMessageDto chatMessage)
     {
-        if (test.UserInfo.ClientId == ClientProvider.ClientId)
+        if (chatMessage.UserInfo.ClientId == ClientProvider.ClientId)
         {
-            players[0].AvatarBehaviour.Mood = (AvatarBehaviour.Face_Mood)int.Parse(test.Message);
+            players[0].AvatarBehaviour.Mood = (AvatarBehaviour.Face_Mood)int.Parse(chatMessage.Message);
         }
         else
         {
-            players[1].AvatarBehaviour.Mood = (AvatarBehaviour.Face_Mood)int.Parse(test.Message);
+            players[1].AvatarBehaviour.Mood = (AvatarBehaviour.Face_Mood)int.Parse(chatMessage.Message);
         }
     }
 
@@ -386,10 +386,10 @@ public class RoundManager : MonoBehaviour
                 // The deck that goes to the first player is picked by who starts, not by seat, so
                 // both clients initialise the starter's deck first and draw from the shared random
                 // source in the same order.
-                Dto.Deck betterDeck = (firstPlayer != 0) ? enemyProfile.Deck : PlayerDataManager.Instance.PlayerData.Decks[PlayerDataManager.Instance.CurrentIdDeck];
-                Dto.Deck lessDeck = (firstPlayer == 0) ? enemyProfile.Deck : PlayerDataManager.Instance.PlayerData.Decks[PlayerDataManager.Instance.CurrentIdDeck];
-                players[firstPlayer].deck.Init(betterDeck);
-                players[secondPlayer].deck.Init(lessDeck);
+                Dto.Deck firstPlayerDeck = (firstPlayer != 0) ? enemyProfile.Deck : PlayerDataManager.Instance.PlayerData.Decks[PlayerDataManager.Instance.CurrentIdDeck];
+                Dto.Deck secondPlayerDeck = (firstPlayer == 0) ? enemyProfile.Deck : PlayerDataManager.Instance.PlayerData.Decks[PlayerDataManager.Instance.CurrentIdDeck];
+                players[firstPlayer].deck.Init(firstPlayerDeck);
+                players[secondPlayer].deck.Init(secondPlayerDeck);
             }
             else //IA
             {
