@@ -183,10 +183,6 @@ public class CardTempScript : MonoBehaviour, IDamageable {
 
 	public void TransformInto(CardTempScript _card)
 	{
-		// Both saved values are overwritten below and never read.
-		var tempHp = _card.hp;
-		var tempDmg = _card.dmg;
-
 		while (effects.Count > 0)
 		{
 			A_Effect tempEffect = effects[0];
@@ -202,8 +198,6 @@ public class CardTempScript : MonoBehaviour, IDamageable {
 		A_Effect[] oldEffects = GetComponents<A_Effect>();
 		this.Init(_card.card);
 		effects = GetComponents<A_Effect>().Except(oldEffects).ToList();
-		tempHp = this.hp;
-		tempDmg = this.dmg;
 		cardView.UpdateView();
 
         if (!RoundManager.Instance.listCardByArrival.Contains(this))
