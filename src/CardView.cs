@@ -280,7 +280,7 @@ public class CardView : MonoBehaviour
     }
 
 
-    private IEnumerator AssignAssets(Data_Meme m_cardData)
+    private IEnumerator AssignAssets(Data_Meme _cardData)
     {
         // Waits frame by frame until the bundle manager is ready; asset requests before that point
         // are not made.
@@ -291,26 +291,26 @@ public class CardView : MonoBehaviour
 
         // Loads run on the bundle manager, so they continue even if this card is disabled;
         // callbacks check the renderer still exists and the view still shows this card.
-        TFCG_BundleManager.Instance.StartCoroutine(TFCG_BundleManager.Instance.LoadAsset<Sprite>("cards_textures", m_cardData.Id + "_back", (Sprite sprite) =>
+        TFCG_BundleManager.Instance.StartCoroutine(TFCG_BundleManager.Instance.LoadAsset<Sprite>("cards_textures", _cardData.Id + "_back", (Sprite sprite) =>
         {
-            if (m_sprCardImgBack != null && sprite != null && this.m_cardData == m_cardData)
+            if (m_sprCardImgBack != null && sprite != null && this.m_cardData == _cardData)
             {
                 m_sprCardImgBack.sprite = sprite;
             }
         }));
 
 
-        TFCG_BundleManager.Instance.StartCoroutine(TFCG_BundleManager.Instance.LoadAsset<Sprite>("cards_textures", m_cardData.Id + "_front", (Sprite sprite) =>
+        TFCG_BundleManager.Instance.StartCoroutine(TFCG_BundleManager.Instance.LoadAsset<Sprite>("cards_textures", _cardData.Id + "_front", (Sprite sprite) =>
         {
-            if (m_sprCardImgFront != null && sprite != null && this.m_cardData == m_cardData)
+            if (m_sprCardImgFront != null && sprite != null && this.m_cardData == _cardData)
             {
                 m_sprCardImgFront.sprite = sprite;
             }
         }));
 
-        TFCG_BundleManager.Instance.StartCoroutine(TFCG_BundleManager.Instance.LoadAsset<AudioClip>("card_audio", m_cardData.Id.ToString(), (AudioClip Clip) =>
+        TFCG_BundleManager.Instance.StartCoroutine(TFCG_BundleManager.Instance.LoadAsset<AudioClip>("card_audio", _cardData.Id.ToString(), (AudioClip Clip) =>
         {
-            if (Clip && this.m_cardData == m_cardData)
+            if (Clip && this.m_cardData == _cardData)
             {
                 clip = Clip;
             }
