@@ -48,21 +48,21 @@ public class PlayerDeckManager : MonoBehaviour
             if (Deck != null && Deck.Avatar != 0)
             {
                 // The avatar number is padded to two digits, so 7 loads "Model-07".
-                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-" + Deck.Avatar.ToString("00")), AvatarPlacement) as GameObject;
+                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-" + Deck.Avatar.ToString("00")), AvatarPlacement);
             }
             else if (id != 0 && !PlayerDataManager.Instance.IsTutoDone)
             {
-                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-09"), AvatarPlacement) as GameObject;
+                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-09"), AvatarPlacement);
             }
             else if (id != 0 && PlayerDataManager.Instance.VsAI)
             {
-                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-08"), AvatarPlacement) as GameObject;
+                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-08"), AvatarPlacement);
             }
             else if (id != 0)
             {
                 // The upper bound of UnityEngine.Random.Range for ints is exclusive, so this picks
                 // models 01 to 10.
-                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-" + UnityEngine.Random.Range(1, 11).ToString("00")), AvatarPlacement) as GameObject;
+                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-" + UnityEngine.Random.Range(1, 11).ToString("00")), AvatarPlacement);
             }
             else
             {
@@ -71,7 +71,7 @@ public class PlayerDeckManager : MonoBehaviour
 
                 Debug.Log(_avatarData + " -------------");
 
-                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-" + _avatarData.ToString("00")), AvatarPlacement) as GameObject;
+                avatar = Instantiate(Resources.Load<GameObject>("Prefab/Avatars/Model-" + _avatarData.ToString("00")), AvatarPlacement);
             }
 
             if (id != 0)
@@ -98,18 +98,18 @@ public class PlayerDeckManager : MonoBehaviour
         isAvatarChoose = true;
         if (!PlayerDataManager.Instance.IsTutoDone)
         {
-            List<int> _cardID = new List<int>();
+            List<int> tutorialCardIds = new List<int>();
 
             if (id == 0)
             {
-                _cardID = new List<int>() { 1, 1, 125, 125, 39, 39, 23, 24, 25, 25, 10, 10, 13, 51, 49, 49, 4, 15, 46, 46 };
+                tutorialCardIds = new List<int>() { 1, 1, 125, 125, 39, 39, 23, 24, 25, 25, 10, 10, 13, 51, 49, 49, 4, 15, 46, 46 };
             }
             else
             {
-                _cardID = new List<int>() { 1, 1, 2, 2, 3, 3, 12, 12, 40, 40, 74, 74, 15, 15, 108, 108, 113, 113, 114, 114 };
+                tutorialCardIds = new List<int>() { 1, 1, 2, 2, 3, 3, 12, 12, 40, 40, 74, 74, 15, 15, 108, 108, 113, 113, 114, 114 };
             }
 
-            foreach (int item in _cardID)
+            foreach (int item in tutorialCardIds)
             {
                 cardLibrary.Add(DataManager.Instance.Memes[item]);
             }
@@ -193,9 +193,9 @@ public class PlayerDeckManager : MonoBehaviour
                 // appended to whatever cards already holds.
                 for (int i = 0; cardLibrary.Count > 0 && i < DataManager.Instance.GlobalDataSets[0].Player_Deck_NbCardMax; ++i)
                 {
-                    int _temp = RandomProvider.Range(0, cardLibrary.Count);
-                    cards.Add(cardLibrary[_temp]);
-                    cardLibrary.RemoveAt(_temp);
+                    int randomIndex = RandomProvider.Range(0, cardLibrary.Count);
+                    cards.Add(cardLibrary[randomIndex]);
+                    cardLibrary.RemoveAt(randomIndex);
                 }
             }
         }
