@@ -34,18 +34,17 @@ public class TargetManager : MonoBehaviour
 		targets.Add (new List<T> ());
 
 		for (int i = 0; i < owners.Count; i++) {
-			int id = i;
 			switch (_target) {
 			case e_TargetSelector.PLAYER:
 				try {
-					targets [i].Add ((T)(object)owners [id]);
+					targets [i].Add ((T)(object)owners [i]);
 				} catch {
 				}
 				break;
 			case e_TargetSelector.MEME_PLACED:
 				try {
 					if (owners [i].cardPlaced) {
-						targets [i].Add ((T)(object)owners [id].cardPlaced);
+						targets [i].Add ((T)(object)owners [i].cardPlaced);
 					}
 				} catch {
 				}
@@ -68,7 +67,7 @@ public class TargetManager : MonoBehaviour
 				break;
 			case e_TargetSelector.MEME_SPECIFIC:
 			case e_TargetSelector.MEME_SPECIFIC_ALL:
-				foreach (BoardTemp placement in owners[id].board.boardPlacements) {
+				foreach (BoardTemp placement in owners[i].board.boardPlacements) {
 					if (placement.card && placement.card.id == _specificID) {
 						try {
 							targets [i].Add ((T)(object)placement.card);
@@ -82,7 +81,7 @@ public class TargetManager : MonoBehaviour
 			case e_TargetSelector.MEME_ALL_OTHER:
 			case e_TargetSelector.MEME_ALL_RANDOM_SPLIT:
 			case e_TargetSelector.MEME_OTHER_RANDOM:
-				foreach (BoardTemp placement in owners[id].board.boardPlacements) {
+				foreach (BoardTemp placement in owners[i].board.boardPlacements) {
 					if (placement.card) {
 						try {
 							targets [i].Add ((T)(object)placement.card);
@@ -104,9 +103,9 @@ public class TargetManager : MonoBehaviour
 					targets [i].RemoveAll (t => !CheckCondition (_effect, (CardTempScript)(object)t, _source));
 					if (targets [i].Count > 0) {
 						// One seeded draw per slot keeps online clients picking the same card.
-						T time = targets [i][RandomProvider.Range (0, targets [i].Count)];
+						T picked = targets [i][RandomProvider.Range (0, targets [i].Count)];
 						targets [i].Clear ();
-						targets [i].Add (time);
+						targets [i].Add (picked);
 					}
 				} else if (_target == e_TargetSelector.MEME_ALL_OTHER) {
 					try {
@@ -118,8 +117,8 @@ public class TargetManager : MonoBehaviour
 			// The player is added without a try, so a T that cannot hold a PlayerTemp throws here.
 			case e_TargetSelector.CHARACTERS:
 			case e_TargetSelector.CHARACTERS_RANDOM_SPLIT:
-				targets [i].Add ((T)(object)owners [id]);
-				foreach (BoardTemp placement in owners[id].board.boardPlacements) {
+				targets [i].Add ((T)(object)owners [i]);
+				foreach (BoardTemp placement in owners[i].board.boardPlacements) {
 					if (placement.card) {
 						try {
 							targets [i].Add ((T)(object)placement.card);
@@ -129,7 +128,7 @@ public class TargetManager : MonoBehaviour
 				}
 				break;
 			case e_TargetSelector.HAND:
-				foreach (CardTempScript card in owners[id].hand.cards) {
+				foreach (CardTempScript card in owners[i].hand.cards) {
 					if (card) {
 						try {
 							targets [i].Add ((T)(object)card);
@@ -178,8 +177,7 @@ public class TargetManager : MonoBehaviour
 			} else if (targets [0].Count != 0 && targets [1].Count != 0) {
 				// A random draw happens only when both sides have targets, so the seeded sequence
 				// advances only in that case.
-				int k = RandomProvider.Range (0, 2);
-				return targets [k];
+				return targets [RandomProvider.Range (0, 2)];
 			} else {
 				return targets [0];
 			}
