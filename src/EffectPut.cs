@@ -65,11 +65,11 @@ public class EffectPut : A_Effect
                         // all of them.
                         if (_dataEffectPut.Put_Target != e_TargetSelector.HAND)
                         {
-                            CardTempScript tmp = targetCards[RandomProvider.Range(0, targetCards.Count)];
+                            CardTempScript pickedCard = targetCards[RandomProvider.Range(0, targetCards.Count)];
 
                             targetCards.Clear();
 
-                            targetCards.Add(tmp);
+                            targetCards.Add(pickedCard);
                         }
 
                         foreach (CardTempScript c in targetCards)
@@ -95,7 +95,7 @@ public class EffectPut : A_Effect
                     case e_WhereFrom.GAME_DB:
                         // Pool cards come from the hand card prefab of player 0; MEME_ANY uses the
                         // given meme index, anything else a random card.
-                        GameObject tmpCard = Instantiate(RoundManager.Instance.players[0].hand.prefabHandCard, Vector3.zero, Quaternion.Euler(0, 0, 0)) as GameObject;
+                        GameObject tmpCard = Instantiate(RoundManager.Instance.players[0].hand.prefabHandCard, Vector3.zero, Quaternion.Euler(0, 0, 0));
                         tmpCard.transform.localPosition = Vector3.zero;
                         tmpCard.transform.localEulerAngles = Vector3.zero;
 
@@ -130,7 +130,7 @@ public class EffectPut : A_Effect
                         {
                             foreach (CardTempScript c in targetCards)
                             {
-                                GameObject tmpCard = Instantiate(c.gameObject, Vector3.zero, Quaternion.Euler(0, 0, 0)) as GameObject;
+                                GameObject tmpCard = Instantiate(c.gameObject, Vector3.zero, Quaternion.Euler(0, 0, 0));
                                 tmpCard.transform.localPosition = Vector3.zero;
                                 tmpCard.transform.localEulerAngles = Vector3.zero;
 
