@@ -35,7 +35,7 @@ public class EffectDiscard : A_Effect {
 
             // RANDOM targets one player per pass, picked by a coin flip between current player and
             // opponent.
-            int _first = RandomProvider.Range(0, 2) != 0 ? 1 - RoundManager.Instance.currentPlayer : RoundManager.Instance.currentPlayer;
+            int random = RandomProvider.Range(0, 2) != 0 ? 1 - RoundManager.Instance.currentPlayer : RoundManager.Instance.currentPlayer;
 
             for (int j = 0; j < result; ++j)
             {
@@ -43,7 +43,7 @@ public class EffectDiscard : A_Effect {
                 for (int k = 0; k < 2; ++k)
                 {
                     // Skips player k unless it matches the ownership; BOTH passes both players.
-                    if (_dataEffectDiscard.TargetOwnership == e_Ownership.OWNER && ((_source != null) ? _source.ownerID : RoundManager.Instance.currentPlayer) != k || _dataEffectDiscard.TargetOwnership == e_Ownership.OPPONENT && ((_source != null) ? _source.ownerID : RoundManager.Instance.currentPlayer) == k || _dataEffectDiscard.TargetOwnership == e_Ownership.RANDOM && _first != k)
+                    if (_dataEffectDiscard.TargetOwnership == e_Ownership.OWNER && ((_source != null) ? _source.ownerID : RoundManager.Instance.currentPlayer) != k || _dataEffectDiscard.TargetOwnership == e_Ownership.OPPONENT && ((_source != null) ? _source.ownerID : RoundManager.Instance.currentPlayer) == k || _dataEffectDiscard.TargetOwnership == e_Ownership.RANDOM && random != k)
                         continue;
 
                     PlayerHandManager hand = RoundManager.Instance.players[k].hand;

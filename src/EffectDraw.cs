@@ -65,8 +65,8 @@ public class EffectDraw : A_Effect
                 case e_Ownership.RANDOM:
                     // RANDOM picks the current player or the other one with even odds, rolled
                     // again on each repetition.
-                    int random1 = RandomProvider.Range(0, 2) == 0 ? RoundManager.Instance.currentPlayer : 1 - RoundManager.Instance.currentPlayer;
-                    RoundManager.Instance.players[random1].Draw(amount);
+                    int random = RandomProvider.Range(0, 2) == 0 ? RoundManager.Instance.currentPlayer : 1 - RoundManager.Instance.currentPlayer;
+                    RoundManager.Instance.players[random].Draw(amount);
                     break;
             }
         }

@@ -141,10 +141,10 @@ public class EffectSpawn : A_Effect
                         case e_SlotOption.PINATA_SLOT:
                             // Uses the source's own slot, with no emptiness check; with BOTH it
                             // spawns once, on the owner's pass.
-                            BoardTemp boardS2 = RoundManager.Instance.players[ownerS].board.boardPlacements[boardS];
+                            BoardTemp sourcePlacement = RoundManager.Instance.players[ownerS].board.boardPlacements[boardS];
 
                             if (_dataEffectSpawn.TargetOwnership != e_Ownership.BOTH || j == ownerS)
-                                boardS2.SpawnCard(memeDataToSpawn);
+                                sourcePlacement.SpawnCard(memeDataToSpawn);
                             break;
 
                         default:

@@ -95,9 +95,9 @@ public class EffectSwap : A_Effect
 
                 case e_SwapOptions.HANDS:
                     // Swaps the list references; the lists themselves are not copied.
-                    List<CardTempScript> tmpCard = RoundManager.Instance.players[0].hand.cards;
+                    List<CardTempScript> tmpHand = RoundManager.Instance.players[0].hand.cards;
                     RoundManager.Instance.players[0].hand.cards = RoundManager.Instance.players[1].hand.cards;
-                    RoundManager.Instance.players[1].hand.cards = tmpCard;
+                    RoundManager.Instance.players[1].hand.cards = tmpHand;
 
                     RoundManager.Instance.players[0].hand.UpdateHand();
                     RoundManager.Instance.players[1].hand.UpdateHand();
