@@ -124,12 +124,12 @@ public class ButtonOpenBooster : MonoBehaviour
     /// Open booster from server and instantiate card by card.
     /// </summary>
     /// <returns></returns>
-    public IEnumerator OpenBoosterCoroutine(int _idDeck)
+    public IEnumerator OpenBoosterCoroutine(int _idBooster)
     {
         instances = new List<GameObject>();
 
         //Get Server result
-        var task = PlayerDataManager.Instance.profileService.OpenBooster(_idDeck);
+        var task = PlayerDataManager.Instance.profileService.OpenBooster(_idBooster);
         // Waits for the server result before showing any card.
         yield return task.AsCouroutine();
         if (task.IsFaulted)
@@ -168,7 +168,7 @@ public class ButtonOpenBooster : MonoBehaviour
             {
                 //Prefab to explain you get money
                 GameObject goSellingResult = 
-                    (GameObject.Instantiate(Resources.Load<GameObject>("Prefab/Prefab - ToScraps"), transform) as GameObject);
+                    GameObject.Instantiate(Resources.Load<GameObject>("Prefab/Prefab - ToScraps"), transform);
                 goCardUi = goSellingResult;
                 goSellingResult.transform.localPosition = Vector3.zero;
                 goSellingResult.transform.localScale = Vector3.one;
@@ -188,7 +188,7 @@ public class ButtonOpenBooster : MonoBehaviour
             {
                 SoundManager.Instance.AudioFx.PlayOneShot(ClipUnwrap);
                 Debug.Log("Recu la carte d'ID : " + result.CardDrawn + " => "+ DataManager.Instance.Memes[result.CardDrawn]);
-                goCardUi = (GameObject.Instantiate(prefabCard, transform) as GameObject);
+                goCardUi = GameObject.Instantiate(prefabCard, transform);
 
                 goCardUi.transform.localPosition = Vector3.zero;
                 goCardUi.transform.localScale = Vector3.one*1.2f;
