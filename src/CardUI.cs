@@ -219,13 +219,13 @@ public class CardUI : MonoBehaviour
             TextDescribe.text = LocalizationManager.GetTermTranslation("CARDS/CARD_DESC_" + Id);
         }
 
-        // v picks the border and ribbon sprites: 0 for the default type, 1 WHOOP, 2 PINATA, 3
+        // typeIndex picks the border and ribbon sprites: 0 for the default type, 1 WHOOP, 2 PINATA, 3
         // TRIGGER. SpsBorder and SpsRibbon need at least 4 entries.
-        int v = 0;
+        int typeIndex = 0;
         switch (_meme.Type)
         {
             case e_MemeType.WHOOP:
-                v = 1;
+                typeIndex = 1;
                 if (TextDescribe)
                 {
                     // Puts a coloured, localized type label in front of the description.
@@ -233,21 +233,21 @@ public class CardUI : MonoBehaviour
                 }
                 break;
 		        case e_MemeType.PINATA:
-                v = 2;
+                typeIndex = 2;
                 if (TextDescribe)
                 {
                     TextDescribe.text = "<color=#550B79FF><b>" + LocalizationManager.GetTermTranslation("UI_GAME/PINATA") + " : </b></color>" + TextDescribe.text;
                 }
                 break;
             case e_MemeType.TRIGGER:
-                v = 3;
+                typeIndex = 3;
                 if (TextDescribe)
                 {
                     TextDescribe.text = "<color=#CB4212FF><b>" + LocalizationManager.GetTermTranslation("UI_GAME/REACT") + " : </b></color>" + TextDescribe.text;
                 }
                 break;
             default:
-                v = 0;
+                typeIndex = 0;
                 if (TextDescribe)
                 {
                     TextDescribe.text = TextDescribe.text;
@@ -257,13 +257,13 @@ public class CardUI : MonoBehaviour
 
         if (ImgBorder)
         {
-            ImgBorder.sprite = SpsBorder[v];
+            ImgBorder.sprite = SpsBorder[typeIndex];
             ImgBorder.SetNativeSize();
         }
 
         if (ImgRibbon)
         {
-            ImgRibbon.sprite = SpsRibbon[v];
+            ImgRibbon.sprite = SpsRibbon[typeIndex];
             ImgRibbon.SetNativeSize();
         }
 

@@ -239,8 +239,8 @@ public class DeckMenuDataManager : MonoBehaviour
 
         e_MemeType TypeFilter = (e_MemeType)FilterType.currentElementIndex;
 
-        // Enum value 0 of e_MemeType means no type filter.
-        if (TypeFilter != (e_MemeType)0)
+        // e_MemeType.NONE means no type filter.
+        if (TypeFilter != e_MemeType.NONE)
         {
             listMeme = listMeme.FindAll((item) => item.Type == TypeFilter);
         }

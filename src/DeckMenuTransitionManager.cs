@@ -259,13 +259,13 @@ public class DeckMenuTransitionManager : MonoBehaviour
         _img.sprite = _img.sprite == currentDeck.SpsPaperSortLittle[(int)currentDeck.FileColor] ? currentDeck.SpsPaperSortLong[(int)currentDeck.FileColor] : currentDeck.SpsPaperSortLittle[(int)currentDeck.FileColor];
         _img.SetNativeSize();
         if (_img.sprite == currentDeck.SpsPaperSortLittle[(int)currentDeck.FileColor])
-            counterDumb--;
+            longSortCount--;
         else
-            counterDumb++;
+            longSortCount++;
 
-        // counterDumb counts the sort papers that are currently long; the dark background stays up
+        // longSortCount counts the sort papers that are currently long; the dark background stays up
         // while at least one is long.
-        if (counterDumb > 0)
+        if (longSortCount > 0)
         {
             BlackCollectionBG.gameObject.SetActive(true);
         }
@@ -282,7 +282,7 @@ public class DeckMenuTransitionManager : MonoBehaviour
             currentDeck = DeckFiles[0];
         }
         // Resets the counter together with the sprites so it stays in step with them.
-        counterDumb = 0;
+        longSortCount = 0;
         currentDeck.ImgsExpandSort[0].sprite = currentDeck.SpsPaperSortLittle[(int)currentDeck.FileColor];
         currentDeck.ImgsExpandSort[0].SetNativeSize();
         currentDeck.ImgsExpandSort[1].sprite = currentDeck.SpsPaperSortLittle[(int)currentDeck.FileColor];
@@ -295,7 +295,7 @@ public class DeckMenuTransitionManager : MonoBehaviour
         
     }
     
-    int counterDumb = 0;
+    int longSortCount = 0;
 
     //Reset the canClick variable.
     private void ResetInteraction() { canClick = true; }
@@ -323,7 +323,7 @@ public class DeckMenuTransitionManager : MonoBehaviour
 
     public void ShowCollection()
     {
-        if (!canClick || currentFileIndex != -1) return;;
+        if (!canClick || currentFileIndex != -1) return;
 
 
         canClick = false;
