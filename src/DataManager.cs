@@ -713,146 +713,146 @@ public class DataManager : SingletonPattern<DataManager>
             {
                 // The "type" string picks the effect subclass. It must match one of the cases
                 // below exactly, letter case included.
-                string val = (string)jsonList[i]["effects"][j]["type"];
+                string effectTypeName = (string)jsonList[i]["effects"][j]["type"];
 
-                JsonData_CardEffect carEffect = null;
+                JsonData_CardEffect cardEffect = null;
 
-                switch (val)
+                switch (effectTypeName)
                 {
                     case "SpawnEffect":
                         {
-                            carEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_Spawn>(jsonList[i]["effects"][j].ToJson());
-                            carEffect.effectType = e_EffectType.SPAWN;
+                            cardEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_Spawn>(jsonList[i]["effects"][j].ToJson());
+                            cardEffect.effectType = e_EffectType.SPAWN;
 
                             // Optional ids are copied by hand and keep their default when the key
                             // is absent.
                             if (jsonList[i]["effects"][j]["target_specific"] != null)
-                                ((JsonData_CardEffect_Spawn)carEffect).targetSpecific = (int)jsonList[i]["effects"][j]["target_specific"];
+                                ((JsonData_CardEffect_Spawn)cardEffect).targetSpecific = (int)jsonList[i]["effects"][j]["target_specific"];
                         }
                         break;
                     case "RefreshMemeStatEffect":
                         {
-                            carEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_Refresh>(jsonList[i]["effects"][j].ToJson());
-                            carEffect.effectType = e_EffectType.REFRESH;
+                            cardEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_Refresh>(jsonList[i]["effects"][j].ToJson());
+                            cardEffect.effectType = e_EffectType.REFRESH;
 
                             if (jsonList[i]["effects"][j]["target_specific"] != null)
-                                ((JsonData_CardEffect_Refresh)carEffect).targetSpecific = (int)jsonList[i]["effects"][j]["target_specific"];
+                                ((JsonData_CardEffect_Refresh)cardEffect).targetSpecific = (int)jsonList[i]["effects"][j]["target_specific"];
                         }
                         break;
                     case "DealDamageEffect":
                         {
-                            carEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_Deal>(jsonList[i]["effects"][j].ToJson());
-                            carEffect.effectType = e_EffectType.DEAL;
+                            cardEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_Deal>(jsonList[i]["effects"][j].ToJson());
+                            cardEffect.effectType = e_EffectType.DEAL;
 
                             if (jsonList[i]["effects"][j]["target_specific"] != null)
-                                ((JsonData_CardEffect_Deal)carEffect).targetSpecific = (int)jsonList[i]["effects"][j]["target_specific"];
+                                ((JsonData_CardEffect_Deal)cardEffect).targetSpecific = (int)jsonList[i]["effects"][j]["target_specific"];
                         }
                         break;
                     case "HealCharacterEffect":
                         {
-                            carEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_Heal>(jsonList[i]["effects"][j].ToJson());
-                            carEffect.effectType = e_EffectType.HEAL;
+                            cardEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_Heal>(jsonList[i]["effects"][j].ToJson());
+                            cardEffect.effectType = e_EffectType.HEAL;
 
                             if (jsonList[i]["effects"][j]["target_specific"] != null)
-                                ((JsonData_CardEffect_Heal)carEffect).targetSpecific = (int)jsonList[i]["effects"][j]["target_specific"];
+                                ((JsonData_CardEffect_Heal)cardEffect).targetSpecific = (int)jsonList[i]["effects"][j]["target_specific"];
                         }
                         break;
                     case "GiveRageEffect":
                         {
-                            carEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_GiveRage>(jsonList[i]["effects"][j].ToJson());
-                            carEffect.effectType = e_EffectType.GIVE_RAGE;
+                            cardEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_GiveRage>(jsonList[i]["effects"][j].ToJson());
+                            cardEffect.effectType = e_EffectType.GIVE_RAGE;
                         }
                         break;
                     case "DrawCardEffect":
                         {
-                            carEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_Draw>(jsonList[i]["effects"][j].ToJson());
-                            carEffect.effectType = e_EffectType.DRAW;
+                            cardEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_Draw>(jsonList[i]["effects"][j].ToJson());
+                            cardEffect.effectType = e_EffectType.DRAW;
                         }
                         break;
                     case "PutCardEffect":
                         {
-                            carEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_PutCard>(jsonList[i]["effects"][j].ToJson());
-                            carEffect.effectType = e_EffectType.PUT_MEME;
+                            cardEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_PutCard>(jsonList[i]["effects"][j].ToJson());
+                            cardEffect.effectType = e_EffectType.PUT_MEME;
                             
                             if (jsonList[i]["effects"][j]["meme_id"] != null)
-                                ((JsonData_CardEffect_PutCard)carEffect).memeId = (int)jsonList[i]["effects"][j]["meme_id"];
+                                ((JsonData_CardEffect_PutCard)cardEffect).memeId = (int)jsonList[i]["effects"][j]["meme_id"];
                         }
                         break;
                     case "TransformCardEffect":
                         {
-                            carEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_Transform>(jsonList[i]["effects"][j].ToJson());
-                            carEffect.effectType = e_EffectType.TRANSFORM_MEME;
+                            cardEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_Transform>(jsonList[i]["effects"][j].ToJson());
+                            cardEffect.effectType = e_EffectType.TRANSFORM_MEME;
 
                             if (jsonList[i]["effects"][j]["target_specific"] != null)
-                                ((JsonData_CardEffect_Transform)carEffect).targetSpecific = (int)jsonList[i]["effects"][j]["target_specific"];
+                                ((JsonData_CardEffect_Transform)cardEffect).targetSpecific = (int)jsonList[i]["effects"][j]["target_specific"];
 
                             if (jsonList[i]["effects"][j]["transform_into_id"] != null)
-                                ((JsonData_CardEffect_Transform)carEffect).transformIntoId = (int)jsonList[i]["effects"][j]["transform_into_id"];
+                                ((JsonData_CardEffect_Transform)cardEffect).transformIntoId = (int)jsonList[i]["effects"][j]["transform_into_id"];
 
                             if (jsonList[i]["effects"][j]["transform_into_type_filter"] != null)
-                                ((JsonData_CardEffect_Transform)carEffect).transformIntoTypeFilter = (int)jsonList[i]["effects"][j]["transform_into_type_filter"];
+                                ((JsonData_CardEffect_Transform)cardEffect).transformIntoTypeFilter = (int)jsonList[i]["effects"][j]["transform_into_type_filter"];
 
                             if (jsonList[i]["effects"][j]["transform_into_rarity_filter"] != null)
-                                ((JsonData_CardEffect_Transform)carEffect).transformIntoRarityFilter = (int)jsonList[i]["effects"][j]["transform_into_rarity_filter"];
+                                ((JsonData_CardEffect_Transform)cardEffect).transformIntoRarityFilter = (int)jsonList[i]["effects"][j]["transform_into_rarity_filter"];
 
                             if (jsonList[i]["effects"][j]["transform_into_ownership_filter"] != null)
-                                ((JsonData_CardEffect_Transform)carEffect).transformIntoOwnershipFilter = (int)jsonList[i]["effects"][j]["transform_into_ownership_filter"];
+                                ((JsonData_CardEffect_Transform)cardEffect).transformIntoOwnershipFilter = (int)jsonList[i]["effects"][j]["transform_into_ownership_filter"];
                         }
                         break;
                     case "DestroyMemeEffect":
                         {
-                            carEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_Destroy>(jsonList[i]["effects"][j].ToJson());
-                            carEffect.effectType = e_EffectType.DESTROY_MEME;
+                            cardEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_Destroy>(jsonList[i]["effects"][j].ToJson());
+                            cardEffect.effectType = e_EffectType.DESTROY_MEME;
 
                             if (jsonList[i]["effects"][j]["target_specific"] != null)
-                                ((JsonData_CardEffect_Destroy)carEffect).targetSpecific = (int)jsonList[i]["effects"][j]["target_specific"];
+                                ((JsonData_CardEffect_Destroy)cardEffect).targetSpecific = (int)jsonList[i]["effects"][j]["target_specific"];
                         }
                         break;
                     case "DiscardMemeEffect":
                         {
-                            carEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_Discard>(jsonList[i]["effects"][j].ToJson());
-                            carEffect.effectType = e_EffectType.DISCARD_MEME;
+                            cardEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_Discard>(jsonList[i]["effects"][j].ToJson());
+                            cardEffect.effectType = e_EffectType.DISCARD_MEME;
                         }
                         break;
                     case "SwapEffect":
                         {
-                            carEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_Swap>(jsonList[i]["effects"][j].ToJson());
-                            carEffect.effectType = e_EffectType.SWAP;
+                            cardEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect_Swap>(jsonList[i]["effects"][j].ToJson());
+                            cardEffect.effectType = e_EffectType.SWAP;
                         }
                         break;
                     // An unrecognised type gets a plain effect whose type is none of the known ones,
                     // which PopulateData keeps as a plain Data_Effect.
                     default:
                         {
-                            carEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect>(jsonList[i]["effects"][j].ToJson());
-                            carEffect.effectType = (e_EffectType)(-1);
+                            cardEffect = LitJson.JsonMapper.ToObject<JsonData_CardEffect>(jsonList[i]["effects"][j].ToJson());
+                            cardEffect.effectType = (e_EffectType)(-1);
                         }
                         break;
                 }
 
                 // We read through each base of the current effect to fill in the potential missing data with unparsable LitJSON
                 if (jsonList[i]["effects"][j]["target_type_filter"] != null)
-                    carEffect.targetTypeFilter = (int)jsonList[i]["effects"][j]["target_type_filter"];
+                    cardEffect.targetTypeFilter = (int)jsonList[i]["effects"][j]["target_type_filter"];
 
                 if (jsonList[i]["effects"][j]["target_rarity_filter"] != null)
-                    carEffect.targetRarityFilter = (int)jsonList[i]["effects"][j]["target_rarity_filter"];
+                    cardEffect.targetRarityFilter = (int)jsonList[i]["effects"][j]["target_rarity_filter"];
 
                 if (jsonList[i]["effects"][j]["multiplier_target_selector_id"] != null)
-                    carEffect.multiplierTargetSelectorId = (int)jsonList[i]["effects"][j]["multiplier_target_selector_id"];
+                    cardEffect.multiplierTargetSelectorId = (int)jsonList[i]["effects"][j]["multiplier_target_selector_id"];
 
                 if (jsonList[i]["effects"][j]["trigger_meme_selector_id"] != null)
-                    carEffect.triggerMemeSelectorId = (int)jsonList[i]["effects"][j]["trigger_meme_selector_id"];
+                    cardEffect.triggerMemeSelectorId = (int)jsonList[i]["effects"][j]["trigger_meme_selector_id"];
 
                 if (jsonList[i]["effects"][j]["trigger_meme_type_filter"] != null)
-                    carEffect.triggerMemeTypeFilter = (int)jsonList[i]["effects"][j]["trigger_meme_type_filter"];
+                    cardEffect.triggerMemeTypeFilter = (int)jsonList[i]["effects"][j]["trigger_meme_type_filter"];
 
                 if (jsonList[i]["effects"][j]["trigger_meme_rarity_filter"] != null)
-                    carEffect.triggerMemeRarityFilter = (int)jsonList[i]["effects"][j]["trigger_meme_rarity_filter"];
+                    cardEffect.triggerMemeRarityFilter = (int)jsonList[i]["effects"][j]["trigger_meme_rarity_filter"];
 
                 if (jsonList[i]["effects"][j]["condition_argument"] != null)
-                    carEffect.conditionArgument = (int)jsonList[i]["effects"][j]["condition_argument"];
+                    cardEffect.conditionArgument = (int)jsonList[i]["effects"][j]["condition_argument"];
 
-                data_Card.Effects.Add(carEffect);
+                data_Card.Effects.Add(cardEffect);
             }
 
             JSON_Cards.Add(data_Card);
@@ -918,11 +918,11 @@ public class DataManager : SingletonPattern<DataManager>
 
         for (int i = 0; i < jsonList.Count; i++)
         {
-            var data_RuleSet = LitJson.JsonMapper.ToObject<JsonData_CardType>(jsonList[i].ToJson());
+            var data_CardType = LitJson.JsonMapper.ToObject<JsonData_CardType>(jsonList[i].ToJson());
 
-            data_RuleSet.CardType = (e_MemeType)data_RuleSet.card_type_id;
+            data_CardType.CardType = (e_MemeType)data_CardType.card_type_id;
 
-            JSON_CardTypes.Add(data_RuleSet);
+            JSON_CardTypes.Add(data_CardType);
         }
 
         loadingData_Step++;
@@ -951,11 +951,11 @@ public class DataManager : SingletonPattern<DataManager>
 
         for (int i = 0; i < jsonList.Count; i++)
         {
-            var data_RuleSet = LitJson.JsonMapper.ToObject<JsonData_CardRarityType>(jsonList[i].ToJson());
+            var data_CardRarity = LitJson.JsonMapper.ToObject<JsonData_CardRarityType>(jsonList[i].ToJson());
 
-            data_RuleSet.RarityType = (e_MemeRarity)data_RuleSet.card_rarity_id;
+            data_CardRarity.RarityType = (e_MemeRarity)data_CardRarity.card_rarity_id;
 
-            JSON_CardRarities.Add(data_RuleSet);
+            JSON_CardRarities.Add(data_CardRarity);
         }
 
         loadingData_Step++;
@@ -984,10 +984,10 @@ public class DataManager : SingletonPattern<DataManager>
 
         for (int i = 0; i < jsonList.Count; i++)
         {
-            var data_RuleSet = LitJson.JsonMapper.ToObject<JsonData_CardExtension>(jsonList[i].ToJson());
+            var data_CardExtension = LitJson.JsonMapper.ToObject<JsonData_CardExtension>(jsonList[i].ToJson());
 
             // No specific manipulation needed here
-            JSON_CardExtensions.Add(data_RuleSet);
+            JSON_CardExtensions.Add(data_CardExtension);
         }
 
         loadingData_Step++;
