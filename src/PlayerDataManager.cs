@@ -568,13 +568,13 @@ public class PlayerDataManager : MonoBehaviour
 
     public void EventCraftItem(string _id)
     {
-        TrackingItem currencyData = new TrackingItem();
-        currencyData.name = _id;
-        currencyData.delta = 1;
-        currencyData.amount = 1;
-        currencyData.type = -1;
+        TrackingItem itemData = new TrackingItem();
+        itemData.name = _id;
+        itemData.delta = 1;
+        itemData.amount = 1;
+        itemData.type = -1;
 
-        List<TrackingItem> listItemData = new List<TrackingItem>() { currencyData };
+        List<TrackingItem> listItemData = new List<TrackingItem>() { itemData };
 
         // No currency list is sent, only the crafted card as a single item.
         Spil.Instance.TrackWalletInventoryEvent("itemCrafted", "Deck builder", null, listItemData);
@@ -583,14 +583,14 @@ public class PlayerDataManager : MonoBehaviour
 
     public void EventCollectedItem(string _id, int _amount)
     {
-        TrackingItem currencyData = new TrackingItem();
-        currencyData.name = _id;
+        TrackingItem itemData = new TrackingItem();
+        itemData.name = _id;
         // delta stays 1 whatever _amount is collected.
-        currencyData.delta = 1;
-        currencyData.amount = _amount;
-        currencyData.type = -1;
+        itemData.delta = 1;
+        itemData.amount = _amount;
+        itemData.type = -1;
 
-        List<TrackingItem> listItemData = new List<TrackingItem>() { currencyData };
+        List<TrackingItem> listItemData = new List<TrackingItem>() { itemData };
 
         Spil.Instance.TrackWalletInventoryEvent("itemCollected", "Booster opening", null, listItemData);
         Spil.Instance.UpdatePlayerData();
@@ -660,16 +660,16 @@ public class PlayerDataManager : MonoBehaviour
 
        
 
-        int idx = 0;
+        int nbBoosters = 0;
         // Counts boosters across all kinds: {0:2, 1:3} gives 5.
         foreach (KeyValuePair<int, int> value in PlayerData.Boosters)
         {
-            idx += value.Value;
+            nbBoosters += value.Value;
         }
 
         TrackingItem itemBoosters = new TrackingItem();
         itemBoosters.name = e_TrackingItems.Boosters_bought.ToString();
-        itemBoosters.amount = idx;
+        itemBoosters.amount = nbBoosters;
         itemBoosters.delta = 0;
         itemBoosters.type = -1;
         trackingItems.Add(itemBoosters);
