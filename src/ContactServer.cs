@@ -234,7 +234,6 @@ public class ContactServer : MonoBehaviour
         }
 
         PlayerDataManager.Instance.ServerClock = clock;
-        DateTime servTime = clock.ServerTime;
 
 
         // The profile and profile service are published only after the clock sync.
