@@ -96,8 +96,8 @@ public class JsonData_CardEffect : ScriptableObject
 }
 
 /// <summary>
-/// Each subclass adds the fields for one effect kind. The base type string is the only shown field
-/// that tells the kinds apart.
+/// Each subclass adds the fields for one effect kind. The base type string is the only field that tells
+/// the kinds apart.
 /// </summary>
 [Serializable]
 public class JsonData_CardEffect_Spawn : JsonData_CardEffect
@@ -214,8 +214,8 @@ public class JsonData_CardRarityType
     public int craft_cost;
     public int craft_cost_brown;
     /// <summary>
-    /// RarityType and CardType are enums beside the numeric ids; the shown code does not link the
-    /// two.
+    /// RarityType and CardType are enums beside the numeric ids; DataManager sets them from
+    /// card_rarity_id and card_type_id.
     /// </summary>
     public e_MemeRarity RarityType;
 }
