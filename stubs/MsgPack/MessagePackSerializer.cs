@@ -4,7 +4,6 @@
 // the member ids are kept on the attribute but not used for the layout. Both sides (the game and
 // the server stand-in) pack and unpack through this class, so they agree.
 using System;
-using MessagePackLib = global::MessagePack;
 
 namespace MsgPack.Serialization
 {
@@ -29,17 +28,17 @@ namespace MsgPack.Serialization
 
     public sealed class MessagePackSerializer<T> : MessagePackSerializer
     {
-        static readonly MessagePackLib.MessagePackSerializerOptions Options =
-            MessagePackLib.Resolvers.ContractlessStandardResolver.Options;
+        static readonly MessagePack.MessagePackSerializerOptions Options =
+            MessagePack.Resolvers.ContractlessStandardResolver.Options;
 
         public byte[] PackSingleObject(T value)
         {
-            return MessagePackLib.MessagePackSerializer.Serialize(value, Options);
+            return MessagePack.MessagePackSerializer.Serialize(value, Options);
         }
 
         public T UnpackSingleObject(byte[] buffer)
         {
-            return MessagePackLib.MessagePackSerializer.Deserialize<T>(buffer, Options);
+            return MessagePack.MessagePackSerializer.Deserialize<T>(buffer, Options);
         }
     }
 }
