@@ -58,7 +58,7 @@ namespace UnityEngine
         }
 
         public void Invoke(string methodName, float time) =>
-            EngineLoop.invokes.Add(new EngineLoop.Invocation { target = this, method = methodName, at = Time.timeD + Math.Max(0, time) });
+            EngineLoop.invokes.Add(new EngineLoop.Invocation { target = this, method = methodName, at = Time.timeAsDouble + Math.Max(0, time) });
         public void CancelInvoke() => EngineLoop.invokes.RemoveAll(i => i.target == this);
         public void CancelInvoke(string methodName) => EngineLoop.invokes.RemoveAll(i => i.target == this && i.method == methodName);
     }

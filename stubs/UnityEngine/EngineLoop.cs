@@ -65,14 +65,14 @@ namespace UnityEngine
             coroutines.RemoveAll(co => co.done);
 
             foreach (var inv in invokes.ToArray())
-                if (Time.timeD >= inv.at - 1e-6 && invokes.Remove(inv) && inv.target.Alive) Call(inv.target, inv.method);
+                if (Time.timeAsDouble >= inv.at - 1e-6 && invokes.Remove(inv) && inv.target.Alive) Call(inv.target, inv.method);
 
             if (Ticked != null)
                 foreach (Action h in Ticked.GetInvocationList())
                     try { h(); } catch (Exception e) { Debug.LogError(e); }
 
             foreach (var d in timedDestroy.ToArray())
-                if (Time.timeD >= d.at - 1e-6) { timedDestroy.Remove(d); pendingDestroy.Add(d.obj); }
+                if (Time.timeAsDouble >= d.at - 1e-6) { timedDestroy.Remove(d); pendingDestroy.Add(d.obj); }
             for (int guard = 0; pendingDestroy.Count > 0 && guard < 100; guard++)
             {
                 var list = pendingDestroy.ToArray();
@@ -92,7 +92,7 @@ namespace UnityEngine
             DestroyAll();
         }
 
-        // For tests: destroys every GameObject (prefab assets too), clears the queues, resets the clock,
+        // Destroys every GameObject (prefab assets too), clears the queues, resets the clock,
         // Time.timeScale = 1, Input and the tweens.
         public static void Reset()
         {
@@ -115,7 +115,7 @@ namespace UnityEngine
         internal static void ScheduleDestroy(Object obj, float t)
         {
             if (obj is null || obj.destroyed) return;
-            if (t > 0) timedDestroy.Add((obj, Time.timeD + t));
+            if (t > 0) timedDestroy.Add((obj, Time.timeAsDouble + t));
             else if (!pendingDestroy.Contains(obj)) pendingDestroy.Add(obj);
         }
 
@@ -149,7 +149,7 @@ namespace UnityEngine
                 if (c is Transform) { Debug.LogError("Destroying the Transform component is not permitted."); return; }
                 if (c is Behaviour b && b.enableSent) { b.enableSent = false; Call(b, "OnDisable"); }
                 if (c is MonoBehaviour mb) { mb.StopAllCoroutines(); mb.CancelInvoke(); }
-                if (c is Behaviour b2 && b2.awoken) Call(b2, "OnDestroy");
+                if (c is Behaviour behaviour && behaviour.awoken) Call(behaviour, "OnDestroy");
                 c.destroyed = true;
                 c.gameObject.components.Remove(c);
             }
@@ -179,7 +179,7 @@ namespace UnityEngine
                 if (!more) { co.stack.Pop(); continue; }
                 var y = top.Current;
                 if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
-                if (y is WaitForSeconds w) co.wakeAt = Time.timeD + w.seconds;
+                if (y is WaitForSeconds w) co.wakeAt = Time.timeAsDouble + w.seconds;
                 co.wait = y;
                 return;
             }
@@ -190,7 +190,7 @@ namespace UnityEngine
             if (!co.owner.Alive || !co.owner.gameObject.IsLive) { co.done = true; return false; }
             switch (co.wait)
             {
-                case WaitForSeconds _: return Time.timeD >= co.wakeAt - 1e-6;
+                case WaitForSeconds _: return Time.timeAsDouble >= co.wakeAt - 1e-6;
                 case Coroutine other: return other.done;
                 case AsyncOperation op: return op.isDone;
                 default: return true;
@@ -233,7 +233,7 @@ namespace UnityEngine
 
     public class Time
     {
-        internal static double timeD;
+        internal static double timeAsDouble;
         public static float deltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
@@ -242,8 +242,8 @@ namespace UnityEngine
         {
             frameCount++;
             deltaTime = EngineLoop.FrameStep * timeScale;
-            timeD += deltaTime;
+            timeAsDouble += deltaTime;
         }
-        internal static void ResetClock() { timeD = 0; deltaTime = 0; timeScale = 1; frameCount = 0; }
+        internal static void ResetClock() { timeAsDouble = 0; deltaTime = 0; timeScale = 1; frameCount = 0; }
     }
 }

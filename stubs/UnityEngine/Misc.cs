@@ -25,13 +25,13 @@ namespace UnityEngine
 
     public sealed class Application
     {
-        static string dataPath = Path.Combine(Path.GetTempPath(), "unity-standin-save");
+        static string persistentPath = Path.Combine(Path.GetTempPath(), "unity-standin-save");
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         // Settable in the stand-in only: the save folder (PlayerPrefs and ES2 files live there).
         public static string persistentDataPath
         {
-            get { Directory.CreateDirectory(dataPath); return dataPath; }
-            set { dataPath = value; }
+            get { Directory.CreateDirectory(persistentPath); return persistentPath; }
+            set { persistentPath = value; }
         }
     }
 
@@ -119,9 +119,9 @@ namespace UnityEngine
         public const float StateLength = 0.5f; // stand-in only
         string state = "Idle";
         double until;
-        public void SetTrigger(string name) { state = name; until = Time.timeD + StateLength; }
+        public void SetTrigger(string name) { state = name; until = Time.timeAsDouble + StateLength; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
-            new AnimatorStateInfo { state = Time.timeD < until - 1e-6 ? state : "Idle" };
+            new AnimatorStateInfo { state = Time.timeAsDouble < until - 1e-6 ? state : "Idle" };
     }
 
     public sealed class Animation : Behaviour { }

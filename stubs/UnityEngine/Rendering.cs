@@ -94,8 +94,8 @@ namespace UnityEngine
         // Stand-in only: the last clip started with Play or PlayOneShot (null allowed).
         public AudioClip lastPlayed { get; private set; }
         // Playing for the clip's length after Play (scaled clock).
-        public bool isPlaying => clip != null && Time.timeD < playingUntil - 1e-6;
-        public void Play() { lastPlayed = clip; playingUntil = clip == null ? -1 : Time.timeD + clip.length; }
+        public bool isPlaying => clip != null && Time.timeAsDouble < playingUntil - 1e-6;
+        public void Play() { lastPlayed = clip; playingUntil = clip == null ? -1 : Time.timeAsDouble + clip.length; }
         public void Stop() => playingUntil = -1;
         public void PlayOneShot(AudioClip clip) => lastPlayed = clip;
     }
