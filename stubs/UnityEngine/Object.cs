@@ -48,11 +48,9 @@ namespace UnityEngine
             return null;
         }
 
-        // Without a parent the clone keeps the original's world placement; with one, its local values
-        // (unless worldPositionStays); with a position and rotation, those (world space).
         public static T[] FindObjectsOfType<T>() where T : Object
         {
-            var found = new System.Collections.Generic.List<T>();
+            var found = new List<T>();
             foreach (var go in EngineLoop.objects.ToArray())
                 if (go.IsLive)
                     foreach (var c in go.components)
@@ -60,6 +58,8 @@ namespace UnityEngine
             return found.ToArray();
         }
 
+        // Without a parent the clone keeps the original's world placement; with one, its local values
+        // (unless worldPositionStays); with a position and rotation, those (world space).
         public static T Instantiate<T>(T original) where T : Object => Clone(original, null, false, true, default, default);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Clone(original, parent, false, false, default, default);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => Clone(original, parent, false, worldPositionStays, default, default);
@@ -80,10 +80,10 @@ namespace UnityEngine
             if (srcGo == null)
             {
                 // A plain asset (ScriptableObject, ...): a field-by-field copy.
-                var map0 = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+                var assetMap = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
                 var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                map0[original] = copy;
-                CopyFields(original, copy, typeof(Object), map0);
+                assetMap[original] = copy;
+                CopyFields(original, copy, typeof(Object), assetMap);
                 copy.name = original.name + "(Clone)";
                 return (T)copy;
             }
@@ -101,10 +101,10 @@ namespace UnityEngine
                     if (s is Behaviour sb) ((Behaviour)c).enabledField = sb.enabledField;
                 }
                 root.name = srcGo.name + "(Clone)";
-                var st0 = srcGo.transform;
-                if (keepWorld && st0.parent != null)
+                var srcTransform = srcGo.transform;
+                if (keepWorld && srcTransform.parent != null)
                 {
-                    root.transform.position = st0.position; root.transform.rotation = st0.rotation; root.transform.localScale = st0.lossyScale;
+                    root.transform.position = srcTransform.position; root.transform.rotation = srcTransform.rotation; root.transform.localScale = srcTransform.lossyScale;
                 }
                 if (parent != null) root.transform.SetParent(parent, keepWorld);
                 if (place) { root.transform.position = position; root.transform.rotation = rotation; }
